@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to BTGroupNode.
+/// </summary>
+public class BTRootNode : BTGroupNode
+{
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+/// <summary>
+/// The generic overloads let the one name Callback cover zero, one or two arguments.
+/// </summary>
+public delegate void Callback();
+public delegate void Callback<T>( T arg1 );
+public delegate void Callback<T, U>( T arg1, U arg2 );

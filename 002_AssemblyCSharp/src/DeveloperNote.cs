@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no members. Only its presence on an object matters.
+/// </summary>
+public class DeveloperNote : MonoBehaviour {
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses all BuildingUnit behaviour unchanged.
+/// </summary>
+public class DpsDummyUnit : BuildingUnit
+{
+
+}

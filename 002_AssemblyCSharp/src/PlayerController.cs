@@ -1,0 +1,11 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Human is 0, so a zero-initialized value is Human.
+/// </summary>
+public enum PlayerController
+{
+	Human,
+	Computer
+}

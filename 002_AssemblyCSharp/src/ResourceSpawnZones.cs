@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// A plain list of box zones.
+/// </summary>
+public class ResourceSpawnZones : MonoBehaviour
+{
+    public BoxCollider[] spawnZones;
+}

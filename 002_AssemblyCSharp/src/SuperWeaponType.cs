@@ -1,0 +1,10 @@
+public enum SuperWeaponType
+{
+    /// <summary>
+    /// NA is first, so it is the value of an unassigned field.
+    /// </summary>
+    NA ,
+    Missile,
+    FrostboltRain,
+    ChestBoom
+}

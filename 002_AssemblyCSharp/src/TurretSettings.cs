@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks which player side a turret belongs to.
+/// </summary>
+public class TurretSettings : MonoBehaviour {
+	//inspector
+	public PlayerSide ownedByPlayerSide;
+}
