@@ -69,11 +69,19 @@ public class DebugDrawUtility : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Draws a sphere gizmo for lifeTime seconds; a new gizmo under the same key replaces the old
+    /// one.
+    /// </summary>
     public static void DrawSphere(Vector3 worldPosition, float radius, Color color, object key, float lifeTime = 0)
     {
+        CreateDebugDrawUtilityScriptIfNeeded();
+        DebugDrawUtility.Current._gizmos[key] = new DebugDrawSphereGizmo { color = color, worldPosition = worldPosition, radius = radius, key = key, lifeTime = lifeTime, spawnTime = Time.time };
     }
     public static void DrawRect(Vector3 worldPosition, float width, float height, Color color, object key, float lifeTime = 0)
     {
+        CreateDebugDrawUtilityScriptIfNeeded();
+        DebugDrawUtility.Current._gizmos[key] = new DebugDrawRectGizmo { color = color, worldPosition = worldPosition, width = width, height = height, key = key, lifeTime = lifeTime, spawnTime = Time.time };
     }
 
     /// <summary>

@@ -47,7 +47,7 @@ public static class AIUtility
 		List<LivingUnit> list = new List<LivingUnit>();
 		foreach (AttackZone attackZone in building.attackZones)
 		{
-			List<LivingUnit> attackers = attackZone.GetAttackers();
+			List<UnitBase> attackers = attackZone.GetAttackers();
 			foreach (LivingUnit item in attackers)
 			{
 				list.Add(item);
@@ -57,7 +57,7 @@ public static class AIUtility
 		{
 			foreach (AttackZone rangedAttackZone in building.rangedAttackZones)
 			{
-				List<LivingUnit> attackers = rangedAttackZone.GetAttackers();
+				List<UnitBase> attackers = rangedAttackZone.GetAttackers();
 				foreach (LivingUnit item2 in attackers)
 				{
 					list.Add(item2);

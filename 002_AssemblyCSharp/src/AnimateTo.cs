@@ -8,9 +8,9 @@ public class AnimateTo : MonoBehaviour
 
 	void Start ()
 	{
-		// Slides in only when the menu came from Splash; coming from anywhere else it snaps
+		// Slides in only on a cold start (Level.None); coming from anywhere else it snaps
 		// straight to the end.
-		if (AppManager.Current.menuLoadedFromLevel != AppLevels.Splash)
+		if (AppManager.Current.menuLoadedFromLevel != Level.None)
 		{
 			gameObject.transform.position = endPosition.position;
 		}

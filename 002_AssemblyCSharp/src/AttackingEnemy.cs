@@ -31,7 +31,7 @@ public class AttackingEnemy : OffensiveUnitState
 
 	private bool IsLivingUnitTargetInMaxFollowRange()
 	{
-		return this.unit.targetType != UnitTargetType.LivingUnit || this.unit.targetAttackZone.IsInRange(this.unit.GetCenterPosition(), this.unit.EnemyMaxFollowRange);
+		return this.unit.targetType != TargetType.EnemyUnit || this.unit.targetAttackZone.IsInRange(this.unit.GetCenterPosition(), this.unit.EnemyMaxFollowRange);
 	}
 
 	private IEnumerator TryAttackingUnitCR()
@@ -198,7 +198,7 @@ public class AttackingEnemy : OffensiveUnitState
 					SoundManager.Current.PlayRandomFromCategory(GameSoundCategories.SwordSounds);
 				}
 			}
-			if (!this.unit.HasCustomAttack() || this.unit.customAttackMode == CustomAttackMode.CustomAttackAndNormalAttack)
+			if (!this.unit.HasCustomAttack() || this.unit.customAttackMode == CustomAttackMode.NormalAndCustomAttack)
 			{
 				if (this.unit.isRanged)
 				{
@@ -213,7 +213,7 @@ public class AttackingEnemy : OffensiveUnitState
 				else
 				{
 					targetUnit.Damage(calculatedDamage.baseDamage, calculatedDamage.piercingDamage, calculatedDamage.critt, this.unit, attackZone);
-					if (this.unit.customAttackMode == CustomAttackMode.CustomAttackAndNormalAttack && this.unit.customAttack != null && this.unit.customAttack != null)
+					if (this.unit.customAttackMode == CustomAttackMode.NormalAndCustomAttack && this.unit.customAttack != null && this.unit.customAttack != null)
 					{
 						this.unit.customAttack.Damage(this.unit, targetUnit, calculatedDamage.baseDamage, calculatedDamage.piercingDamage, calculatedDamage.critt, attackZone);
 					}

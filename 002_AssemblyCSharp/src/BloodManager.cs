@@ -38,7 +38,7 @@ public class BloodManager : MonoBehaviour {
 	private void OnUnitDied(UnitBase unit, UnitBase killedBy) {
 		if (_enabled) {		
 			// Only characters leave a puddle. The cast assumes such units are LivingUnit.
-			if (unit.unitTypeCategory == UnitTypeCategory.Character) {
+			if (unit.unitTypeCategory == UnitTypeCategory.LivingUnit) {
 				// Delay so it hits the ground first
 				InvokeUtility.RunActionDelayed(delegate() {
 					this.SpawnBloodPuddle(((LivingUnit)unit).GetFeetPosition());

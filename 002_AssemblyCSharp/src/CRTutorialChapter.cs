@@ -50,7 +50,7 @@ public class CRTutorialChapter : TutorialChapter {
                     t.transform.localPosition = oldPosition;
                 }
 
-                if (chapterType == TutorialType.tutorial) {
+                if (chapterType == TutorialChapterType.TutorialIntro) {
 					PlayerManager.Current.GetPlayerOnSide(PlayerSide.Right).PlayerHudManager.unitMenuBar.DisableSuperWeaponBadgeCount();
 				}
 				
@@ -64,7 +64,7 @@ public class CRTutorialChapter : TutorialChapter {
 		base.Initialize (chapterArguments);
 		
 
-		if (chapterType == TutorialType.tutorial) {
+		if (chapterType == TutorialChapterType.TutorialIntro) {
 			MusicManager.Current.StartTutorialMusic();
 		}
 	}
@@ -80,7 +80,7 @@ public class CRTutorialChapter : TutorialChapter {
 	}
 
 	private void StopTutorialMusic(){
-		if (chapterType == TutorialType.tutorial) {
+		if (chapterType == TutorialChapterType.TutorialIntro) {
 			MusicManager.Current.StopAndResetMusic();
 		}
 	}

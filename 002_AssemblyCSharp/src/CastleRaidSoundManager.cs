@@ -174,7 +174,7 @@ public class CastleRaidSoundManager : MonoBehaviour
 							unitSpawnCategory.orcHeroicSpawnSounds, 
 							isHeroic, 
 							unitSpawnCategory.permitHeroicToUseNormalSpawnSounds);
-					else if (playerColor == PlayerColor.Human)
+					else if (playerColor == PlayerColor.Blue)
 						PlaySoundFileForUnitCategory(unitSpawnCategory.humanSpawnSounds, 
 							unitSpawnCategory.humanHeroicSpawnSounds, 
 							isHeroic, 

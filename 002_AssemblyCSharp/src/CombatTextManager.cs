@@ -4,14 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 
-public enum CombatTextType
-{
-    Damage,
-    Crit,
-    HarvestReturn,
-    Heroic,
-}
-
 public class CombatTextManager : MonoBehaviour
 {
     public GameObject combatTextPrefab;

@@ -21,7 +21,7 @@ public class FrostballAttack : CustomAttack
     public override void Damage(UnitBase damageFrom, UnitBase targetUnit, float baseDamageAmount, float piercingDamageAmount, bool critt, AttackZone attackZone)
     {
         // Only living targets get the slow debuff, and it is applied before the damage itself.
-        if( targetUnit.unitTypeCategory == UnitTypeCategory.Living ) {
+        if( targetUnit.unitTypeCategory == UnitTypeCategory.LivingUnit ) {
             (targetUnit as LivingUnit).ActivateOrRefreshBuffDebuff<FrostSlowDebuff>();
         }
 

@@ -795,7 +795,7 @@ public class GameManager : MonoBehaviour
 		}
 	}
 
-	public void HidePauseButton(bool hide, bool animate)
+	public void HidePauseButton(bool hide, bool animate = true)
 	{
 		if(hide == true)
 		{
@@ -913,7 +913,7 @@ public class GameManager : MonoBehaviour
 	/// </summary>
 	private void OnUnitDied(UnitBase unit, UnitBase killedBy)
 	{
-		if (unit.unitTypeCategory == UnitTypeCategory.Unit && killedBy != null)
+		if (unit.unitTypeCategory == UnitTypeCategory.LivingUnit && killedBy != null)
 		{
 			if(killedBy.ownedByPlayer.PlayerSide == PlayerSide.Left)
 			{
@@ -1617,7 +1617,7 @@ public class GameManager : MonoBehaviour
 
 				// Buildings can pick up chests too; only living units get the effect, so the cast
 				// is done after this check.
-				if (unit.unitTypeCategory == UnitTypeCategory.Unit)
+				if (unit.unitTypeCategory == UnitTypeCategory.LivingUnit)
 				{
 					LivingUnit livingUnit = (LivingUnit) unit;
 					if (livingUnit.unitChestEffect != null)
@@ -1631,7 +1631,7 @@ public class GameManager : MonoBehaviour
 			case ChestType.Enraged:
 				{
 					CombatTextManager.Current.ShowCombatText(chestUnit.GetCenterPosition(), chestUnit.GetCombatTextColorForChest(), "ENRAGED", true, 1f);
-					if (unit.unitTypeCategory == UnitTypeCategory.Unit)
+					if (unit.unitTypeCategory == UnitTypeCategory.LivingUnit)
 					{
 						LivingUnit livingUnit = (LivingUnit) unit;
 						livingUnit.ActivateOrRefreshBuffDebuff<EnrageBuff>();
@@ -1648,7 +1648,7 @@ public class GameManager : MonoBehaviour
 				{
 					CombatTextManager.Current.ShowCombatText(chestUnit.GetCenterPosition(), chestUnit.GetCombatTextColorForChest(), "STEALTH", true, 1f);
 						
-					if (unit.unitTypeCategory == UnitTypeCategory.Unit)
+					if (unit.unitTypeCategory == UnitTypeCategory.LivingUnit)
 					{
 						LivingUnit livingUnit = (LivingUnit) unit;
 						livingUnit.SetStealthedThroughPowerup();
@@ -1668,7 +1668,7 @@ public class GameManager : MonoBehaviour
 
 					CombatTextManager.Current.ShowCombatText(chestUnit.GetCenterPosition(), chestUnit.GetCombatTextColorForChest(), "CLONE", true, 1f);
 
-					if (unit.unitTypeCategory == UnitTypeCategory.Unit)
+					if (unit.unitTypeCategory == UnitTypeCategory.LivingUnit)
 					{
 						LivingUnit livingUnit = (LivingUnit)unit;
 

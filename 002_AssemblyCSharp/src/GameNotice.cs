@@ -68,7 +68,7 @@ public class GameNoticeMessage
 public class GameNotice : MonoBehaviour
 {
 	public SpriteText spriteText;
-	public BTButton nineGrid;
+	public NineGrid nineGrid;
 
 	private AnimateItIn _animateItIn;
 	private AnimateFromDirection _moveInFrom;
@@ -384,6 +384,6 @@ public class GameNotice : MonoBehaviour
 		nineGrid.width = fullWidth;
 
 		//lastly, tell the autosprite to update itself
-		nineGrid.Setup(fullWidth, fullHeight);
+		nineGrid.UpdateLayout();
 	}//UpdateNineGridSize
 }//class GameNotice

@@ -103,7 +103,7 @@ public class HudActionButton : MonoBehaviour
 	/// </summary>
 	void InvertHUDIfNeeded(Transform unitBarTransform)
 	{
-		if (_player.PlayerSide == PlayerSide.LHS)
+		if (_player.PlayerSide == PlayerSide.Left)
 		{
             PositionObjectUtility.InvertLocalPositionBasedOnORootObject(unitBarTransform, cooldownIndicator.transform);
             if( costLabelBg != null )
@@ -241,7 +241,7 @@ public class HudActionButton : MonoBehaviour
 			// complete leaves it visible.
 			spriteFader.FadeOut(0.2f, (SpriteFaderStatus fadeStatus) => 
 			{
-				if (fadeStatus == SpriteFaderStatus.FadeOutComplete)
+				if (fadeStatus == SpriteFaderStatus.CompletedOrAlreadyFaded)
 				{
 					countLabel.Hide(true);
 				}

@@ -33,7 +33,7 @@ public class HudBottomButton : MonoBehaviour
 
 	public void InvertHUDIfNeeded(Transform unitBarTransform)
 	{
-		if (_playerSide == PlayerSide.LHS)
+		if (_playerSide == PlayerSide.Left)
 		{
 			PositionObjectUtility.InvertLocalPositionBasedOnORootObject(unitBarTransform, bottomButton.transform);
 			PositionObjectUtility.FlipObjectBasedOnORootObject(bottomButton.transform, buttonFrame.transform);

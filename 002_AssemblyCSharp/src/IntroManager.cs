@@ -26,7 +26,7 @@ public class IntroManager : MonoBehaviour {
 			SlideshowChapterManager.Current.ActiveSlideshowSlideSkipped += OnActiveSlideshowSlideSkipped;
 			SlideshowChapterManager.Current.ActiveSlideshowSlideFinished += OnActiveSlideshowSlideFinished;
 	
-			SlideshowChapterManager.Current.PlayChapter(introChapterKey.ToString());
+			SlideshowChapterManager.Current.PlayChapter(introChapterKey.ToString(), false, true, true, null);
 		}
 		
 	}

@@ -26,5 +26,6 @@ public enum Level
 	Level18 = 0x12,
 	Level19 = 0x13,
 	Level20 = 0x14,
+	Tutorial = 998,
 	MemTest = 999
 }

@@ -43,7 +43,7 @@ public class LevelProgress
 				item.score = score;
 			}
 			// Challenge credit is only recorded in offline sessions.
-			if (challengeMode != ChallengeMode.None && challengeModeCompleted && AppManager.Current.activeGameSessionMode == GameSessionMode.OfflineGame)
+			if (challengeMode != ChallengeMode.None && challengeModeCompleted && AppManager.Current.activeGameSessionMode == GameSessionMode.SinglePlayer)
 			{
 				// No null check here, so the difficulty item must already hold an entry for every
 				// challenge mode passed in.

@@ -450,7 +450,7 @@ public class LivingUnit: UnitBase
 	public override void Damage(float baseDamage, float piercingDamage, bool critt, UnitBase damageFrom, AttackZone attackZone) {
 		float threatModifier = baseDamage + piercingDamage;
 		
-		if(CRGameSettingsManager.Current.offlineGameSettings.useBloodEffects && this.unitTypeCategory==UnitTypeCategory.Hero) 
+		if(CRGameSettingsManager.Current.offlineGameSettings.useBloodEffects && this.unitTypeCategory==UnitTypeCategory.LivingUnit) 
 			BloodManager.Current.SpawnBloodHit(this.GetCenterPosition());
 		
 		base.Damage(baseDamage, piercingDamage, critt, damageFrom, attackZone);
@@ -930,7 +930,7 @@ public class LivingUnit: UnitBase
 	
 	public void UnitKilledOtherUnit(UnitBase unit)
 	{
-		if(unit.unitTypeCategory == UnitTypeCategory.Hero)
+		if(unit.unitTypeCategory == UnitTypeCategory.LivingUnit)
 		{
 			_killsThisLevel++;
 			UpdateLevel();

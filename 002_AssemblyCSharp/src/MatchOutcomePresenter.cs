@@ -123,7 +123,7 @@ public class MatchOutcomePresenter : MonoBehaviour
 
         // Offline, a Left win is shown as a defeat with the Reaver art and a Right win as a
         // victory with the Union art.
-        if (_activeForGameSessionMode == GameSessionMode.Offline)
+        if (_activeForGameSessionMode == GameSessionMode.SinglePlayer)
         {
         
             if (_winningSide == PlayerSide.Left)

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Messages;
-using GameMessages;
 
 public class MenuBar : MonoBehaviour 
 {

@@ -370,7 +370,7 @@ public class Player : MonoBehaviour
 				// Damage is the difference between current health and the lerped target, so health
 				// follows the curve even if other damage has landed in the meantime. Lerp clamps
 				// progress, so the target never falls below the end value.
-				magicTower.Damage(0.0f, magicTower.CurrentHealth - Mathf.Lerp(magicTowerStartHealth, newmagicTowerSuddenDeathHealth, progress) );
+				magicTower.Damage(0.0f, magicTower.CurrentHealth - Mathf.Lerp(magicTowerStartHealth, newmagicTowerSuddenDeathHealth, progress), false, null, false, null );
 			}
 			else
 			{
@@ -379,7 +379,7 @@ public class Player : MonoBehaviour
 			
 			if(homeBase.IsKilled == false && homeBase.CurrentHealth > newHomeBaseSuddenDeathHealth)
 			{
-				homeBase.Damage(0.0f, homeBase.CurrentHealth - Mathf.Lerp(homeBaseStartHealth, newHomeBaseSuddenDeathHealth, progress) );
+				homeBase.Damage(0.0f, homeBase.CurrentHealth - Mathf.Lerp(homeBaseStartHealth, newHomeBaseSuddenDeathHealth, progress), false, null, false, null );
 			}
 			else
 			{
@@ -388,7 +388,7 @@ public class Player : MonoBehaviour
 			
 			if(missileTower.IsKilled == false && missileTower.CurrentHealth > newMissileTowerSuddenDeathHealth)
 			{
-				missileTower.Damage(0.0f, missileTower.CurrentHealth - Mathf.Lerp(missleTurretStartHealth, newMissileTowerSuddenDeathHealth, progress) );
+				missileTower.Damage(0.0f, missileTower.CurrentHealth - Mathf.Lerp(missleTurretStartHealth, newMissileTowerSuddenDeathHealth, progress), false, null, false, null );
 			}
 			else
 			{

@@ -204,7 +204,7 @@ public class Projectile : MonoBehaviour
 				{
 					_targetUnit.Damage(_projectileDamage.baseDamage, _projectileDamage.piercingDamage, _projectileDamage.critt, _damageFrom, _targetAttackZone);
 				}
-				else if (damageFromOffensiveUnit.customAttackMode == CustomAttackMode.DamageInsteadOfSelfAttack)
+				else if (damageFromOffensiveUnit.customAttackMode == CustomAttackMode.NormalAndCustomAttack)
 				{
 					damageFromOffensiveUnit.customAttack.Damage(_damageFrom, _targetUnit, _projectileDamage.baseDamage, _projectileDamage.piercingDamage, _projectileDamage.critt, _targetAttackZone);
 				}

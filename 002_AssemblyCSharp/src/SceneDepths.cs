@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// World Y is used as draw depth: a larger Y sits above a smaller one.
 /// </summary>
-public class SceneDepths
+public static class SceneDepths
 {
     public const float tutorialTapHereSigns = 7f;
     public const float unitAndSpecialWeaponMenuBars = 4f;
@@ -70,7 +70,7 @@ public class SceneDepths
         return centerDepth - (positionToUseForCalculation.z * depthMultiplier);
     }
 
-    public static void SetSceneDepth(Transform transformToMove, SceneDepth sceneDepth, Vector3 calculationPosition)
+    public static void SetSceneDepth(this Transform transformToMove, SceneDepth sceneDepth, Vector3 calculationPosition)
     {
         transformToMove.position = VectorUtility.SetY(transformToMove.position, SceneDepths.GetSceneDepth(sceneDepth, calculationPosition));
     }
@@ -78,7 +78,7 @@ public class SceneDepths
     /// <summary>
     /// The object's own position sets its variable depth.
     /// </summary>
-    public static void SetSceneDepth(Transform transformToMove, SceneDepth sceneDepth)
+    public static void SetSceneDepth(this Transform transformToMove, SceneDepth sceneDepth)
     {
         SetSceneDepth(transformToMove, sceneDepth, transformToMove.position);
     }

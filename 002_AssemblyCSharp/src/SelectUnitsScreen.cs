@@ -27,7 +27,7 @@ public class SelectUnitsScreen : MenuScreen
 
     private PlayerSide _selectForPlayerSide;
     /// <summary>
-    /// Never set to true here, so Next always reports UnitGroupSelected.
+    /// Never set to true here, so Next always reports UnitsSelected.
     /// </summary>
     private bool _randomlySelected = false;
 
@@ -58,7 +58,7 @@ public class SelectUnitsScreen : MenuScreen
         trackingInfo["fromScreen"] = "SelectUnitsScreen";
         AppManager.Current.Track(TrackEvents.BackButton, trackingInfo);
 
-        MenuScreenManager.Current.GoBackToPreviousMenuScreen();
+        MenuScreenManager.Current.GoBackToPreviousMenuScreen(1);
     }
 
     private void OnCloseButtonClicked()
@@ -67,7 +67,7 @@ public class SelectUnitsScreen : MenuScreen
         trackingInfo["fromScreen"] = "SelectUnitsScreen";
         AppManager.Current.Track(TrackEvents.CloseButton, trackingInfo);
 
-        MenuScreenManager.Current.JumpToMenuScreenAndClearOthers(MenuScreenManager.Current.worldMapScreen);
+        MenuScreenManager.Current.JumpToMenuScreenAndClearOthers(MenuScreenManager.Current.worldMapScreen, 1);
     }
 
     #endregion
@@ -132,10 +132,10 @@ public class SelectUnitsScreen : MenuScreen
         {
             if (_randomlySelected)
             {
-                AppManager.Current.Track(TrackEvents.UnitGroupRandomized, trackingInfo);
+                AppManager.Current.Track(TrackEvents.UnitsSelectedRandomly, trackingInfo);
             } else
             {
-                AppManager.Current.Track(TrackEvents.UnitGroupSelected, trackingInfo);
+                AppManager.Current.Track(TrackEvents.UnitsSelected, trackingInfo);
             }
             
             
@@ -376,7 +376,7 @@ public class SelectUnitsScreen : MenuScreen
         trackingInfo["fromScreen"] = "SelectUnitsScreen";
         AppManager.Current.Track(TrackEvents.BackButton, trackingInfo);
 
-        MenuScreenManager.Current.GoBackToPreviousMenuScreen();
+        MenuScreenManager.Current.GoBackToPreviousMenuScreen(1);
     }
 
     /// <summary>

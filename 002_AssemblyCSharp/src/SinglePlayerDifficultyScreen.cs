@@ -230,7 +230,7 @@ public class SinglePlayerDifficultyScreen : MenuScreen
 
     	if ( leaderboardId != null )
     	{
-    		GameServicesManager.Current.ShowLeaderboards(GameServiceType.GooglePlayGameServices, GameServicesTimeScope.AllTime, leaderboardId);
+    		GameServicesManager.Current.ShowLeaderboards(GameServiceType.GooglePlayGameServices, GameServicesTimeScope.AllTime, leaderboardId, null);
     	}
 	}
 
@@ -429,7 +429,7 @@ public class SinglePlayerDifficultyScreen : MenuScreen
 		{
 			// The locker slides out over half the transition; with 0.5 seconds that is 0.25 out
 			// and 0.25 back in.
-			bottomMedalLockerAnimateIn.BringOut(halfTransitionTime);
+			bottomMedalLockerAnimateIn.BringOut(halfTransitionTime, 0f);
 		}
 
 		// Reads the old difficulty before it is overwritten on the next line.
@@ -471,7 +471,7 @@ public class SinglePlayerDifficultyScreen : MenuScreen
 
 		if (reanimateInMedalLocker)
 		{
-			bottomMedalLockerAnimateIn.BringIn(halfTransitionTime);
+			bottomMedalLockerAnimateIn.BringIn(halfTransitionTime, 0f);
 		}
 
 		// Extra 0.3 second pause before accepting the next difficulty change.
@@ -586,6 +586,6 @@ public class SinglePlayerDifficultyScreen : MenuScreen
 		AppManager.Current.leftPlayerColor = PlayerColor.Red;
 		AppManager.Current.rightPlayerColor = PlayerColor.Blue;
 
-		MenuScreenManager.Current.GoToSelectUnitsScreen(PlayerSide.Right);
+		MenuScreenManager.Current.GoToSelectUnitsScreen(PlayerSide.Right, false);
 	}
 }

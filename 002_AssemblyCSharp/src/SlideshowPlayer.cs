@@ -30,7 +30,7 @@ public class SlideshowPlayer : MonoBehaviour {
     
     public SpriteFader blackBackground;
     
-    public SlideshowTransitionEffect transitionEffect = SlideshowTransitionEffect.Crossfade;
+    public SlideshowTransitionEffect transitionEffect = SlideshowTransitionEffect.CrossFade;
     public float transitionTime = 1f;
     #endregion
 
@@ -64,7 +64,7 @@ public class SlideshowPlayer : MonoBehaviour {
 
     #region Methods
     public void Initialize() {
-        if (transitionEffect == SlideshowTransitionEffect.Crossfade) {
+        if (transitionEffect == SlideshowTransitionEffect.CrossFade) {
             MsgBox.Show("Crossfade support needs to be reimplemented");
         }
         
@@ -130,7 +130,7 @@ public class SlideshowPlayer : MonoBehaviour {
 
     private void StopMusic() {
         if (playSlideshowMusic) {
-            MusicManager.Current.FadeOutAndStop();
+            MusicManager.Current.FadeOutAndStop(0, 1);
         }
     }
     

@@ -182,7 +182,7 @@ public class SpawnZone : MonoBehaviour
 				// The object is deactivated only when the fade completes.
 				spriteFader.FadeOut(fadeInOutDuration, delegate(SpriteFaderStatus fadeStatus)
                 {
-                    if (fadeStatus == SpriteFaderStatus.callback_complete)
+                    if (fadeStatus == SpriteFaderStatus.CompletedOrAlreadyFaded)
                     {
                         gameObject.SetActive(false);
                     }

@@ -54,7 +54,7 @@ public class StopZone : MonoBehaviour {
 		foreach (LivingUnit unit in stoppedUnits) {
 			// Resource units go back to gathering; all others resume looking for points of
 			// interest.
-			if(unit.unitType == UnitType.ResourceUnit) {
+			if(unit.unitType == UnitType.Peasant) {
 				unit.stateManager.GoToState<LookingForResources>();				
 			} else {
 				unit.stateManager.GoToState<LookingForPOI>();				

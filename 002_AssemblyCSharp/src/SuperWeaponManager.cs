@@ -381,7 +381,7 @@ public class SuperWeaponManager : MonoBehaviour {
             // Captured before damage so a kill is counted only for the hit that caused it, never
             // for units already dead.
             bool isUnkilledBeforehand = !unit.IsKilled;
-            DamageInfo attackDamage = DamageUtility.GenerateAttackDamage(0, 0, superWeaponTypeInfo.minDamage, superWeaponTypeInfo.maxDamage, superWeaponTypeInfo.crittChance);
+            DamageInfo attackDamage = DamageUtility.GenerateAttackDamage(0, 0, superWeaponTypeInfo.minDamage, superWeaponTypeInfo.maxDamage, superWeaponTypeInfo.crittChance, 2f);
             if(superWeaponTypeInfo.superWeaponType == SuperWeaponType.Missile && lerpMissileDamageFromCentroid)
             {
                 var centroidDistance = Vector3.Distance(unit.GetCenterPosition(), firePositionUpdated);
@@ -392,7 +392,7 @@ public class SuperWeaponManager : MonoBehaviour {
                 attackDamage.baseDamage = attackDamage.baseDamage * 0.5f + attackDamage.baseDamage * lerpRatio * 0.5f;
                 attackDamage.piercingDamage = attackDamage.piercingDamage * 0.5f + attackDamage.piercingDamage * lerpRatio * 0.5f;
             }
-            unit.Damage(attackDamage.baseDamage, attackDamage.piercingDamage, attackDamage.critt, null);
+            unit.Damage(attackDamage.baseDamage, attackDamage.piercingDamage, attackDamage.critt, null, null);
 
             if(isUnkilledBeforehand && unit.IsKilled) {
                 switch(superWeaponTypeInfo.superWeaponType) {

@@ -270,7 +270,7 @@ public class TutorialIntroChapterMissileWeapon : CRIntroChapterTutorialStep
 		for (int i = 0; i < spawnedUnits.Count; i ++)
         {
 			// Cuts max health to 20%; for example, 100 becomes 20, so a missile hit can kill.
-			spawnedUnits[i].SetMaxHealth(spawnedUnits[i].MaxHealth * 0.2f);
+			spawnedUnits[i].SetMaxHealth(spawnedUnits[i].MaxHealth * 0.2f, true);
 			spawnedUnits[i].MakeDummyTarget();
 		}
 	}

@@ -151,7 +151,7 @@ public class TutorialIntroChapterTrainPeasants : CRIntroChapterTutorialStep
 
 		// The right side is used for the button position, while the rest of the step uses
 		// _activePlayer.
-		HudBottomButton[] arrHudBottomButtons = PlayerManager.Current.GetPlayerOnSide(PlayerSide.Right).PlayerHudManager.unitMenuBar.unitButtons;
+		HudActionButton[] arrHudBottomButtons = PlayerManager.Current.GetPlayerOnSide(PlayerSide.Right).PlayerHudManager.unitMenuBar.unitButtons;
 			
 		//traverse the array to find the index in the menu bar button array to point to with tutorial
 		for(int z = 0; z < arrHudBottomButtons.Length; z++)

@@ -250,7 +250,7 @@ public class TutorialIntroChapterTrainSoldiers : CRIntroChapterTutorialStep
 				{
 					// Every living unit, enemies included, moves six times faster so the fight
 					// does not drag.
-					unit.AddMoveSpeedMultiplier("MULTIPLIER_MOVE_SPEED_TUTORIAL_SPEED_UP", 6);
+					unit.AddMoveSpeedMultiplier("MULTIPLIER_MOVE_SPEED_TUTORIAL_SPEED_UP", 6, true);
 				}
 
 				break;

@@ -130,9 +130,9 @@ public class UnitManager : MonoBehaviour
 						spawnedUnitTypeCount[selectedUnitIndex]++;
 						// Every Nth unit of the same selected type in one batch becomes heroic,
 						// with N being heroicUnitSpawnSize. With N = 3, the 3rd and 6th count as
-						// heroic. HarvestSlave is never heroic. Counts reset on every call, so
+						// heroic. Peasant is never heroic. Counts reset on every call, so
 						// heroes never carry over between batches.
-						if(spawnedUnitTypeCount[selectedUnitIndex] % CRGameSettingsManager.Current.GetActiveGameSettings().GetUnitSettings().heroicUnitSpawnSize == 0 && unitType != UnitType.HarvestSlave)
+						if(spawnedUnitTypeCount[selectedUnitIndex] % CRGameSettingsManager.Current.GetActiveGameSettings().GetUnitSettings().heroicUnitSpawnSize == 0 && unitType != UnitType.Peasant)
 						{
 							heroicUnit = true;
 							isHeroicUnitSpawned = true;
@@ -152,7 +152,7 @@ public class UnitManager : MonoBehaviour
 					unit = SpawnUnit(unitType, player, enemyPlayer, spawnPointOffset, heroicUnit, unitGroupId);
 				}
 
-				if((AppManager.Current.activeGameSessionMode != GameSessionMode.Singleplayer) && (unit != null))
+				if((AppManager.Current.activeGameSessionMode != GameSessionMode.SinglePlayer) && (unit != null))
 				{
 					MultiPlayerOption applicableHandicap = null;
 					
@@ -354,7 +354,7 @@ public class UnitManager : MonoBehaviour
 		return null;
 	}
 	
-	public LivingUnit SpawnUnit(UnitType unitType, Player player, Player enemyPlayer, Vector3 position, bool isHeroicUnit, int unitGroupId)
+	public LivingUnit SpawnUnit(UnitType unitType, Player player, Player enemyPlayer, Vector3 position, bool isHeroicUnit = false, int unitGroupId = -1)
 	{
 		GameAchievementsManager.Current.UnitTrained(unitType, player);
 		
@@ -394,7 +394,7 @@ public class UnitManager : MonoBehaviour
 		
 		unit.unitGroupId = unitGroupId;
 		
-		if(unitType != UnitType.HarvestSlave)
+		if(unitType != UnitType.Peasant)
 		{
 			if(isHeroicUnit)
 			{
@@ -640,7 +640,7 @@ public class UnitManager : MonoBehaviour
 		// Despite the name, duplicates are kept: one entry per non-harvest unit.
 		foreach(LivingUnit unit in playerUnits)
 		{
-			if(unit.unitType != UnitType.HarvestSlave)
+			if(unit.unitType != UnitType.Peasant)
 			{
 				uniqueUnitTypes.Add(unit.unitType);
 			}

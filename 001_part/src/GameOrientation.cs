@@ -1,0 +1,5 @@
+public enum GameOrientation
+{
+    Landscape,
+    Portrait
+}

@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+
+/// <summary>
+/// The start: does the engine's part. It starts the game server's stand-in, creates the Init scene
+/// with the game's real classes, runs frames until the boot is done and prints what came out.
+/// Usage: dotnet run --project host [-- --data FOLDER] (the folder for the saved state).
+/// </summary>
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		string stateFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GameHost");
+		int dataArg = Array.IndexOf(args, "--data");
+		if (dataArg >= 0 && dataArg + 1 < args.Length)
+		{
+			stateFolder = args[dataArg + 1];
+		}
+
+		GameServer server = new GameServer(Path.Combine(InitScene.ContentFolder, "GameServer", "config-patch.json"));
+		server.Start();
+		InitScene.UseFolders(stateFolder);
+		EngineDriver.SceneLoader = scene => Debug.Log("Scene loaded: " + scene + " (its objects are not created by the host)");
+
+		InitScene.Create(server.BaseUrl);
+		RunUntilBooted(server);
+		// The host's try of the tracking path: the event goes through the game's tracker to the server.
+		AppManager.Current.Track(TrackEvents.AppStart);
+		RunUntilBooted(server);
+		server.Stop();
+
+		CastleRaidPlayerProfile profile = AppManager.Current.currentPlayerProfile;
+		Console.WriteLine();
+		Console.WriteLine("State folder:      " + stateFolder);
+		Console.WriteLine("Device:            " + MelneVelManager.GetUsedDeviceType() + ", " + MelneVelManager.GetUsedVirtualScreenType()
+			+ ", sprites " + MelneVelManager.GetUsedSpriteResolution() + ", screen height " + MelneVelManager.GetUsedScreenHeightInUnits() + " units");
+		Console.WriteLine("Install id:        " + IdManager.Current.Id);
+		Console.WriteLine("Profile:           " + profile.id + ", gold " + profile.GoldBars);
+		Console.WriteLine("Settings version:  " + CRGameSettingsManager.Current.GetActiveGameSettings().configVersion);
+		Console.WriteLine("IAP:               " + (IAPManager.Current.IsInitialized ? "initialized" : "not initialized")
+			+ ", owned " + IAPManager.Current.IAPs.Count(iap => iap.isPurchased) + " of " + IAPManager.Current.IAPs.Length);
+		Console.WriteLine("Tracked events:    " + server.Tracked.Count);
+		foreach (string tracked in server.Tracked)
+		{
+			Console.WriteLine("  " + tracked);
+		}
+		Console.WriteLine("Scene asked for:   " + EngineDriver.LastRequestedScene);
+		return 0;
+	}
+
+	/// <summary>Runs frames (a second of game time at least) until the scene after Init was asked
+	/// for and the server's answers have arrived, or ten seconds have passed.</summary>
+	public static void RunUntilBooted(GameServer server)
+	{
+		DateTime giveUp = DateTime.Now.AddSeconds(10);
+		int frames = 0;
+		while (frames < 60 || (DateTime.Now < giveUp && (EngineDriver.LastRequestedScene == null || server.Tracked.IsEmpty)))
+		{
+			EngineDriver.Frame();
+			frames++;
+			Thread.Sleep(5);
+		}
+	}
+}

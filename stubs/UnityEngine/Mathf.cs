@@ -1,0 +1,93 @@
+// Stand-in for Unity's UnityEngine.Mathf and UnityEngine.Random: float maths and random numbers.
+using System;
+
+namespace UnityEngine
+{
+	public static class Mathf
+	{
+		public const float PI = (float)Math.PI;
+		public const float Deg2Rad = PI / 180f;
+		public const float Rad2Deg = 180f / PI;
+		public const float Infinity = float.PositiveInfinity;
+
+		public static float Abs(float f) { return Math.Abs(f); }
+		public static int Abs(int i) { return Math.Abs(i); }
+		public static float Min(float a, float b) { return a < b ? a : b; }
+		public static int Min(int a, int b) { return a < b ? a : b; }
+		public static float Max(float a, float b) { return a > b ? a : b; }
+		public static int Max(int a, int b) { return a > b ? a : b; }
+		public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
+		public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
+		public static float Clamp01(float v) { return Clamp(v, 0f, 1f); }
+		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
+		public static float Floor(float f) { return (float)Math.Floor(f); }
+		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
+		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
+		public static float Round(float f) { return (float)Math.Round(f); }
+		public static int RoundToInt(float f) { return (int)Math.Round(f); }
+		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
+		public static float Sin(float f) { return (float)Math.Sin(f); }
+		public static float Cos(float f) { return (float)Math.Cos(f); }
+		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
+		public static bool Approximately(float a, float b) { return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), 1.1e-44f); }
+		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
+		public static float InverseLerp(float a, float b, float v) { return a == b ? 0f : Clamp01((v - a) / (b - a)); }
+		public static float MoveTowards(float cur, float target, float maxDelta) { return Math.Abs(target - cur) <= maxDelta ? target : cur + Sign(target - cur) * maxDelta; }
+		public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
+		public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Math.Abs(t - length); }
+		public static float DeltaAngle(float cur, float target) { float d = Repeat(target - cur, 360f); return d > 180f ? d - 360f : d; }
+		public static float LerpAngle(float a, float b, float t) { return a + DeltaAngle(a, b) * Clamp01(t); }
+
+		public static float SmoothDamp(float cur, float target, ref float velocity, float smoothTime, float maxSpeed, float deltaTime)
+		{
+			smoothTime = Math.Max(0.0001f, smoothTime);
+			float omega = 2f / smoothTime, x = omega * deltaTime;
+			float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
+			float maxChange = maxSpeed * smoothTime;
+			float change = Clamp(cur - target, -maxChange, maxChange), to = cur - change;
+			float temp = (velocity + omega * change) * deltaTime;
+			velocity = (velocity - omega * temp) * exp;
+			float result = to + (change + temp) * exp;
+			if (target - cur > 0f == result > target)
+			{
+				result = target;
+				velocity = (result - target) / deltaTime;
+			}
+			return result;
+		}
+		public static float SmoothDamp(float cur, float target, ref float velocity, float smoothTime) { return SmoothDamp(cur, target, ref velocity, smoothTime, Infinity, Time.deltaTime); }
+
+		// A smooth value noise in [0, 1].
+		public static float PerlinNoise(float x, float y)
+		{
+			int xi = FloorToInt(x), yi = FloorToInt(y);
+			float fx = x - xi, fy = y - yi, u = fx * fx * (3f - 2f * fx), v = fy * fy * (3f - 2f * fy);
+			float a = Lerp(Hash(xi, yi), Hash(xi + 1, yi), u), b = Lerp(Hash(xi, yi + 1), Hash(xi + 1, yi + 1), u);
+			return Lerp(a, b, v);
+		}
+		static float Hash(int x, int y)
+		{
+			uint h = (uint)(x * 374761393 + y * 668265263);
+			h = (h ^ (h >> 13)) * 1274126177u;
+			return ((h ^ (h >> 16)) & 0xFFFF) / 65535f;
+		}
+	}
+
+	public static class Random
+	{
+		static System.Random _rng = new System.Random();
+
+		// The maximum is excluded, as in Unity (unless max <= min).
+		public static int Range(int min, int max) { return max <= min ? min : _rng.Next(min, max); }
+		// Both ends are included, as in Unity.
+		public static float Range(float min, float max) { return min + (max - min) * (float)(_rng.Next(0, 16777217) / 16777216.0); }
+		public static Vector2 insideUnitCircle
+		{
+			get
+			{
+				double a = _rng.NextDouble() * 2 * Math.PI, r = Math.Sqrt(_rng.NextDouble());
+				return new Vector2((float)(r * Math.Cos(a)), (float)(r * Math.Sin(a)));
+			}
+		}
+	}
+}
