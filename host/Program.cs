@@ -26,10 +26,10 @@ public static class Program
 		EngineDriver.SceneLoader = scene => Debug.Log("Scene loaded: " + scene + " (its objects are not created by the host)");
 
 		InitScene.Create(server.BaseUrl);
-		RunUntilBooted(server);
+		RunUntilBooted();
 		// The host's try of the tracking path: the event goes through the game's tracker to the server.
 		AppManager.Current.Track(TrackEvents.AppStart);
-		RunUntilBooted(server);
+		RunUntilBooted();
 		server.Stop();
 
 		CastleRaidPlayerProfile profile = AppManager.Current.currentPlayerProfile;
@@ -52,16 +52,20 @@ public static class Program
 	}
 
 	/// <summary>Runs frames (a second of game time at least) until the scene after Init was asked
-	/// for and the server's answers have arrived, or ten seconds have passed.</summary>
-	public static void RunUntilBooted(GameServer server)
+	/// for and every HTTP request has its answer, then a few more so that the answers are handled;
+	/// ten seconds at most.</summary>
+	public static void RunUntilBooted()
 	{
 		DateTime giveUp = DateTime.Now.AddSeconds(10);
 		int frames = 0;
-		while (frames < 60 || (DateTime.Now < giveUp && (EngineDriver.LastRequestedScene == null || server.Tracked.IsEmpty)))
+		int settled = 0;
+		while (settled < 5 && DateTime.Now < giveUp)
 		{
 			EngineDriver.Frame();
 			frames++;
-			Thread.Sleep(5);
+			bool busy = frames < 60 || EngineDriver.LastRequestedScene == null || HTTP.Request.Unfinished > 0;
+			settled = busy ? 0 : settled + 1;
+			Thread.Sleep(busy ? 5 : 0);
 		}
 	}
 }

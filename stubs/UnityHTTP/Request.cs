@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 
@@ -23,6 +24,7 @@ namespace HTTP
 
 		readonly List<KeyValuePair<string, string>> _headers = new List<KeyValuePair<string, string>>();
 		volatile bool _finished;
+		static int _unfinished;
 		int _sentFrame;
 
 		public Request(string method, string uri)
@@ -44,6 +46,12 @@ namespace HTTP
 			get { return _finished && Time.frameCount > _sentFrame; }
 		}
 
+		/// <summary>For the host and tests: how many sent requests have no answer yet.</summary>
+		public static int Unfinished
+		{
+			get { return _unfinished; }
+		}
+
 		public void AddHeader(string name, string value)
 		{
 			_headers.Add(new KeyValuePair<string, string>(name, value));
@@ -61,6 +69,7 @@ namespace HTTP
 			_finished = false;
 			response = null;
 			exception = null;
+			Interlocked.Increment(ref _unfinished);
 			Task.Run(async () =>
 			{
 				try
@@ -79,6 +88,7 @@ namespace HTTP
 					exception = e;
 				}
 				_finished = true;
+				Interlocked.Decrement(ref _unfinished);
 			});
 		}
 	}
