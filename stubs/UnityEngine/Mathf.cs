@@ -34,43 +34,7 @@ namespace UnityEngine
 		public static float InverseLerp(float a, float b, float v) { return a == b ? 0f : Clamp01((v - a) / (b - a)); }
 		public static float MoveTowards(float cur, float target, float maxDelta) { return Math.Abs(target - cur) <= maxDelta ? target : cur + Sign(target - cur) * maxDelta; }
 		public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
-		public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Math.Abs(t - length); }
-		public static float DeltaAngle(float cur, float target) { float d = Repeat(target - cur, 360f); return d > 180f ? d - 360f : d; }
-		public static float LerpAngle(float a, float b, float t) { return a + DeltaAngle(a, b) * Clamp01(t); }
 
-		public static float SmoothDamp(float cur, float target, ref float velocity, float smoothTime, float maxSpeed, float deltaTime)
-		{
-			smoothTime = Math.Max(0.0001f, smoothTime);
-			float omega = 2f / smoothTime, x = omega * deltaTime;
-			float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-			float maxChange = maxSpeed * smoothTime;
-			float change = Clamp(cur - target, -maxChange, maxChange), to = cur - change;
-			float temp = (velocity + omega * change) * deltaTime;
-			velocity = (velocity - omega * temp) * exp;
-			float result = to + (change + temp) * exp;
-			if (target - cur > 0f == result > target)
-			{
-				result = target;
-				velocity = (result - target) / deltaTime;
-			}
-			return result;
-		}
-		public static float SmoothDamp(float cur, float target, ref float velocity, float smoothTime) { return SmoothDamp(cur, target, ref velocity, smoothTime, Infinity, Time.deltaTime); }
-
-		// A smooth value noise in [0, 1].
-		public static float PerlinNoise(float x, float y)
-		{
-			int xi = FloorToInt(x), yi = FloorToInt(y);
-			float fx = x - xi, fy = y - yi, u = fx * fx * (3f - 2f * fx), v = fy * fy * (3f - 2f * fy);
-			float a = Lerp(Hash(xi, yi), Hash(xi + 1, yi), u), b = Lerp(Hash(xi, yi + 1), Hash(xi + 1, yi + 1), u);
-			return Lerp(a, b, v);
-		}
-		static float Hash(int x, int y)
-		{
-			uint h = (uint)(x * 374761393 + y * 668265263);
-			h = (h ^ (h >> 13)) * 1274126177u;
-			return ((h ^ (h >> 16)) & 0xFFFF) / 65535f;
-		}
 	}
 
 	public static class Random

@@ -26,7 +26,6 @@ namespace UnityEngine
 			return _names.Count - 1;
 		}
 
-		public static string LayerToName(int layer) { return layer >= 0 && layer < _names.Count ? _names[layer] ?? "" : ""; }
 
 		public static implicit operator int(LayerMask mask) { return mask.value; }
 		public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }

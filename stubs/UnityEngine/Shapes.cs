@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine Color, Color32, Rect, Bounds and Ray values.
+// Stand-in for Unity's UnityEngine Color, Rect and Bounds values.
 using System;
 using System.Globalization;
 
@@ -27,19 +27,11 @@ namespace UnityEngine
 		public static Color operator /(Color x, float f) { return new Color(x.r / f, x.g / f, x.b / f, x.a / f); }
 		public static bool operator ==(Color x, Color y) { return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a; }
 		public static bool operator !=(Color x, Color y) { return !(x == y); }
-		public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
 		public override bool Equals(object o) { return o is Color c && this == c; }
 		public override int GetHashCode() { return HashCode.Combine(r, g, b, a); }
 		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
 	}
 
-	public struct Color32
-	{
-		public byte r, g, b, a;
-		public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-		static byte B(float f) { return (byte)Math.Round(Mathf.Clamp01(f) * 255f); }
-		public static implicit operator Color32(Color c) { return new Color32(B(c.r), B(c.g), B(c.b), B(c.a)); }
-	}
 
 	public struct Rect
 	{
@@ -87,12 +79,4 @@ namespace UnityEngine
 		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", center, extents); }
 	}
 
-	public struct Ray
-	{
-		Vector3 _direction;
-		public Vector3 origin;
-		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; _direction = direction.normalized; }
-		public Vector3 direction { get { return _direction; } set { _direction = value.normalized; } }
-		public override string ToString() { return string.Format("Origin: {0}, Dir: {1}", origin, _direction); }
-	}
 }
