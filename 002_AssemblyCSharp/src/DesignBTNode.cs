@@ -14,7 +14,6 @@ public class BTNodeArg
 
 public class DesignBTNode : DesignBTNodeBase
 {
-	[System.NonSerialized]	// used in design tool only
 	public string customActionClass = string.Empty;
 	public BTDesignNodeType nodeType;
 	public BTNodeArg[] 		args;		// this is used for custom actions - to bind properties of the custom action at runtime.
