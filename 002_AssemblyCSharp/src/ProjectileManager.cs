@@ -28,6 +28,7 @@ public class ProjectileManager : MonoBehaviour
 		Projectile projectileGO = InstantiateUtility.Instantiate<Projectile>(projectilePrefab, true);
 		projectileGO.transform.parent = transform;
 		projectileGO.transform.position = fireFromPosition;
+		_projectiles.Add(projectileGO);
 		// Projectiles from this manager always auto-destroy once they land.
 		projectileGO.FireAtMovingObject(fireFromPosition, targetTransform, trajectoryHeight, travelTime, true, projectileDamage, damageFrom, targetUnit, targetAttackZone);
 	}
@@ -50,10 +51,10 @@ public class ProjectileManager : MonoBehaviour
 	
 	public void CleanupAllProjectiles()
 	{
-		// Null entries are skipped because projectiles may already have destroyed themselves.
+		// Projectiles that already landed went back to their pool (inactive) and are skipped.
 		foreach (Projectile projectile in _projectiles)
 		{
-			if (projectile != null)
+			if (projectile != null && projectile.gameObject.activeSelf)
 			{
 				projectile.CleanupAndDestroy();
 			}

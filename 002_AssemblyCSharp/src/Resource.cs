@@ -26,7 +26,7 @@ public class Resource : MonoBehaviour
 	public Transform depthCalculationPoint;
 	private bool _isWinterTree;
 	private float _lastRaycastCacheTime = 0;
-	private bool _isInsideLockedLockzoneCached = false;
+	private LockZone _cachedLockZone;
 	private float startedAnimationTime = 10f;
 	
 	private void Awake()
@@ -65,8 +65,8 @@ public class Resource : MonoBehaviour
 	private bool IsTreeIsInsideLockedLockZone(PlayerSide playerSideToCheck)
 	{
 		float time = Time.time;
-		// The lock-zone raycast runs at most once a second; between runs the cached result is
-		// returned, even if asked for the other side.
+		// The lock-zone raycast runs at most once a second; between runs the zone found last is
+		// asked for the given side.
 		float compareTime = _lastRaycastCacheTime + _RAYCAST_CACHE_INTERVAL;
 		
 		if (time > compareTime)
@@ -83,23 +83,15 @@ public class Resource : MonoBehaviour
 			
 			if (Physics.Raycast(pos, dir, out hit, 2, PhysicLayerMask.LockZones)) 
 			{
-				LockZone lockZone = hit.collider.GetComponent<LockZone>();
-				if (lockZone != null && lockZone.IsLocked(playerSideToCheck)) 
-				{
-					_isInsideLockedLockzoneCached = true;
-				}
-				else
-				{
-					_isInsideLockedLockzoneCached = false;
-				}
+				_cachedLockZone = hit.collider.GetComponent<LockZone>();
 			}
 			else
 			{
-				_isInsideLockedLockzoneCached = false;
+				_cachedLockZone = null;
 			}
 		}
 		
-		return _isInsideLockedLockzoneCached;
+		return _cachedLockZone != null && _cachedLockZone.IsLocked(playerSideToCheck);
 	}
 	  
 	public bool IsConsumed 
@@ -117,7 +109,7 @@ public class Resource : MonoBehaviour
 		_shakeTreeInProgress = false;
 		_isWinterTree = isWinterTree;
 		_lastRaycastCacheTime = 0;
-		_isInsideLockedLockzoneCached = false;
+		_cachedLockZone = null;
 		
 		availableJuice = juice;
 		_startAvailableJuice = availableJuice;

@@ -475,7 +475,7 @@ public class UnitManager : MonoBehaviour
 	{
 		foreach(Player player in PlayerManager.Current.GetAllPlayers())
 		{
-			List<LivingUnit> units = _spawnedPlayerUnits[player];
+			List<LivingUnit> units = GetSpawnedUnitsForPlayer(player);
 			// Iterates backwards because DestroyUnit removes from this same list.
 			for(int i=units.Count-1; i>=0; --i)
 			{
