@@ -79,23 +79,19 @@ public class LevelProgress
 		return false;
 	}
 	
-	/// <summary>
-	/// Checks Casual first, so a level beaten on Casual reports Casual even if Heroic was also
-	/// beaten.
-	/// </summary>
 	public DifficultyMode GetHighestDifficultyModeBeaten()
 	{
-		if (IsDefeatedOnDifficulty(DifficultyMode.Casual))
+		if (IsDefeatedOnDifficulty(DifficultyMode.Heroic))
 		{
-			return DifficultyMode.Casual;
+			return DifficultyMode.Heroic;
 		}
 		else if (IsDefeatedOnDifficulty(DifficultyMode.Normal))
 		{
 			return DifficultyMode.Normal;
 		}
-		else if (IsDefeatedOnDifficulty(DifficultyMode.Heroic))
+		else if (IsDefeatedOnDifficulty(DifficultyMode.Casual))
 		{
-			return DifficultyMode.Heroic;
+			return DifficultyMode.Casual;
 		}
 		else
 		{

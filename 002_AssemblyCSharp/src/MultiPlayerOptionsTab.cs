@@ -38,7 +38,7 @@ public class MultiPlayerOptionsTab : MonoBehaviour
 		// Options count as unlocked once any difficulty of the current level has unlocked
 		// multiplayer; otherwise the highest beaten level decides each lock.
 		bool hasOptionsUnlocked = false;
-		LevelProgress levelProgress =	AppManager.Current.currentPlayerProfile.GetLevelProgression((int)AppManager.Current.currentLevel);
+		LevelProgress levelProgress = AppManager.Current.currentPlayerProfile.GetLevelProgressByLevel(AppManager.Current.currentLevel);
 		foreach (DifficultyItem di in levelProgress.progressionItems)
 		{
 		    if (di.unlockedMultiplayer == true)

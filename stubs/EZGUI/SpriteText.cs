@@ -35,6 +35,15 @@ public class SpriteText : MonoBehaviour
 		set { SetAnchor(value); }
 	}
 
+	// A text draws through a MeshRenderer, which it brings along as EZ GUI's texts require one.
+	void Awake()
+	{
+		if (GetComponent<Renderer>() == null)
+		{
+			gameObject.AddComponent<MeshRenderer>();
+		}
+	}
+
 	public void Start() { }
 
 	public void SetColor(Color c) { color = c; }
