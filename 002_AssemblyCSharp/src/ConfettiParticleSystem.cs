@@ -34,13 +34,13 @@ public class ConfettiParticleSystem : MonoBehaviour
 
         _particleSystems.Add(ps);
 
-        // After one duration the system is stopped and dropped from tracking but not destroyed.
-        // Its GameObject stays around.
+        // After one duration the system is stopped, dropped from tracking and returned to the pool.
         InvokeUtility.RunActionDelayed(() => {
             if( ps != null ) {
                 ps.Stop();
                 ps.Clear();
                 _particleSystems.Remove(ps);
+                InstantiateUtility.Destroy(ps.gameObject);
             }
         }, ps.duration, this);
     }

@@ -85,6 +85,7 @@ public class GameOverScreen : MenuScreen {
     }
 
     private void Awake() {
+        SetStartPosition();
         watchReplayNotSupportedReplacementSprite.gameObject.SetActive(false);
     }
 

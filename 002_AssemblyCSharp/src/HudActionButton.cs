@@ -124,12 +124,8 @@ public class HudActionButton : MonoBehaviour
 
 	void SetCooldownState( bool onCooldown )
 	{
-		// The indicator is only shown on the first change, and the flag is never cleared here.
-		if( !_onCooldown )
-		{
-			HideCooldownIndicator( false );
-			_onCooldown = true;
-		}
+		HideCooldownIndicator( !onCooldown );
+		_onCooldown = onCooldown;
 	}
 
 	public void SetButtonState(HudActionButtonState hudActionButtonState)

@@ -16,6 +16,7 @@ public class MsgBoxScreen : MenuScreen
 	public void Initialize (string title, string text, int screenDepth, string buttonText)
 	{
 		_depth = screenDepth;
+		_doneCallback = null;
 		titleLabel.Text = title;
 		textLabel.Text = text;
 		buttonTextLabel.Text = buttonText;
@@ -25,9 +26,10 @@ public class MsgBoxScreen : MenuScreen
 
 	public void Initialize (string title, string text, int screenDepth, string buttonText, System.Action doneCallback)
 	{
-		// Stored before the shared Initialize, which does not touch the callback.
-		_doneCallback = doneCallback;
+		// Stored after the shared Initialize, which clears a callback left by a box dismissed
+		// with Back.
 		Initialize (title, text, screenDepth, buttonText);
+		_doneCallback = doneCallback;
 	}
 
 	public override void OnBringIn ()

@@ -104,6 +104,7 @@ public class MusicManager : MonoBehaviour
         // This cancels the song-end watcher and any fades running on this component before the
         // track changes.
         StopAllCoroutines();
+        _fadingMusic = _fadingPitch = false;
 
         InvokeUtility.RunActionDelayed(delegate
         {
@@ -123,6 +124,7 @@ public class MusicManager : MonoBehaviour
         _isPlayingGameOverMusic = false;
         _isPlayingStoryMusic = false;
         StopAllCoroutines();
+        _fadingMusic = _fadingPitch = false;
 
         InvokeUtility.RunActionDelayed(delegate
         {
@@ -142,6 +144,7 @@ public class MusicManager : MonoBehaviour
         _isPlayingGameOverMusic = false;
         _isPlayingStoryMusic = false;
         StopAllCoroutines();
+        _fadingMusic = _fadingPitch = false;
 
         InvokeUtility.RunActionDelayed(delegate
         {
@@ -161,6 +164,7 @@ public class MusicManager : MonoBehaviour
         _isPlayingGameOverMusic = true;
         _isPlayingStoryMusic = false;
         StopAllCoroutines();
+        _fadingMusic = _fadingPitch = false;
 
         InvokeUtility.RunActionDelayed(delegate
         {
@@ -189,6 +193,7 @@ public class MusicManager : MonoBehaviour
         // Kept so that SongFinished can replay the same slideshow track.
         _slideShowIndexPlaying = slideshowMusicIndex;
         StopAllCoroutines();
+        _fadingMusic = _fadingPitch = false;
 
         InvokeUtility.RunActionDelayed(delegate
         {
@@ -354,8 +359,8 @@ public class MusicManager : MonoBehaviour
     }
 
     /// <summary>
-    /// A request made while a volume fade is running is ignored. The flag is cleared only when that
-    /// fade coroutine finishes.
+    /// A request made while a volume fade is running is ignored. The flag is cleared when that
+    /// fade coroutine finishes or a track switch stops it.
     /// </summary>
     public void FadeVolume(float newVolume, float duration)
     {

@@ -112,10 +112,10 @@ public class NineGrid : MonoBehaviour {
             middle.SetColor(color);
         }
 
-        // upperLeft and upperRight must be assigned before this point. Example: width 2.5 with
+        // upperLeft, upperRight and lowerLeft must be assigned before this point. Example: width 2.5 with
         // 0.5-wide corners gives an inner width of 1.5 and a half width of 0.75 × 0.99 = 0.7425.
         float innerWidth = width - upperLeft.width - upperRight.width;
-        float innerHeight = height - upperLeft.height - upperRight.height;
+        float innerHeight = height - upperLeft.height - lowerLeft.height;
         // The 0.99 pulls the corners and edges slightly inward, so they overlap their stretched
         // neighbours a little.
         float innerHalfWidth = innerWidth / 2 * 0.99f;

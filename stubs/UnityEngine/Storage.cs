@@ -1,8 +1,10 @@
 // Stand-in for Unity's UnityEngine.PlayerPrefs (a JSON file in EngineDriver.DataPath) and Resources (files under EngineDriver.ResourcesPath).
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -134,7 +136,36 @@ namespace UnityEngine
 				_loaded.Remove(key);
 		}
 
-		public static void UnloadUnusedAssets() { _loaded.Clear(); }
+		/// <summary>Frees the loaded assets that no scene object reaches through a field of one of its
+		/// components: directly, as a material's texture, or in an array, list or dictionary.</summary>
+		public static void UnloadUnusedAssets()
+		{
+			var used = new HashSet<object>(ReferenceEqualityComparer.Instance);
+			foreach (GameObject g in EngineDriver.objects)
+				foreach (Component c in g.components)
+					for (Type t = c.GetType(); t != typeof(Object); t = t.BaseType)
+						foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+							Reach(f.GetValue(c), used, true);
+			foreach (string key in _loaded.Where(p => !used.Contains(p.Value)).Select(p => p.Key).ToList())
+				_loaded.Remove(key);
+		}
+
+		static void Reach(object value, HashSet<object> used, bool inner)
+		{
+			if (value is Material m)
+				used.Add(m.mainTexture);
+			if (value is Object)
+				used.Add(value);
+			else if (value is IDictionary d && inner)
+				foreach (DictionaryEntry x in d)
+				{
+					Reach(x.Key, used, false);
+					Reach(x.Value, used, false);
+				}
+			else if (value is IEnumerable e && !(value is string) && inner)
+				foreach (object x in e)
+					Reach(x, used, false);
+		}
 
 		/// <summary>Live scene objects of the type plus the loaded assets of it.</summary>
 		public static Object[] FindObjectsOfTypeAll(Type type)

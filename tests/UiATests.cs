@@ -1,0 +1,857 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Shared setup of the uiA tests: the game server, scene objects and a tap.</summary>
+public abstract class UiATest : EngineTest
+{
+	GameServer _server;
+
+	protected GameServer Server
+	{
+		get
+		{
+			if (_server == null)
+			{
+				_server = new GameServer(Path.Combine(InitScene.ContentFolder, "GameServer", "config-patch.json"));
+				_server.Start();
+			}
+			return _server;
+		}
+	}
+
+	public override void Dispose()
+	{
+		base.Dispose();
+		if (_server != null)
+		{
+			_server.Stop();
+		}
+	}
+
+	protected GameObject BootInit() { return Boot(Server); }
+
+	/// <summary>A scene object carrying a component, under a parent if given.</summary>
+	protected static T Make<T>(string name, Transform parent = null) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null)
+		{
+			go.transform.parent = parent;
+			go.transform.localPosition = Vector3.zero;
+		}
+		return go.AddComponent<T>();
+	}
+
+	protected static void Tap(AutoSpriteControlBase button)
+	{
+		POINTER_INFO ptr = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
+		button.OnInput(ref ptr);
+	}
+
+	// A level scene's screen set-up (the IglooSceneManager and its cameras), after the Init boot.
+	protected void BootToLevelScene()
+	{
+		BootInit();
+		Transform root = new GameObject("Level").transform;
+		root.gameObject.SetActive(false);
+		IglooSceneManager sceneManager = Make<IglooSceneManager>("Scene Manager", root);
+		sceneManager.mainCamera = Make<Camera>("Main Camera", root);
+		sceneManager.hudCamera = Make<Camera>("HUD Camera", root);
+		sceneManager.preloadedMaterials = new Material[0];
+		sceneManager.preloadedFontMaterials = new Material[0];
+		root.gameObject.SetActive(true);
+		EngineDriver.Frame();
+	}
+
+	protected static void SetField(object target, string name, object value)
+	{
+		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+	}
+
+	protected static void RunSeconds(float seconds)
+	{
+		EngineDriver.RunFrames(Mathf.CeilToInt(seconds * 60f) + 1);
+	}
+}
+
+// ---------- App and session (AppManager, GameBribetiaManager) ----------
+
+public class UiAAppTests : UiATest
+{
+	[Fact]
+	public void BootInitialisesTheServicesAndAsksForTheMenu()
+	{
+		BootInit();
+		AppManager app = AppManager.Current;
+		Assert.Equal("PROFILE#1", app.currentPlayerProfile.id);
+		Assert.True(IAPManager.Current.IsInitialized);
+		Assert.Equal("Menu", EngineDriver.LastRequestedScene);
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void NavigationLoadsMenuAndLevelScenesAndResetsTime()
+	{
+		BootInit();
+		AppManager app = AppManager.Current;
+		app.currentLevel = Level.Level3;
+		Time.timeScale = 0.25f;
+		app.GoToMenu();
+		Assert.Equal("Menu", EngineDriver.LastRequestedScene);
+		Assert.Equal(Level.Level3, app.menuLoadedFromLevel);
+		Assert.Equal(1f, Time.timeScale);
+		app.GoToLevel(Level.Level7);
+		EngineDriver.Frame();
+		Assert.Equal("Level7", Application.loadedLevelName);
+		Assert.Same(app, AppManager.Current);
+	}
+
+	[Fact]
+	public void SelectedUnitsAreSortedBySettingsIndex()
+	{
+		BootInit();
+		AppManager app = AppManager.Current;
+		app.LeftPlayerSelectedUnits = app.GetSelectedUnitsListWithNoUpgradesBasedOnUnitTypes(new[] { UnitType.Knight, UnitType.Peasant, UnitType.Archer });
+		CRGameOfflineSettings settings = CRGameSettingsManager.Current.offlineGameSettings;
+		int[] order = app.LeftPlayerSelectedUnits.Select(u => settings.GetUnitSortIndex(u.unitType)).ToArray();
+		Assert.Equal(order.OrderBy(i => i), order);
+		Assert.True(app.IsUnitSelected(UnitType.Archer, app.LeftPlayerSelectedUnits));
+	}
+
+	[Fact]
+	public void RandomRosterIsPeasantPlusOnlyUnitsTheProfileOwns()
+	{
+		BootInit();
+		AppManager app = AppManager.Current;
+		app.activeGameSessionMode = GameSessionMode.SinglePlayer;
+		List<SelectedUnit> roster = app.GetRandomRosterFromAvailableUnits();
+		Assert.Equal(UnitType.Peasant, roster[0].unitType);
+		Assert.Equal(new[] { UnitType.Archer, UnitType.Footman, UnitType.Knight }, roster.Skip(1).Select(u => u.unitType).OrderBy(t => t.ToString()));
+		Assert.Equal("Archer,Footman,Knight,Peasant", app.GetSortedRoster(roster));
+		Assert.Equal(5, app.GetRandomRosterFromAllUnits(false).Select(u => u.unitType).Distinct().Count());
+	}
+
+	[Fact]
+	public void LevelUnlocksFollowTheCompletedLevelBefore()
+	{
+		BootInit();
+		AppManager app = AppManager.Current;
+		CastleRaidPlayerProfile profile = app.currentPlayerProfile;
+		Assert.True(app.IsLevelUnlocked(profile.GetLevelProgressByLevel(Level.Level1)));
+		Assert.False(app.IsLevelUnlocked(profile.GetLevelProgressByLevel(Level.Level3)));
+		profile.GetLevelProgressByLevel(Level.Level2).progressionItems[1].defeated = true;
+		Assert.True(app.IsLevelUnlocked(profile.GetLevelProgressByLevel(Level.Level3)));
+		Assert.False(app.IsLevelUnlocked(profile.GetLevelProgressByLevel(Level.Level4)));
+		Assert.Equal(DifficultyMode.Normal, app.HighestBeatenDifficulty(profile.GetLevelProgressByLevel(Level.Level2)));
+	}
+
+	[Fact]
+	public void TrackingReachesTheServerWithDebugAndConfigVersion()
+	{
+		BootInit();
+		while (Server.Tracked.TryDequeue(out _)) { }
+		AppManager.Current.Track(TrackEvents.OpenWebsite, new Dictionary<string, string> { { "k", "v" } });
+		RunUntil(() => !Server.Tracked.IsEmpty);
+		Server.Tracked.TryDequeue(out string body);
+		Assert.Contains("OpenWebsite", body);
+		Assert.Contains("confVersion", body);
+		Assert.Contains("debug", body);
+	}
+
+	[Fact]
+	public void EveryplayAndFirstLevelPrefsAreStored()
+	{
+		BootInit();
+		AppManager app = AppManager.Current;
+		app.SetEveryplayEnabled(false);
+		Assert.Equal(0, PlayerPrefs.GetInt("EVERYPLAY_ENABLED", 1));
+		Assert.False(app.HaveStartedFirstLevelOnceInSingleplayer());
+		app.SetHaveStartedFirstLevelOnceInSingleplayer();
+		Assert.True(app.HaveStartedFirstLevelOnceInSingleplayer());
+		Assert.Equal(1, PlayerPrefs.GetInt("HAVE_PLAYED_ONCE"));
+	}
+
+	[Fact]
+	public void ReviewIsAskedAfterTheSetNumberOfTries()
+	{
+		BootInit();
+		AppManager app = AppManager.Current;
+		app.askForReview.askAfterNumberOfTimes = 3;
+		Assert.False(app.TryToShowAskForReview());
+		Assert.False(app.TryToShowAskForReview());
+		Assert.True(app.TryToShowAskForReview());
+	}
+
+	[Fact]
+	public void GameServicesSignInWithGooglePlay()
+	{
+		BootInit();
+		Assert.False(GameServicesManager.Current.IsAuthenticated());
+		AppManager.Current.InitGameServices(true);
+		RunUntil(() => GameServicesManager.Current.IsAuthenticated());
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void ConfigIsFetchedFromTheServer()
+	{
+		BootInit();
+		object answer = null;
+		BribetiaHTTPError failure = null;
+		bool done = false;
+		GameBribetiaManager.Current.GetConfig((error, response) => { failure = error; answer = response; done = true; });
+		RunUntil(() => done);
+		Assert.Null(failure);
+		Assert.NotNull(answer);
+	}
+}
+
+// ---------- Menu scene (MenuScreenManager and its screens) ----------
+
+public class UiAMenuTests : UiATest
+{
+	MenuScreenManager _menu;
+	MainScreen _main;
+	MsgBoxScreen _msgBox;
+	LoadingScreen _loading;
+	WorldMapScreen _map;
+
+	static AnimateItIn Slide(string name, Transform parent, AnimateFromDirection from)
+	{
+		AnimateItIn a = Make<AnimateItIn>(name, parent);
+		a.moveInFrom = from;
+		Make<PackedSprite>(name + " Sprite", a.transform).Setup(2f, 1f);
+		return a;
+	}
+
+	static T Screen<T>(string name, Transform parent) where T : MenuScreen
+	{
+		T screen = Make<T>(name, parent);
+		screen.transform.position = new Vector3(40f, 0f, 0f);
+		screen.endPosiiton = Vector3.zero;
+		return screen;
+	}
+
+	// The Menu scene as it holds the manager and the screens this area owns (the other screens
+	// stay empty: their jobs are tested elsewhere).
+	void CreateMenuScene(string scene)
+	{
+		if (scene != "Menu")
+		{
+			return;
+		}
+		Transform root = new GameObject("Menu").transform;
+		root.gameObject.SetActive(false);
+		IglooSceneManager sceneManager = Make<IglooSceneManager>("Scene Manager", root);
+		sceneManager.mainCamera = Make<Camera>("Main Camera", root);
+		sceneManager.hudCamera = Make<Camera>("HUD Camera", root);
+		sceneManager.preloadedMaterials = new Material[0];
+		sceneManager.preloadedFontMaterials = new Material[0];
+
+		AnimateItIn moneyBar = Slide("Money Bar", root, AnimateFromDirection.Top);
+		_menu = Make<MenuScreenManager>("Menu Screen Manager", root);
+		_menu.moneyBarAnimateItIn = moneyBar;
+		_menu.woodBg = new GameObject("Wood").transform;
+		_menu.woodBg.parent = root;
+		_menu.transitionUIBlocker = new GameObject("Blocker").transform;
+		_menu.transitionUIBlocker.parent = root;
+
+		_main = _menu.mainScreen = Screen<MainScreen>("Main Screen", root);
+		_main.singlePlayerButton = Make<UIActionBtn>("Single", _main.transform);
+		_main.multiPlayerButton = Make<UIActionBtn>("Multi", _main.transform);
+		_main.optionsButton = Make<UIActionBtn>("Options", _main.transform);
+		_main.logoAnimate = Slide("Logo", _main.transform, AnimateFromDirection.Top);
+		_main.mainMenuBarAnimate = Slide("Bar", _main.transform, AnimateFromDirection.Bottom);
+		LogoAnimation logo = _main.logoTowerAnimation = Make<LogoAnimation>("Towers", _main.transform);
+		logo.delayBetweenTowers = 0.2f;
+		foreach (string side in new[] { "left", "right" })
+		{
+			Transform move = new GameObject(side + "Move").transform;
+			move.parent = logo.transform;
+			move.localPosition = new Vector3(side == "left" ? -3f : 3f, 0f, 1f);
+			Transform hide = new GameObject(side + "Hide").transform;
+			hide.parent = logo.transform;
+			hide.localPosition = new Vector3(0f, 0f, -8f);
+			Transform shake = Make<PackedSprite>(side + "Shake", move).transform;
+			SetField(logo, side + "TowerMoveObj", move);
+			SetField(logo, side + "TowerHidePosition", hide);
+			SetField(logo, side + "TowerShakeSprite", shake);
+		}
+		foreach (string fade in new[] { "facebook", "twitter", "gameCenter", "leaderboard", "achievement", "everyplay" })
+		{
+			FadeItIn f = Make<FadeItIn>(fade, _main.transform);
+			Make<PackedSprite>(fade + " Sprite", f.transform);
+			SetField(_main, fade + "ButtonFade", f);
+		}
+
+		_msgBox = _menu.msgBoxScreen = Screen<MsgBoxScreen>("MsgBox", root);
+		_msgBox.textLabel = Make<SpriteText>("Text", _msgBox.transform);
+		_msgBox.titleLabel = Make<SpriteText>("Title", _msgBox.transform);
+		_msgBox.buttonTextLabel = Make<SpriteText>("ButtonText", _msgBox.transform);
+		_msgBox.okButton = Make<UIActionBtn>("OK", _msgBox.transform);
+		_msgBox.closeButton = Make<UIButton>("Close", _msgBox.transform);
+		_msgBox.animateItIn = Slide("Box", _msgBox.transform, AnimateFromDirection.Top);
+
+		_loading = _menu.loadingLevelScreen = Screen<LoadingScreen>("Loading", root);
+		_loading.topAnimateIn = Slide("Top", _loading.transform, AnimateFromDirection.Top);
+		_loading.bottomAnimateIn = Slide("Bottom", _loading.transform, AnimateFromDirection.Bottom);
+		_loading.leftAnimateIn = Slide("Left", _loading.transform, AnimateFromDirection.Left);
+		_loading.rightAnimateIn = Slide("Right", _loading.transform, AnimateFromDirection.Right);
+		_loading.tipTextbottomAnimateIn = Slide("Tip", _loading.transform, AnimateFromDirection.Bottom);
+		_loading.tipText = Make<SpriteText>("TipText", _loading.transform);
+
+		_map = _menu.worldMapScreen = Screen<WorldMapScreen>("World Map", root);
+		_map.mapScrollList = Make<UIScrollList>("Scroll", _map.transform);
+		_map.backButton = Make<UIButton>("Back", _map.transform);
+		_map.leaderboardsButton = Make<UIButton>("Leaderboards", _map.transform);
+		_map.scrollListPaddingsAtEnd = new DeviceModifier[0];
+		_map.worldMapPrefab = EngineDriver.CreatePrefab("World Map Item");
+		_map.worldMapPrefab.AddComponent<UIListItemContainer>();
+		WorldMapListContainer container = _map.worldMapPrefab.AddComponent<WorldMapListContainer>();
+		container.worldMapPart1BannerPlaceholders = new List<WorldMapLevelBannerPlaceholder>();
+		container.worldMapPart2BannerPlaceholders = new List<WorldMapLevelBannerPlaceholder>();
+		root.gameObject.SetActive(true);
+	}
+
+	void BootToMenu(Level fromLevel = Level.None)
+	{
+		EngineDriver.SceneLoader = CreateMenuScene;
+		BootInit();
+		if (fromLevel != Level.None)
+		{
+			AppManager.Current.currentLevel = fromLevel;
+			AppManager.Current.GoToMenu();
+			EngineDriver.Frame();
+		}
+		RunSeconds(1f);
+	}
+
+	[Fact]
+	public void ColdStartShowsTheMainScreenAndMenuMusic()
+	{
+		BootToMenu();
+		Assert.Equal(Vector3.zero, _main.transform.position);
+		Assert.True(MusicManager.Current.IsPlayingMenuMusic());
+		Assert.True(GameServicesManager.Current.IsAuthenticated());
+		Assert.Equal(_menu.moneyBarAnimateItIn.StartLocalPosition, _menu.moneyBarAnimateItIn.transform.localPosition);
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void ComingBackFromALevelOpensTheWorldMapOfThatMode()
+	{
+		EngineDriver.SceneLoader = CreateMenuScene;
+		BootInit();
+		AppManager.Current.activeGameSessionMode = GameSessionMode.MultiPlayer;
+		AppManager.Current.currentLevel = Level.Level4;
+		AppManager.Current.GoToMenu();
+		RunSeconds(1f);
+		Assert.Equal(Vector3.zero, _map.transform.position);
+		Assert.Equal(new Vector3(40f, 0f, 0f), _main.transform.position);
+		Assert.Equal(GameSessionMode.MultiPlayer, AppManager.Current.activeGameSessionMode);
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void MainScreenPlaysItsIntroAndItsButtonsOpenTheMaps()
+	{
+		BootToMenu();
+		AnimateItIn logo = _main.logoAnimate;
+		RunSeconds(logo.animateInDuration + 2.5f);
+		Assert.Equal(Vector3.zero, logo.transform.localPosition);
+		Assert.Equal(new Vector3(-3f, 0f, 1f), _main.logoTowerAnimation.transform.Find("leftMove").localPosition);
+		Tap(_main.singlePlayerButton);
+		Assert.Equal(GameSessionMode.SinglePlayer, AppManager.Current.activeGameSessionMode);
+		Assert.Equal(Vector3.zero, _map.transform.position);
+		Assert.Equal(new Vector3(40f, 0f, 0f), _main.transform.position);
+	}
+
+	[Fact]
+	public void MsgBoxRunsItsCallbackAndBackRestoresTheScreenBelow()
+	{
+		BootToMenu();
+		int done = 0;
+		_menu.ShowMsgBox("Title", "Text", 2, () => done++);
+		RunSeconds(0.5f);
+		Assert.Equal("Title", _msgBox.titleLabel.Text);
+		Assert.Equal(Vector3.zero, _msgBox.transform.position);
+		Tap(_msgBox.okButton);
+		Assert.Equal(1, done);
+		RunSeconds(0.5f);
+		Assert.Equal(new Vector3(40f, 0f, 0f), _msgBox.transform.position);
+		Assert.Equal(Vector3.zero, _main.transform.position);
+	}
+
+	static void PressBack()
+	{
+		Input.keysUp.Add(KeyCode.Escape);
+		EngineDriver.Frame();
+		Input.keysUp.Clear();
+	}
+
+	[Fact]
+	public void EscapePopsTheDeepestScreen()
+	{
+		BootToMenu();
+		_menu.OpenSinglePlayerWorldMap();
+		_menu.ShowMsgBox("T", "X", 2);
+		RunSeconds(0.5f);
+		PressBack();
+		RunSeconds(0.5f);
+		Assert.Equal(new Vector3(40f, 0f, 0f), _msgBox.transform.position);
+		Assert.Equal(Vector3.zero, _map.transform.position);
+		PressBack();
+		RunSeconds(0.5f);
+		Assert.Equal(Vector3.zero, _main.transform.position);
+	}
+
+	[Fact]
+	public void MsgBoxCallbackDismissedWithBackDoesNotFireOnTheNextBox()
+	{
+		BootToMenu();
+		int done = 0;
+		_menu.ShowMsgBox("First", "Text", 2, () => done++);
+		RunSeconds(0.5f);
+		_menu.GoBackToPreviousMenuScreen(2);
+		RunSeconds(0.5f);
+		_menu.ShowMsgBox("Second", "Text", 2);
+		RunSeconds(0.5f);
+		Tap(_msgBox.okButton);
+		Assert.Equal(0, done);
+	}
+
+	[Fact]
+	public void TutorialStartSetsTheMatchShowsATipAndLoadsLevel1()
+	{
+		BootToMenu();
+		_menu.StartTutorial();
+		AppManager app = AppManager.Current;
+		Assert.Equal(PlayerColor.Red, app.leftPlayerColor);
+		Assert.Equal(PlayerColor.Blue, app.rightPlayerColor);
+		Assert.Equal(4, app.RightPlayerSelectedUnits.Count);
+		Assert.True(app.clearTutorialProgress);
+		RunSeconds(0.2f);
+		Assert.Equal(Vector3.zero, _loading.transform.position);
+		Assert.False(string.IsNullOrEmpty(_loading.tipText.Text));
+		RunSeconds(_loading.bottomAnimateIn.animateInDuration * 2);
+		Assert.Equal("Level1", EngineDriver.LastRequestedScene);
+	}
+
+	[Fact]
+	public void LinkButtonsOpenTheSitesByMethodName()
+	{
+		BootToMenu();
+		UIActionBtn facebook = Make<UIActionBtn>("Facebook Link");
+		facebook.scriptWithMethodToInvoke = _menu;
+		facebook.methodToInvoke = "GoToFacebookSite";
+		Tap(facebook);
+		EngineDriver.Frame();
+		Assert.Equal(new[] { "http://www.facebook.com/000000000000000" }, EngineDriver.OpenedUrls);
+	}
+}
+
+// ---------- In-match HUD and feedback ----------
+
+public class UiAHudTests : UiATest
+{
+	static Player MakePlayer(PlayerSide side, PlayerColor color)
+	{
+		GameObject go = new GameObject("Player");
+		go.SetActive(false);
+		Player player = go.AddComponent<Player>();
+		SetField(player, "_playerSide", side);
+		SetField(player, "_playerColor", color);
+		return player;
+	}
+
+	HudActionButton MakeActionButton(out MenuBar bar)
+	{
+		bar = Make<MenuBar>("Unit Menu Bar");
+		HudActionButton button = Make<HudActionButton>("Action Button", bar.transform);
+		button.transform.localPosition = new Vector3(2f, 0f, 0f);
+		button.actionButton = Make<UIActionBtn>("Button", button.transform);
+		button.actionButton.transform.localPosition = new Vector3(1f, 0f, 0f);
+		button.buttonFrame = Make<PackedSprite>("Frame", button.transform);
+		button.buttonIcon = Make<PackedSprite>("Icon", button.actionButton.transform);
+		foreach (string anim in new[] { "KnightRed", "KnightRedDisabled" })
+		{
+			button.buttonIcon.GetAnim(anim);
+		}
+		button.maxedOut = Make<PackedSprite>("Maxed", button.transform);
+		button.outOfOrder = Make<PackedSprite>("OutOfOrder", button.transform);
+		button.costLabel = Make<SpriteText>("Cost", button.transform);
+		button.countLabel = Make<SpriteText>("Count", button.transform);
+		button.uiBlocker = Make<BoxCollider>("Blocker", button.transform);
+		GameObject cooldown = new GameObject("Cooldown");
+		cooldown.transform.parent = button.transform;
+		cooldown.AddComponent<MeshFilter>();
+		cooldown.AddComponent<MeshRenderer>();
+		cooldown.AddComponent<PiechartMesh>();
+		button.cooldownIndicator = cooldown.AddComponent<CooldownIndicator>();
+		return button;
+	}
+
+	[Fact]
+	public void ActionButtonRaisesClickedOnlyWhenReadyAndMirrorsForTheLeftPlayer()
+	{
+		BootToLevelScene();
+		HudActionButton button = MakeActionButton(out MenuBar bar);
+		EngineDriver.Frame();
+		button.Initialize(MakePlayer(PlayerSide.Left, PlayerColor.Red), UnitType.Knight, bar);
+		int clicks = 0;
+		button.Clicked += b => clicks++;
+		Assert.Equal(new Vector3(-3f, 0f, 0f), button.actionButton.transform.position);
+		Assert.Equal(-1f, button.buttonIcon.transform.localScale.x);
+		button.SetButtonState(HudActionButtonState.Ready);
+		Tap(button.actionButton);
+		Assert.Equal(1, clicks);
+		Assert.Equal("KnightRed", button.buttonIcon.GetCurAnim().name);
+		button.SetLocked(HudActionButtonState.MaxedOut);
+		button.SetButtonState(HudActionButtonState.Ready);
+		Tap(button.actionButton);
+		Assert.Equal(1, clicks);
+		Assert.Equal("KnightRedDisabled", button.buttonIcon.GetCurAnim().name);
+		Assert.False(button.maxedOut.IsHidden());
+		Assert.True(button.uiBlocker.enabled);
+	}
+
+	[Fact]
+	public void CooldownIndicatorHidesWhenTheCooldownEnds()
+	{
+		BootToLevelScene();
+		HudActionButton button = MakeActionButton(out MenuBar bar);
+		EngineDriver.Frame();
+		MeshRenderer pie = button.cooldownIndicator.GetComponent<MeshRenderer>();
+		button.SetCooldown(0.5f);
+		Assert.True(pie.enabled);
+		button.SetCooldown(0f);
+		Assert.False(pie.enabled);
+		button.SetCooldown(0.8f);
+		Assert.True(pie.enabled);
+	}
+
+	[Fact]
+	public void BottomButtonDispatchesByStateThroughItsInspectorMethod()
+	{
+		BootToLevelScene();
+		MenuBar bar = Make<MenuBar>("Menu Bar");
+		HudBottomButton bottom = Make<HudBottomButton>("Bottom", bar.transform);
+		bottom.bottomButton = Make<UIActionBtn>("Button", bottom.transform);
+		bottom.bottomButton.scriptWithMethodToInvoke = bottom;
+		bottom.bottomButton.methodToInvoke = "BottomButtonPressed";
+		bottom.buttonFrame = Make<PackedSprite>("Frame", bottom.bottomButton.transform);
+		bottom.buttonIcon = Make<PackedSprite>("Icon", bottom.bottomButton.transform);
+		EngineDriver.Frame();
+		bottom.Initialize(PlayerColor.Blue, PlayerSide.Right, bar);
+		int clicked = 0, aborted = 0;
+		bottom.Clicked += () => clicked++;
+		bottom.AbortClicked += () => aborted++;
+		bottom.SetButtonState(HudBottomButtonStates.Normal);
+		Tap(bottom.bottomButton);
+		EngineDriver.Frame();
+		bottom.SetLocked(HudBottomButtonStates.Abort);
+		bottom.SetButtonState(HudBottomButtonStates.Disabled);
+		Tap(bottom.bottomButton);
+		EngineDriver.Frame();
+		Assert.Equal((1, 1), (clicked, aborted));
+		bottom.SetUnlocked(HudBottomButtonStates.Disabled);
+		Tap(bottom.bottomButton);
+		EngineDriver.Frame();
+		Assert.Equal((1, 1), (clicked, aborted));
+	}
+
+	GameNoticeManager MakeNotices(int maxShown)
+	{
+		GameObject go = new GameObject("Notices");
+		go.SetActive(false);
+		GameNoticeManager manager = go.AddComponent<GameNoticeManager>();
+		GameNotice notice = Make<GameNotice>("Tutorial Notice", go.transform);
+		notice.spriteText = Make<SpriteText>("Text", notice.transform);
+		notice.nineGrid = Make<NineGrid>("Box", notice.transform);
+		foreach (string piece in new[] { "upperLeft", "upper", "upperRight", "right", "lowerRight", "lower", "lowerLeft", "left", "middle" })
+		{
+			PackedSprite sprite = Make<PackedSprite>(piece, notice.nineGrid.transform);
+			sprite.Setup(0.5f, 0.5f);
+			SetField(notice.nineGrid, piece, sprite);
+		}
+		manager.gameNoticeSetups = new[]
+		{
+			new GameNoticeSetup
+			{
+				gameNotice = notice, gameNoticePosition = GameNoticeManager.GameNoticePosition.Tutorial,
+				animateItIn = notice.gameObject.AddComponent<AnimateItIn>(), moveInFrom = AnimateFromDirection.Top,
+				nineGridGrowRelativePosition = ScreenAnchorPosition.UpperLeft, maxMessagesShownAtATime = maxShown
+			}
+		};
+		go.SetActive(true);
+		EngineDriver.Frame();
+		manager.Initialize();
+		return manager;
+	}
+
+	[Fact]
+	public void NoticesShowInQueueOrderForTheirDurationThenSlideOut()
+	{
+		BootToLevelScene();
+		GameNoticeManager manager = MakeNotices(1);
+		GameNotice notice = manager.gameNoticeSetups[0].gameNotice;
+		AnimateItIn slide = manager.gameNoticeSetups[0].animateItIn;
+		manager.AddMessage("First", 1f, GameNoticeManager.GameNoticePosition.Tutorial);
+		manager.AddMessage("Second", 1f, GameNoticeManager.GameNoticePosition.Tutorial);
+		RunSeconds(0.5f);
+		Assert.Equal("First", notice.spriteText.Text);
+		Assert.Equal(Vector3.zero, notice.transform.localPosition);
+		Assert.Equal(notice.spriteText.BottomRight.x - notice.spriteText.TopLeft.x + 0.8f, notice.nineGrid.width, 4);
+		RunSeconds(0.7f);
+		Assert.Equal("Second", notice.spriteText.Text);
+		RunSeconds(1.5f);
+		Assert.Equal(string.Empty, notice.spriteText.Text);
+		Assert.Equal(slide.StartLocalPosition, notice.transform.localPosition);
+	}
+
+	[Fact]
+	public void NineGridStretchesTheSidesBetweenTopAndBottomCorners()
+	{
+		BootToLevelScene();
+		NineGrid grid = Make<NineGrid>("Grid");
+		grid.width = 4f;
+		grid.height = 4f;
+		foreach (string piece in new[] { "upperLeft", "upper", "upperRight", "right", "lowerRight", "lower", "lowerLeft", "left", "middle" })
+		{
+			PackedSprite sprite = Make<PackedSprite>(piece, grid.transform);
+			sprite.Setup(0.5f, piece.StartsWith("lower") ? 1f : 0.5f);
+			SetField(grid, piece, sprite);
+		}
+		EngineDriver.Frame();
+		Assert.Equal(2.5f, grid.middle.height, 4);
+		Assert.Equal(2.5f, grid.left.height, 4);
+	}
+
+	// The shipped clips are placeholders a few samples long; the scene's tracks last minutes.
+	static void LongTracks(MusicManager music)
+	{
+		foreach (AudioSource track in music.GetComponentsInChildren<AudioSource>())
+		{
+			track.clip.length = 120f;
+		}
+	}
+
+	[Fact]
+	public void MusicSwitchesTracksAfterHalfASecondAndFadesVolume()
+	{
+		BootToLevelScene();
+		MusicManager music = MusicManager.Current;
+		LongTracks(music);
+		music.StartGameMusic();
+		Assert.True(music.IsPlayingGameMusic());
+		RunSeconds(0.6f);
+		AudioSource playing = music.gameAudioSources.Single(s => s.isPlaying);
+		music.FadeVolume(0.25f, 0.5f);
+		RunSeconds(0.7f);
+		Assert.Equal(0.25f, playing.volume, 3);
+		music.DisableMusic();
+		Assert.False(playing.isPlaying);
+		Assert.Equal(0, PlayerPrefs.GetInt("MusicEnabled"));
+		music.StopAndResetMusic();
+		Assert.False(music.IsPlayingMusic());
+	}
+
+	[Fact]
+	public void FadeStillWorksAfterATrackSwitchCutAFadeShort()
+	{
+		BootToLevelScene();
+		MusicManager music = MusicManager.Current;
+		LongTracks(music);
+		music.StartMenuMusic();
+		RunSeconds(0.6f);
+		music.FadeVolume(0f, 1f);
+		music.StartGameOverMusic();
+		RunSeconds(1.2f);
+		music.FadeVolume(0.3f, 0.2f);
+		RunSeconds(0.5f);
+		Assert.Equal(0.3f, music.gameOverAudioSource.volume, 3);
+	}
+
+	[Fact]
+	public void FadeToBlackShowsThenHidesTheBlackSpriteAndCallsBack()
+	{
+		BootToLevelScene();
+		FadeToBlack fade = FadeToBlack.Current;
+		bool faded = false, cleared = false;
+		fade.FadeIn(0.5f, () => faded = true);
+		Assert.False(fade.blackSprite.IsHidden());
+		Assert.Equal(7.5f, fade.blackSprite.transform.position.y);
+		RunSeconds(0.6f);
+		Assert.True(faded);
+		fade.FadeOut(0.5f, () => cleared = true);
+		RunSeconds(0.6f);
+		Assert.True(cleared);
+		Assert.True(fade.blackSprite.IsHidden());
+	}
+
+	[Fact]
+	public void SpawnSoundsLoadInLevelScenesAndPlayForTheUnitsSide()
+	{
+		EngineDriver.SceneLoader = scene =>
+		{
+			GameObject go = new GameObject("Scene Manager");
+			go.SetActive(false);
+			IglooSceneManager sceneManager = go.AddComponent<IglooSceneManager>();
+			sceneManager.mainCamera = go.AddComponent<Camera>();
+			sceneManager.hudCamera = go.AddComponent<Camera>();
+			sceneManager.preloadedMaterials = new Material[0];
+			sceneManager.preloadedFontMaterials = new Material[0];
+			go.SetActive(true);
+		};
+		BootInit();
+		UnitSpawnCategory peasant = CastleRaidSoundManager.Current.unitSpawnCategories.First(c => c.unitType == UnitType.Peasant);
+		// The shipped resources hold no spawn clips; the orc peasant's sounds point at one that exists.
+		foreach (SoundFile sound in peasant.orcSpawnSounds)
+		{
+			sound.soundDynamicLoadPath = "Sounds/Cash";
+		}
+		Assert.Null(peasant.orcSpawnSounds[0].soundFile);
+		AppManager.Current.GoToLevel(Level.Level2);
+		EngineDriver.Frame();
+		Assert.NotNull(peasant.orcSpawnSounds[0].soundFile);
+		CastleRaidSoundManager.Current.PlayRandomUnitSpawnSound(UnitType.Peasant, PlayerColor.Red, false);
+		Assert.Contains((AudioSource[])UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)), s => s.isPlaying && peasant.orcSpawnSounds.Any(f => f.soundFile == s.clip));
+		AppManager.Current.GoToMenu();
+		EngineDriver.Frame();
+		Assert.Null(peasant.orcSpawnSounds[0].soundFile);
+	}
+
+	[Fact]
+	public void ConfettiBurstsAreReusedAfterTheyEnd()
+	{
+		BootToLevelScene();
+		ConfettiParticleSystem confetti = Make<ConfettiParticleSystem>("Confetti");
+		confetti.confettiParticlesPrefab = EngineDriver.CreatePrefab("Confetti Particles");
+		confetti.confettiParticlesPrefab.AddComponent<ParticleSystem>().duration = 0.5f;
+		EngineDriver.Frame();
+		confetti.SpawnConfetti(new Vector3(1f, 0f, 2f), 30);
+		ParticleSystem first = ((ParticleSystem[])UnityEngine.Object.FindObjectsOfType(typeof(ParticleSystem))).Single();
+		Assert.Equal(30, first.particleCount);
+		Assert.Equal(new Vector3(1f, 0f, 2f), first.transform.position);
+		RunSeconds(0.6f);
+		confetti.SpawnConfetti(Vector3.zero, 10);
+		Assert.Single((ParticleSystem[])UnityEngine.Object.FindObjectsOfType(typeof(ParticleSystem)));
+	}
+}
+
+// ---------- World map nodes, money bar, result screen, intro ----------
+
+public class UiAScreenPartTests : UiATest
+{
+	LevelBanner MakeBanner(Level level)
+	{
+		GameObject go = new GameObject("Banner " + level);
+		go.SetActive(false);
+		LevelBanner banner = go.AddComponent<LevelBanner>();
+		banner.level = level;
+		banner.bannerButton = Make<UIButton>("Button", go.transform);
+		banner.bannerSprite = Make<PackedSprite>("Banner", go.transform);
+		banner.medalSprite = Make<PackedSprite>("Medal", go.transform);
+		banner.dotSprite = Make<PackedSprite>("Dot", go.transform);
+		banner.lockSprite = Make<PackedSprite>("Lock", go.transform);
+		foreach (string anim in new[] { "Enabled", "Disabled", "Multiplayer", "Locked", "Casual", "Normal", "Heroic" })
+		{
+			banner.bannerSprite.GetAnim(anim);
+			banner.medalSprite.GetAnim(anim);
+			banner.dotSprite.GetAnim(anim);
+		}
+		banner.currentLevelArrow = Make<CurrentLevelArrow>("Arrow", go.transform);
+		banner.currentLevelArrow.buttonWithAction = Make<UIButton>("Arrow Button", banner.currentLevelArrow.transform);
+		banner.unlockParticleSystem = Make<ParticleSystem>("Unlock Particles", go.transform);
+		go.SetActive(true);
+		return banner;
+	}
+
+	[Fact]
+	public void LevelBannersShowProgressAndPlayTheUnlockOnce()
+	{
+		BootToLevelScene();
+		CastleRaidPlayerProfile profile = AppManager.Current.currentPlayerProfile;
+		profile.GetLevelProgressByLevel(Level.Level1).progressionItems[2].defeated = true;
+		LevelBanner done = MakeBanner(Level.Level1), next = MakeBanner(Level.Level2), locked = MakeBanner(Level.Level3);
+		foreach (LevelBanner banner in new[] { done, next, locked })
+		{
+			banner.Initialize(false);
+			banner.UpdateBanner();
+		}
+		RunSeconds(0.5f);
+		Assert.Equal("Heroic", done.medalSprite.GetCurAnim().name);
+		Assert.True(done.currentLevelArrow.buttonWithAction.IsHidden());
+		Assert.False(next.currentLevelArrow.buttonWithAction.IsHidden());
+		Assert.Equal(10, next.unlockParticleSystem.particleCount);
+		Assert.Equal(1, PlayerPrefs.GetInt("UNLOCK_SHOWN_TrueLevel2"));
+		Assert.Equal("Disabled", locked.dotSprite.GetCurAnim().name);
+		Assert.True(locked.bannerSprite.IsHidden());
+		next.unlockParticleSystem.Clear();
+		next.Initialize(false);
+		next.UpdateBanner();
+		Assert.Equal(0, next.unlockParticleSystem.particleCount);
+		locked.Initialize(true);
+		locked.UpdateBanner();
+		Assert.Equal("Locked", locked.bannerSprite.GetCurAnim().name);
+		Assert.False(locked.lockSprite.IsHidden());
+	}
+
+	[Fact]
+	public void MoneyBarFollowsTheProfilesGold()
+	{
+		BootToLevelScene();
+		MoneyBar bar = Make<MoneyBar>("Money Bar");
+		bar.gemIcon = Make<PackedSprite>("Gem", bar.transform);
+		bar.gemLabel = Make<SpriteText>("Label", bar.transform);
+		EngineDriver.Frame();
+		Assert.Equal("0", bar.gemLabel.Text);
+		AppManager.Current.currentPlayerProfile.AddGoldbars(1250);
+		Assert.Equal("1250", bar.gemLabel.Text);
+		bar.SetGoldLabelManual(7);
+		Assert.Equal("7", bar.gemLabel.Text);
+	}
+
+	[Fact]
+	public void ResultScreenSlidesBackToItsStartPositionWhenBroughtOut()
+	{
+		BootToLevelScene();
+		GameObject go = new GameObject("Game Over Screen");
+		go.SetActive(false);
+		go.transform.position = new Vector3(40f, 0f, 0f);
+		GameOverScreen screen = go.AddComponent<GameOverScreen>();
+		screen.watchReplayNotSupportedReplacementSprite = Make<PackedSprite>("No Replay", go.transform);
+		screen.leftAnimateIn = Make<AnimateItIn>("Left", go.transform);
+		screen.rightAnimateIn = Make<AnimateItIn>("Right", go.transform);
+		go.SetActive(true);
+		EngineDriver.Frame();
+		screen.OnBringIn();
+		Assert.Equal(Vector3.zero, go.transform.position);
+		bool gone = false;
+		screen.OnBringOut(() => gone = true);
+		RunSeconds(1f);
+		Assert.True(gone);
+		Assert.Equal(new Vector3(40f, 0f, 0f), go.transform.position);
+	}
+
+	[Fact]
+	public void IntroGoesStraightToTheMenuWhenItsChapterWasShown()
+	{
+		List<string> loads = new List<string>();
+		EngineDriver.SceneLoader = loads.Add;
+		BootInit();
+		loads.Clear();
+		PlayerPrefs.SetInt("CHAPER_Intro", 1);
+		IntroManager intro = Make<IntroManager>("Intro");
+		intro.introChapterKey = SlideshowChapters.Intro;
+		intro.menuSceneName = "Menu";
+		EngineDriver.Frame();
+		Assert.Equal(new[] { "Menu" }, loads);
+		Assert.Empty(EngineDriver.Errors);
+	}
+}
