@@ -377,6 +377,6 @@ public class OptionsMenuScreen : MenuScreen
 	
 	void CloseButtonClicked()
 	{
-		MenuScreenManager.Current.GoBackToPreviousMenuScreen(0);
+		MenuScreenManager.Current.GoBackToPreviousMenuScreen(1);
 	}
 }

@@ -57,10 +57,9 @@ public class PanelTabs : MonoBehaviour
             tab1Button.SetControlState(UIButton.CONTROL_STATE.DISABLED);
             tab2Button.SetControlState(UIButton.CONTROL_STATE.NORMAL);
 
-            // Raises the selected tab relative to its current height rather than to a fixed value,
-            // so selecting the same tab again lifts it another 0.1 each time.
+            // Raises the selected tab 0.1 above the rest height.
             tab1Button.transform.localPosition = new Vector3(tab1Button.transform.localPosition.x, 
-                tab1Button.transform.localPosition.y + 0.1f, 
+                _originalTabLocalY + 0.1f, 
                 tab1Button.transform.localPosition.z);
             tab2Button.transform.localPosition = new Vector3(tab2Button.transform.localPosition.x, 
                 _originalTabLocalY, 
@@ -86,7 +85,7 @@ public class PanelTabs : MonoBehaviour
                 _originalTabLocalY, 
                 tab1Button.transform.localPosition.z);
             tab2Button.transform.localPosition = new Vector3(tab2Button.transform.localPosition.x, 
-                tab2Button.transform.localPosition.y + 0.1f, 
+                _originalTabLocalY + 0.1f, 
                 tab2Button.transform.localPosition.z);
    
             _isTab1Selected = false;

@@ -78,6 +78,7 @@ public class PointArrow : MonoBehaviour
 			// Activating here lets StartPointing show the arrow again when called on an inactive
 			// object.
 			this.gameObject.active = true;
+			arrowSprite.Hide(false);
 			
 			// Animates the local position from zero to 0.1 units right, so the sprite must sit in
 			// a child object or it jumps to the parent's origin. The negative duration is passed
@@ -98,8 +99,8 @@ public class PointArrow : MonoBehaviour
 		if(_pointing)
 		{
 			_pointing = false;
-			// Only hides the sprite; the running position animation is not stopped here.
 			arrowSprite.Hide(true);
+			EZAnimator.StopAnimations(arrowSprite.gameObject);
 		}
 	}
 }

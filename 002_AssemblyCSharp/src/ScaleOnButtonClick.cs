@@ -18,16 +18,14 @@ public class ScaleOnButtonClick : MonoBehaviour {
       if (button == null) {
         return;
       }
+    }
       
-      // Sizes are captured only when the button is found automatically. An assigned button keeps
-      // zero scales.
-      _originalSize = button.transform.localScale;
-      // With the default 1.02, a scale of (1,1,1) becomes (1.02,1.02,1.02) while pressed.
-      _scaledSize = scaleFactor * _originalSize;
+    _originalSize = button.transform.localScale;
+    // With the default 1.02, a scale of (1,1,1) becomes (1.02,1.02,1.02) while pressed.
+    _scaledSize = scaleFactor * _originalSize;
 
-      if (transformToScale == null) {
-        transformToScale = button.transform;
-      }
+    if (transformToScale == null) {
+      transformToScale = button.transform;
     }
   }
 

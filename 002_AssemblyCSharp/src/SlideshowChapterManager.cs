@@ -288,15 +288,17 @@ public class SlideshowChapterManager : MonoBehaviour
 
         if (ActiveSlideshowFinished != null) ActiveSlideshowFinished(_activeSlideshowChapter.key);
 
-        if (_slideshowShownCallback != null)
-            _slideshowShownCallback();
-
-        // With stopManually set, the player and the screen-awake setting stay in place until
-        // StopActiveSlideshow is called.
+        // The player is stopped before the callback, so the music it fades out cannot stop music
+        // the callback starts. With stopManually set, the player and the screen-awake setting
+        // stay in place until StopActiveSlideshow is called.
+        Action shownCallback = _slideshowShownCallback;
         if(_stopActiveSlideshowManually == false)
         {
             StopActiveSlideshow();	
         }
+
+        if (shownCallback != null)
+            shownCallback();
     }
 
     void OnDestroy()

@@ -97,7 +97,7 @@ public class ThreePartBackground : MonoBehaviour
 			{
 				// InverseLerp clamps to 0..1, so the loop always ends at full alpha 1 or 0; a zero
 				// duration finishes on the first frame.
-				float alpha = Mathf.InverseLerp(startTime, endTime, Time.time);
+				float alpha = duration > 0f ? Mathf.InverseLerp(startTime, endTime, Time.time) : 1f;
 				
 				if ( fadeIn == false )
 				{

@@ -53,10 +53,8 @@ public class GameServer
 	{
 		while (true)
 		{
-			HttpListenerContext context;
-			try { context = _listener.GetContext(); }
-			catch (Exception) { return; } // the listener was stopped
-			Answer(context);
+			try { Answer(_listener.GetContext()); }
+			catch (Exception) when (!_listener.IsListening) { return; } // the listener was stopped
 		}
 	}
 
