@@ -272,3 +272,47 @@ public class AiTests : EngineTest
 		}
 	}
 }
+
+/// <summary>The AI's board analysis and actions with players of the level (GameTest's set-up).</summary>
+public class AiPlayerTests : GameTest
+{
+	[Fact]
+	public void RandomCombatUnitIsPeasantWhenOnlyPeasantAndDemolitionAreSelected()
+	{
+		Match(UnitType.Peasant, UnitType.Demolition);
+
+		var draw = System.Threading.Tasks.Task.Run(() => AIUtility.GetRandomCombatUnitForPlayer(right, true));
+
+		Assert.True(draw.Wait(2000), "the draw never ends");
+		Assert.Equal(UnitType.Peasant, draw.Result);
+		Assert.Equal(UnitType.Demolition, AIUtility.GetRandomCombatUnitForPlayer(right, false));
+	}
+
+	[Fact]
+	public void BrainBoostsItsPlayerWhenTheEnemyArmyIsFarBigger()
+	{
+		Match();
+		GameObject brainObject = new GameObject("AIBrain");
+		AIBrain brain = brainObject.AddComponent<AIBrain>();
+		brain.designBTTree = brainObject.AddComponent<DesignBTTree>();
+		DesignBTNode root = new GameObject("Root").AddComponent<DesignBTNode>();
+		root.transform.parent = brainObject.transform;
+		root.nodeType = BTDesignNodeType.Selector;
+		DesignBTNode boost = new GameObject("Boost").AddComponent<DesignBTNode>();
+		boost.transform.parent = root.transform;
+		boost.nodeType = BTDesignNodeType.Action;
+		boost.customActionClass = "RandomBoostAction";
+		boost.args = new BTNodeArg[0];
+		Spawn(right, new Vector3(2f, 0f, 0f), UnitType.Footman, UnitType.Footman, UnitType.Footman);
+		Spawn(left, new Vector3(-2f, 0f, 0f), UnitType.Footman);
+		left.AddRemovePlayerResources(-50f);
+		float resources = left.Resources;
+
+		brain.Initialize(new LevelDifficultySetting { boostAmount = 15 }, new AISetting(), left);
+		brain.StartAIBrain();
+		EngineDriver.RunFrames(90);
+
+		Assert.Equal(resources + 15f, left.Resources);
+		Assert.Empty(EngineDriver.Errors);
+	}
+}

@@ -27,6 +27,63 @@ public abstract class GameTest : EngineTest
 		server.Stop();
 	}
 
+	protected Player right, left;
+
+	/// <summary>The level with both players (right blue, left red) on the same roster, and the
+	/// unit manager's build cooldowns set up as PlayerManager.Initialize does.</summary>
+	protected void Match(params UnitType[] roster)
+	{
+		if (roster.Length == 0)
+		{
+			roster = new[] { UnitType.Peasant, UnitType.Footman, UnitType.Archer };
+		}
+		Level();
+		right = Player(PlayerSide.Right, PlayerColor.Blue, roster);
+		left = Player(PlayerSide.Left, PlayerColor.Red, roster);
+		UnitManager.Current.Initialize();
+	}
+
+	/// <summary>Pays for and queues the units, then deploys them at the position.</summary>
+	protected static List<LivingUnit> Spawn(Player player, Vector3 at, params UnitType[] types)
+	{
+		player.AddRemovePlayerResources(player.MaxResources);
+		foreach (UnitType type in types)
+		{
+			Assert.True(GameManager.Current.AddUnitToSpawnQueue(player, type));
+		}
+		int before = UnitManager.Current.GetAmountOfUnitsForPlayer(player);
+		GameManager.Current.SpawnQueuedUnits(player, at);
+		return UnitManager.Current.GetSpawnedUnitsForPlayer(player).GetRange(before, types.Length);
+	}
+
+	/// <summary>A tree as the resource manager spawns it: on the Resources layer with its
+	/// collider.</summary>
+	protected static Resource Tree(Vector3 position, float juice = 5f)
+	{
+		GameObject g = new GameObject("Tree");
+		g.SetActive(false);
+		g.transform.position = position;
+		g.layer = LayerMask.NameToLayer("Resources");
+		g.AddComponent<SphereCollider>().radius = 0.2f;
+		Resource tree = g.AddComponent<Resource>();
+		tree.sprite = Add<PackedSprite>("Sprite", g.transform);
+		tree.stumpSprite = Add<PackedSprite>("Stump", g.transform);
+		tree.treeBody = tree.sprite.transform;
+		tree.depthCalculationPoint = g.transform;
+		g.SetActive(true);
+		tree.Initialize(juice, ResourceSize.Small, false, PlayerSide.Both);
+		return tree;
+	}
+
+	protected List<T1> Listen<T1, T2>(string message)
+	{
+		var seen = new List<T1>();
+		Callback<T1, T2> handler = (x, y) => seen.Add(x);
+		Messenger<T1, T2>.AddListener(message, handler);
+		unsubscribe.Add(() => Messenger<T1, T2>.RemoveListener(message, handler));
+		return seen;
+	}
+
 	protected List<T> Listen<T>(string message)
 	{
 		var seen = new List<T>();
@@ -38,29 +95,44 @@ public abstract class GameTest : EngineTest
 
 	protected static T Add<T>(string name, Transform parent = null) where T : Component
 	{
-		GameObject g = new GameObject(name);
-		g.transform.parent = parent;
-		return g.AddComponent<T>();
+		return Point(name, parent).gameObject.AddComponent<T>();
 	}
 
 	protected static Transform Point(string name, Transform parent)
 	{
 		Transform t = new GameObject(name).transform;
 		t.parent = parent;
+		t.localPosition = Vector3.zero;
 		return t;
 	}
 
-	/// <summary>The level's managers: UnitManager (with its health bar prefab), PlayerManager and
-	/// SuperWeaponManager with its four tower cooldowns.</summary>
+	/// <summary>The level's managers: UnitManager (health bar, level symbol and unit prefabs),
+	/// projectiles, blood, combat texts, obstacles, resources (with the chest prefab), PlayerManager
+	/// and SuperWeaponManager with its four tower cooldowns.</summary>
 	protected static void Level()
 	{
-		GameObject bar = EngineDriver.CreatePrefab("BuildingHealthBar");
-		bar.AddComponent<UnitHealthBar>().additionalSprites = new PackedSprite[0];
-		Add<PackedSprite>("HealthBarGreen", bar.transform);
-		Add<PackedSprite>("HealthBarRed", bar.transform);
 		UnitManager units = Add<UnitManager>("UnitManager");
-		units.buildingHealthBarPrefab = bar;
-		units.unitPrefabs = new UnitPrefab[0];
+		units.buildingHealthBarPrefab = HealthBar();
+		units.healthBarPrefab = HealthBar();
+		units.levelSymbolPrefab = EngineDriver.CreatePrefab("LevelSymbol");
+		units.levelSymbolPrefab.AddComponent<PackedSprite>();
+		GameObject arrow = EngineDriver.CreatePrefab("Arrow");
+		arrow.AddComponent<Projectile>().sprite = Add<PackedSprite>("Sprite", arrow.transform);
+		var prefabs = new List<UnitPrefab>();
+		foreach (UnitType type in new[] { UnitType.Peasant, UnitType.Footman, UnitType.Archer, UnitType.Demolition })
+		{
+			prefabs.Add(new UnitPrefab { unitType = type, prefab = UnitPrefab(type, arrow) });
+		}
+		units.unitPrefabs = prefabs.ToArray();
+		Add<ProjectileManager>("ProjectileManager");
+		Add<BloodManager>("BloodManager");
+		CombatTextManager texts = Add<CombatTextManager>("CombatTextManager");
+		texts.combatTextPrefab = EngineDriver.CreatePrefab("CombatText");
+		texts.combatTextPrefab.AddComponent<SpriteText>();
+		texts.combatTextPrefab.AddComponent<CombatText>();
+		texts.damageWords = texts.critWords = texts.heroicWords = texts.harvestReturnWords = new List<string> { "Hit" };
+		Add<ObstacleManager>("ObstacleManager");
+		Add<ResourceManager>("ResourceManager").chestUnitPrefab = ChestPrefab();
 		Add<PlayerManager>("PlayerManager");
 		SuperWeaponManager weapons = Add<SuperWeaponManager>("SuperWeaponManager");
 		weapons.leftMissileTowerCooldown = Add<Cooldown>("LeftMissile", weapons.transform);
@@ -77,10 +149,81 @@ public abstract class GameTest : EngineTest
 		GameManager.Current.enabled = false;
 	}
 
-	static BuildingUnit Building(string name, UnitType type, Transform parent)
+	static GameObject HealthBar()
+	{
+		GameObject bar = EngineDriver.CreatePrefab("HealthBar");
+		bar.AddComponent<UnitHealthBar>().additionalSprites = new PackedSprite[0];
+		Add<PackedSprite>("HealthBarGreen", bar.transform);
+		Add<PackedSprite>("HealthBarRed", bar.transform);
+		return bar;
+	}
+
+	/// <summary>A unit prefab as the level's UnitManager holds it: the unit (HarvestUnit for the
+	/// peasant) with its nav agent, a body collider on the Units layer with its attack zone, the
+	/// blue and red sprites and the mount points; archers fire the given arrow.</summary>
+	static GameObject UnitPrefab(UnitType type, GameObject arrow)
+	{
+		GameObject g = EngineDriver.CreatePrefab(type.ToString());
+		g.AddComponent<NavMeshAgent>();
+		g.AddComponent<ExtNavMeshAgent>();
+		LivingUnit unit = type == UnitType.Peasant ? g.AddComponent<HarvestUnit>() : g.AddComponent<LivingUnit>();
+		unit.unitType = type;
+		unit.unitTypeCategory = UnitTypeCategory.LivingUnit;
+		unit.centerPosition = Point("Center", g.transform);
+		GameObject body = unit.centerPosition.gameObject;
+		body.layer = LayerMask.NameToLayer("Units");
+		body.tag = "Unit";
+		body.AddComponent<SphereCollider>();
+		body.AddComponent<UnitReference>().unit = unit;
+		unit.attackZones = new[] { body.AddComponent<AttackZone>() };
+		unit.healthBarPosition = Point("HealthBarPosition", g.transform);
+		unit.levelSymbolPosition = Point("LevelSymbolPosition", g.transform);
+		unit.unitSpritesPivot = unit.unitBody = Point("Sprites", g.transform);
+		unit.depthCalculationPoint = g.transform;
+		unit.blueUnitSprite = Add<PackedSprite>("Blue", unit.unitSpritesPivot);
+		unit.redUnitSprite = Add<PackedSprite>("Red", unit.unitSpritesPivot);
+		unit.attackPriority = new UnitPriorityTable { unitPriorities = new UnitPriority[0] };
+		if (type == UnitType.Archer)
+		{
+			unit.isRanged = true;
+			unit.fireProjectile = arrow;
+			unit.fireProjectileFromPosition = Point("FireFrom", g.transform);
+		}
+		return g;
+	}
+
+	/// <summary>The level's chest prefab: sprites, particles, effect and fader, with its collider
+	/// on the Chests layer and one attack zone.</summary>
+	static GameObject ChestPrefab()
+	{
+		GameObject g = EngineDriver.CreatePrefab("Chest");
+		g.layer = LayerMask.NameToLayer("Chests");
+		g.AddComponent<BoxCollider>().size = new Vector3(0.4f, 1f, 0.4f);
+		ChestUnit chest = g.AddComponent<ChestUnit>();
+		chest.unitType = UnitType.Chest;
+		chest.unitTypeCategory = UnitTypeCategory.ChestUnit;
+		chest.chestSprite = Add<PackedSprite>("Chest", g.transform);
+		chest.chestBreakSprite = Add<PackedSprite>("Break", g.transform);
+		chest.chestDebrisSprite = Add<PackedSprite>("Debris", g.transform);
+		chest.chestDustParticleSystem = Add<ParticleSystem>("Dust", g.transform);
+		chest.chestBreakParticleSystem = Add<ParticleSystem>("BreakParticles", g.transform);
+		chest.chestEffect = Add<ChestEffect>("Effect", g.transform);
+		chest.chestEffect.particleSystemPrefab = EngineDriver.CreatePrefab("ChestParticles");
+		chest.chestEffect.particleSystemPrefab.AddComponent<ParticleSystem>();
+		chest.spriteFader = g.AddComponent<SpriteFader>();
+		chest.spriteFader.fadeObject = g;
+		chest.spriteFader.includeChildSprites = true;
+		chest.chestTypeColors = chest.chestCombatTextTypeColors = new ChestTypeColor[0];
+		chest.centerPosition = chest.depthCalculationPoint = chest.healthBarPosition = g.transform;
+		chest.attackZones = new[] { Add<AttackZone>("AttackZone", g.transform) };
+		return g;
+	}
+
+	static BuildingUnit Building(string name, UnitType type, Transform parent, float z)
 	{
 		GameObject g = new GameObject(name);
 		g.transform.parent = parent;
+		g.transform.localPosition = new Vector3(0f, 0f, z);
 		g.AddComponent<BoxCollider>().size = Vector3.one;
 		BuildingUnit b = g.AddComponent<BuildingUnit>();
 		b.unitType = type;
@@ -98,7 +241,8 @@ public abstract class GameTest : EngineTest
 		b.centerPosition = Point("Center", g.transform);
 		b.fireFromPosition = Point("FireFrom", g.transform);
 		b.groundObjects = Point("Ground", g.transform);
-		b.attackZones = new AttackZone[0];
+		b.attackZones = b.rangedAttackZones = new[] { Add<AttackZone>("AttackZone", g.transform) };
+		b.attackZones[0].zoneRadius = 0.5f;
 		b.buildingBodies = new Transform[0];
 		return b;
 	}
@@ -117,9 +261,11 @@ public abstract class GameTest : EngineTest
 		hudManager.resourceBar.resourceLabel = Add<SpriteText>("Label", hud.transform);
 
 		Player player = Add<Player>("Player " + side);
-		player.homeBase = Building("HomeBase", UnitType.HomeBase, player.transform);
-		player.magicTower = Building("MagicTower", UnitType.MagicTower, player.transform);
-		player.missileTower = Building("MissileTower", UnitType.MissileTower, player.transform);
+		player.transform.position = new Vector3(side == PlayerSide.Right ? 6f : -6f, 0f, 0f);
+		player.homeBase = Building("HomeBase", UnitType.HomeBase, player.transform, 0f);
+		player.magicTower = Building("MagicTower", UnitType.MagicTower, player.transform, 2f);
+		player.missileTower = Building("MissileTower", UnitType.MissileTower, player.transform, -2f);
+		player.allPlayerBuildings = new[] { player.homeBase, player.magicTower, player.missileTower };
 		player.towerWizard = Add<TowerWizard>("TowerWizard", player.magicTower.transform);
 		player.towerWizard.towerMagician = Add<PackedSprite>("Magician", player.towerWizard.transform);
 		player.towerWizard.lightningSprites = new PackedSprite[0];
@@ -132,6 +278,182 @@ public abstract class GameTest : EngineTest
 		player.Initialize(side, color, selected, new LevelSetting());
 		PlayerManager.Current.GetAllPlayers().Add(player);
 		return player;
+	}
+}
+
+/// <summary>Living units: deploying, fighting, dying, harvesting and shooting, spawned from the
+/// players' queues through GameManager as the HUD and the AI do.</summary>
+public class UnitTests : GameTest
+{
+	[Fact]
+	public void QueuedUnitsDeployAtTheSpawnZoneAndWalkTowardTheEnemy()
+	{
+		Match();
+		Assert.True(GameManager.Current.AddUnitToSpawnQueue(right, UnitType.Footman));
+		Assert.True(GameManager.Current.AddUnitToSpawnQueue(right, UnitType.Footman));
+		List<LivingUnit> spawned = Listen<LivingUnit, Player>("NotifyUnitSpawned");
+
+		GameManager.Current.SpawnQueuedUnits(right, new Vector3(3f, 0f, 1f));
+		List<LivingUnit> units = UnitManager.Current.GetSpawnedUnitsForPlayer(right);
+		Assert.Equal(units, spawned);
+		Assert.Equal(2, units.Count);
+		Assert.Equal(0, UnitManager.Current.GetUnitsSpawnQueueSizeForPlayer(right));
+		Assert.All(units, u => Assert.InRange(Vector3.Distance(u.transform.position, new Vector3(3f, 0f, 1f)), 0f, 0.5f));
+		Assert.True(Vector3.Distance(units[0].transform.position, units[1].transform.position) > 0.3f);
+		EngineDriver.RunFrames(120);
+
+		Assert.All(units, u => Assert.True(u.stateManager.IsInState<LookingForPOI>()));
+		Assert.All(units, u => Assert.InRange(u.transform.position.x, 0.5f, 2.2f));
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void FootmenFightUntilOneDiesAndIsGivenBackToItsPool()
+	{
+		Match();
+		LivingUnit blue = Spawn(right, new Vector3(1f, 0f, 0f), UnitType.Footman)[0];
+		LivingUnit red = Spawn(left, new Vector3(-1f, 0f, 0f), UnitType.Footman)[0];
+		List<UnitBase> died = Listen<UnitBase, UnitBase>("NotifyUnitDied");
+		EngineDriver.RunFrames(120);
+		Assert.True(blue.stateManager.IsInState<AttackingEnemy>());
+		Assert.Same(red, blue.targetUnit);
+		Assert.True(red.CurrentHealth < red.MaxHealth || blue.CurrentHealth < blue.MaxHealth);
+
+		RunUntil(() => died.Count > 0 && !died[0].gameObject.activeSelf);
+
+		LivingUnit dead = (LivingUnit)died[0];
+		Assert.Equal(0f, dead.CurrentHealth);
+		Assert.Empty(UnitManager.Current.GetSpawnedUnitsForPlayer(dead.ownedByPlayer));
+		Assert.True(dead.IsDespawned);
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void PeasantHarvestsATreeAndBringsTheLoadHome()
+	{
+		Match();
+		Resource tree = Tree(new Vector3(2f, 0f, 0f), 100f);
+		tree.Show();
+		LivingUnit peasant = Spawn(right, new Vector3(3f, 0f, 0f), UnitType.Peasant)[0];
+		var returned = new List<float>();
+		Callback<HarvestUnit> onReturned = unit => returned.Add(unit.ResourceCurrentCarryAmount);
+		Messenger<HarvestUnit>.AddListener("NotifyHarvestUnitReturnedToBase", onReturned);
+
+		RunUntil(() => returned.Count > 0);
+		Messenger<HarvestUnit>.RemoveListener("NotifyHarvestUnitReturnedToBase", onReturned);
+
+		// The settings' carry cap (3), chopped from the tree and carried to the home base.
+		Assert.Equal(new[] { 3f }, returned);
+		Assert.Equal(97f, tree.availableJuice);
+		Assert.InRange(peasant.transform.position.x, 5f, 6f);
+		RunUntil(() => !peasant.gameObject.activeSelf);
+		Assert.Empty(UnitManager.Current.GetSpawnedUnitsForPlayer(right));
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void ArcherShootsArrowsThatHurtItsTarget()
+	{
+		Match();
+		LivingUnit archer = Spawn(right, new Vector3(2f, 0f, 0f), UnitType.Archer)[0];
+		LivingUnit footman = Spawn(left, new Vector3(-0.5f, 0f, 0f), UnitType.Footman)[0];
+		footman.stateManager.GoToState<Idle>();
+
+		RunUntil(() => ProjectileManager.Current.GetComponentInChildren<Projectile>() != null);
+		Assert.Equal(footman.MaxHealth, footman.CurrentHealth);
+		Assert.True(archer.stateManager.IsInState<AttackingEnemy>());
+		RunUntil(() => footman.CurrentHealth < footman.MaxHealth);
+
+		Assert.InRange(footman.MaxHealth - footman.CurrentHealth, 3f, 6f);
+		Assert.Empty(EngineDriver.Errors);
+	}
+}
+
+/// <summary>Buffs and debuffs on living units.</summary>
+public class BuffTests : GameTest
+{
+	[Fact]
+	public void FrostballSlowsItsTargetForFiveSeconds()
+	{
+		Match();
+		LivingUnit footman = Spawn(left, new Vector3(-2f, 0f, 0f), UnitType.Footman)[0];
+		NavMeshAgent agent = footman.GetComponent<NavMeshAgent>();
+		float speed = agent.speed;
+		FrostballAttack frostball = Add<FrostballAttack>("Frostball");
+
+		frostball.Damage(null, footman, 0f, 1f, false, footman.attackZones[0]);
+		Assert.Equal(speed / 2f, agent.speed);
+		Assert.Equal(footman.MaxHealth - 1f, footman.CurrentHealth);
+		EngineDriver.RunFrames(240);
+		Assert.Equal(speed / 2f, agent.speed);
+		EngineDriver.RunFrames(180);
+
+		Assert.Equal(speed, agent.speed);
+	}
+}
+
+/// <summary>Chests: dropped from the sky as ResourceManager does, opened and put away.</summary>
+public class ChestTests : GameTest
+{
+	static ChestUnit DropChest(Vector3 at)
+	{
+		// The falling sound's clip, as loading the level scene loads it (the data has no clip).
+		foreach (SoundCategory category in SoundManager.Current.soundCategories)
+		{
+			foreach (SoundFile sound in category.sounds)
+			{
+				if (sound.soundName == GameSounds.ChestFalling)
+				{
+					sound.soundFile = new AudioClip { length = 1f };
+				}
+			}
+		}
+		ChestUnit chest = InstantiateUtility.Instantiate<ChestUnit>(ResourceManager.Current.chestUnitPrefab, true);
+		chest.InitializeChestUnit(ChestType.Gold, at);
+		return chest;
+	}
+
+	[Fact]
+	public void FootmanPicksUpALandedChestWhichIsThenPutAway()
+	{
+		Match();
+		ChestUnit chest = DropChest(new Vector3(1f, 0f, 1f));
+		LivingUnit footman = Spawn(right, new Vector3(2.5f, 0f, 1f), UnitType.Footman)[0];
+		footman.stateManager.GoToState<Idle>();
+		List<ChestUnit> got = Listen<ChestUnit, UnitBase>("NotifyPlayerGotChest");
+		EngineDriver.RunFrames(100);
+		Assert.True(chest.IsFalling);
+		EngineDriver.RunFrames(100);
+		Assert.False(chest.IsFalling);
+
+		footman.stateManager.GoToState<LookingForPOI>();
+		RunUntil(() => got.Count > 0);
+		Assert.True(footman.stateManager.IsInState<GoToChest>() || footman.stateManager.IsInState<LookingForPOI>());
+		Assert.True(Vector3.Distance(footman.transform.position, new Vector3(1f, 0f, 1f)) < 0.5f);
+		RunUntil(() => !chest.gameObject.activeSelf);
+
+		Assert.Equal(new[] { chest }, got);
+		Assert.True(chest.IsKilled);
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void ChestBrokenOpenIsPutAwayAfterItsBreakAnimation()
+	{
+		Match();
+		ChestUnit chest = DropChest(new Vector3(1f, 0f, 1f));
+		LivingUnit footman = Spawn(right, new Vector3(4f, 0f, 1f), UnitType.Footman)[0];
+		footman.stateManager.GoToState<Idle>();
+		EngineDriver.RunFrames(200);
+
+		// No game code reaches this today: chests ignore Damage, so nothing kills one.
+		chest.Kill(footman);
+		Assert.True(chest.IsKilled);
+		EngineDriver.RunFrames(100);
+		Assert.True(chest.gameObject.activeSelf);
+		EngineDriver.RunFrames(120);
+
+		Assert.False(chest.gameObject.activeSelf);
 	}
 }
 
@@ -231,18 +553,16 @@ public class SpawnQueueTests : GameTest
 {
 	Player player;
 
-	void Match()
+	void Setup()
 	{
-		Level();
-		player = Player(PlayerSide.Right, PlayerColor.Blue, UnitType.Peasant, UnitType.Footman);
-		Player(PlayerSide.Left, PlayerColor.Red, UnitType.Peasant);
-		UnitManager.Current.Initialize();
+		Match(UnitType.Peasant, UnitType.Footman);
+		player = right;
 	}
 
 	[Fact]
 	public void QueueingPaysTheBuildCostAndClearingRefundsIt()
 	{
-		Match();
+		Setup();
 		List<UnitType> queued = new List<UnitType>();
 		Callback<UnitType, Player> onQueued = (type, p) => queued.Add(type);
 		Messenger<UnitType, Player>.AddListener("NotifyUnitAddedToSpawnQueue", onQueued);
@@ -264,7 +584,7 @@ public class SpawnQueueTests : GameTest
 	[Fact]
 	public void QueueRefusesAtTheCapOrWithoutMoneyOrForAnUnselectedType()
 	{
-		Match();
+		Setup();
 		UnitManager.Current.OverrideUnitCap(1);
 		Assert.True(GameManager.Current.AddUnitToSpawnQueue(player, UnitType.Peasant));
 		float afterOne = player.Resources;
@@ -284,7 +604,7 @@ public class SpawnQueueTests : GameTest
 	public void DestroyAllUnitsWorksBeforeAnyUnitWasSpawned()
 	{
 		// RestartGame early in a match ends with StopGame(true) → DestroyAllUnits.
-		Match();
+		Setup();
 
 		UnitManager.Current.DestroyAllUnits();
 
@@ -392,21 +712,6 @@ public class ProjectileTests : GameTest
 /// <summary>Trees: juice drawn by harvesters and lock zones closing trees to a side.</summary>
 public class TreeTests : GameTest
 {
-	static Resource Tree(Vector3 position)
-	{
-		GameObject g = new GameObject("Tree");
-		g.SetActive(false);
-		g.transform.position = position;
-		Resource tree = g.AddComponent<Resource>();
-		tree.sprite = Add<PackedSprite>("Sprite", g.transform);
-		tree.stumpSprite = Add<PackedSprite>("Stump", g.transform);
-		tree.treeBody = tree.sprite.transform;
-		tree.depthCalculationPoint = g.transform;
-		g.SetActive(true);
-		tree.Initialize(5f, ResourceSize.Small, false, PlayerSide.Both);
-		return tree;
-	}
-
 	[Fact]
 	public void HarvestDrawsJuiceFromTheTree()
 	{

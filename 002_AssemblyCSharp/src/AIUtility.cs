@@ -721,9 +721,8 @@ public static class AIUtility
 	}
 
 	/// <summary>
-	/// Returns Peasant when nothing is selected. With two or more choices it loops until a
-	/// non-peasant is drawn (and non-Demolition if excluded), so it never ends if no such choice
-	/// exists.
+	/// Returns Peasant when nothing is selected. With two or more choices it draws among the
+	/// non-peasants (and non-Demolition if excluded), or returns Peasant if there is none.
 	/// </summary>
 	public static UnitType GetRandomCombatUnitForPlayer(Player player, bool exludeDemo)
 	{
@@ -738,25 +737,17 @@ public static class AIUtility
 				}
 				return player.SelectedUnits[0].unitType;
 			}
-			bool flag = true;
-			while (flag)
+			List<UnitType> choices = new List<UnitType>();
+			foreach (SelectedUnit selectedUnit in player.SelectedUnits)
 			{
-				result = player.SelectedUnits[UnityEngine.Random.Range(0, player.SelectedUnits.Count)].unitType;
-				if (result == UnitType.Peasant)
+				if (selectedUnit.unitType != UnitType.Peasant && !(exludeDemo && selectedUnit.unitType == UnitType.Demolition))
 				{
-					continue;
+					choices.Add(selectedUnit.unitType);
 				}
-				if (exludeDemo)
-				{
-					if (result != UnitType.Demolition)
-					{
-						flag = false;
-					}
-				}
-				else
-				{
-					flag = false;
-				}
+			}
+			if (choices.Count > 0)
+			{
+				result = choices[UnityEngine.Random.Range(0, choices.Count)];
 			}
 		}
 		return result;

@@ -150,6 +150,9 @@ public class ChestUnit : UnitBase
         {
             if (activatedByUnit != null)
             {
+                // Stops pending delayed actions on this chest, such as the falling sound, before
+                // the delayed DestroyChest below is scheduled on it.
+                StopAllCoroutines();
                 if (attacked)
                 {
                     SoundManager.Current.Play(GameSounds.ChestBreak);
@@ -179,9 +182,6 @@ public class ChestUnit : UnitBase
                 PositionDepth();
                 GameAchievementsManager.Current.UnitCollectedChest(activatedByUnit);
                 Messenger<ChestUnit, UnitBase>.Invoke("NotifyPlayerGotChest", this, activatedByUnit);
-                // Stops pending delayed actions on this chest, such as the falling sound; this
-                // runs after the delayed DestroyChest is scheduled.
-                StopAllCoroutines();
             }
 
             base.Kill(activatedByUnit);

@@ -64,6 +64,7 @@ public class GameAchievements : IGameAchievements {
 		achList.Add(CreateAchivement (Fire500Missiles, 500, Fire500Missiles, "GPGS_ACHIEVEMENT_ID_41"));
 
 		achList.Add(CreateAchivement(CompleteTutorial, 1, CompleteTutorial, "GPGS_ACHIEVEMENT_ID_42"));
+		achList.Add(CreateAchivement(WatchReplay, 1, WatchReplay, "GPGS_ACHIEVEMENT_ID_43"));
 
 		return achList.ToArray();
 

@@ -293,6 +293,7 @@ public class GameServicesManager : MonoBehaviour
 			);
 			
 			// Start processing!
+			_syncInProgress = true;
 			syncOperation.StartProcessing();
 		}
 		else
@@ -546,8 +547,10 @@ public class GameServicesManager : MonoBehaviour
 			delegate(IGameServiceManager currentGameService, AsyncListOperation<IGameServiceManager> asyncListOperation)
 			{
 				bool changesMade = false;
-				AsyncParallelListOperation<Achievement> syncOutAchievementOperation = new AsyncParallelListOperation<Achievement>(_achievements,
-					delegate(Achievement currentAchievement, AsyncParallelListOperation<Achievement> asyncListOperation2)
+				// One achievement at a time: the service's replies come on shared events, so a reply
+				// would otherwise complete every request waiting at that moment.
+				AsyncListOperation<Achievement> syncOutAchievementOperation = new AsyncListOperation<Achievement>(_achievements,
+					delegate(Achievement currentAchievement, AsyncListOperation<Achievement> asyncListOperation2)
 					{
 						_DebugLog("ZZZZZZ ACHIEVEMENT SYNC STATE:" + currentAchievement._Debug_GetAchievementInfo());
 							
@@ -572,32 +575,29 @@ public class GameServicesManager : MonoBehaviour
 										{
 											_DebugLog("@@@@@@@@@@ Sync for achievement: " + currentAchievement._Debug_GetAchievementInfo() + " was successful, setting synced to true!");
 											currentAchievement.SetSyncInfo(currentGameService.GameService, GameServicesSyncState.Synced, System.DateTime.UtcNow);
+											currentAchievement.ResetUnreportedAccumulatedIncrementSteps(currentGameService.GameService);
 											changesMade = true;
 										}
 										else
 											_DebugLog("@@@@@@@@@@  Sync for achievement: " + currentAchievement._Debug_GetAchievementInfo() + " failed... reson: " + result.statusDescription);
 									
-										currentAchievement.ResetUnreportedAccumulatedIncrementSteps(currentGameService.GameService);
-									
-										// The parallel list operation needs every item to call
-										// ProcessingFinished, on success and failure alike, or the
-										// per-service finish never runs.
-										asyncListOperation2.ProcessingFinished(currentAchievement);
+										// Every item must call ProcessNext, on success and failure
+										// alike, or the per-service finish never runs.
+										asyncListOperation2.ProcessNext();
 									}
 								);
 							}
 							else
 							{
-								// Reports completion for this item even though nothing is sent, so
-								// the parallel operation can finish.
-								asyncListOperation2.ProcessingFinished(currentAchievement);
+								// Moves on even though nothing is sent, so the operation can finish.
+								asyncListOperation2.ProcessNext();
 								_DebugLog("Achievement have no progress, nothing to report!");
 							}
 						}
 						else
 						{
 							_DebugLog("@@@@@@@@@@ Achievement " + currentAchievement._Debug_GetAchievementInfo() + " already in sync!");
-							asyncListOperation2.ProcessingFinished(currentAchievement);
+							asyncListOperation2.ProcessNext();
 						}
 					},
 					delegate

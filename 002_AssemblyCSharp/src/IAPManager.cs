@@ -415,6 +415,8 @@ public class AndroidIAPPlatformManager : IIAPPlatformManager {
 							} else {
 								asyncListOperation.ProcessNext();
 							}
+						} else {
+							asyncListOperation.ProcessNext();
 						}
 					},
 					() => {

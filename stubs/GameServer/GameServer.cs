@@ -53,8 +53,11 @@ public class GameServer
 	{
 		while (true)
 		{
-			try { Answer(_listener.GetContext()); }
-			catch (Exception) when (!_listener.IsListening) { return; } // the listener was stopped
+			HttpListenerContext context;
+			try { context = _listener.GetContext(); }
+			catch (Exception) { return; } // the listener was stopped
+			try { Answer(context); }
+			catch (Exception) { } // the client or the listener went away mid-answer
 		}
 	}
 

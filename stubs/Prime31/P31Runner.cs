@@ -1,6 +1,7 @@
 // Stand-in for the native side of the Prime31 plug-ins: answers their calls on a later frame and holds their in-memory state.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 internal class P31Runner : MonoBehaviour
@@ -34,6 +35,15 @@ internal class P31Runner : MonoBehaviour
 	internal static void Later(Action answer)
 	{
 		Current._pending.Add(new KeyValuePair<int, Action>(Time.frameCount, answer));
+	}
+
+	// The world is reset (a new start of the app), so the plug-ins forget who listened to their events.
+	void OnDestroy()
+	{
+		foreach (Type manager in new[] { typeof(GoogleIABManager), typeof(GPGManager), typeof(FacebookManager), typeof(FlurryAndroidManager), typeof(EtceteraAndroidManager) })
+			foreach (FieldInfo field in manager.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+				if (typeof(Delegate).IsAssignableFrom(field.FieldType))
+					field.SetValue(null, null);
 	}
 
 	void Update()
