@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -11,6 +12,8 @@ using Xunit;
 public abstract class BootedDataTest : EngineTest
 {
 	GameServer _server;
+
+	protected GameServer Server { get { return _server; } }
 
 	protected static CastleRaidPlayerProfile Profile { get { return AppManager.Current.currentPlayerProfile; } }
 
@@ -658,5 +661,242 @@ public class TimingTests : EngineTest
 		watch.Stop();
 
 		Assert.Equal(6f, watch.LastClockedTime, 3);
+	}
+}
+
+// D. Challenge picker screen
+public class ChallengePickerTests : BootedDataTest
+{
+	static T Part<T>(Transform parent, string name) where T : Component
+	{
+		GameObject child = new GameObject(name);
+		child.transform.parent = parent;
+		return child.AddComponent<T>();
+	}
+
+	static Transform Point(Transform parent, string name)
+	{
+		Transform point = new GameObject(name).transform;
+		point.parent = parent;
+		return point;
+	}
+
+	/// <summary>The Menu scene's screen manager with its main screen, and the challenge picker with
+	/// its card prefab and one card position per mode, as the scene holds them.</summary>
+	static ChallengeModeScreen CreateMenu()
+	{
+		Transform root = new GameObject("Menu").transform;
+		root.gameObject.SetActive(false);
+		IglooSceneManager igloo = Part<IglooSceneManager>(root, "Scene Manager");
+		igloo.preloadedMaterials = new Material[0];
+		igloo.preloadedFontMaterials = new Material[0];
+		igloo.mainCamera = Part<Camera>(root, "Main Camera");
+		igloo.hudCamera = Part<Camera>(root, "Hud Camera");
+		MenuScreenManager menu = Part<MenuScreenManager>(root, "Menu Screen Manager");
+		menu.transitionUIBlocker = Part<BoxCollider>(root, "Blocker").transform;
+		menu.woodBg = Part<PackedSprite>(root, "Wood").transform;
+		menu.moneyBarAnimateItIn = Part<AnimateItIn>(root, "Money Bar");
+		MainScreen main = menu.mainScreen = Part<MainScreen>(root, "Main Screen");
+		Transform m = main.transform;
+		main.singlePlayerButton = Part<UIActionBtn>(m, "Single");
+		main.multiPlayerButton = Part<UIActionBtn>(m, "Multi");
+		main.optionsButton = Part<UIActionBtn>(m, "Options");
+		main.logoAnimate = Part<AnimateItIn>(m, "Logo");
+		main.mainMenuBarAnimate = Part<AnimateItIn>(m, "Bar");
+		main.facebookButtonFade = Part<FadeItIn>(m, "Facebook");
+		main.twitterButtonFade = Part<FadeItIn>(m, "Twitter");
+		main.gameCenterButtonFade = Part<FadeItIn>(m, "Game Center");
+		main.leaderboardButtonFade = Part<FadeItIn>(m, "Leaderboards");
+		main.achievementButtonFade = Part<FadeItIn>(m, "Achievements");
+		main.everyplayButtonFade = Part<FadeItIn>(m, "Everyplay");
+
+		GameObject card = EngineDriver.CreatePrefab("Challenge Card");
+		ChallengeCard c = card.AddComponent<ChallengeCard>();
+		c.colorFlareBg = Part<PackedSprite>(card.transform, "Flare");
+		c.challengeShot = Part<PackedSprite>(card.transform, "Shot");
+		c.leftWreath = Part<PackedSprite>(card.transform, "Left Wreath");
+		c.rightWreath = Part<PackedSprite>(card.transform, "Right Wreath");
+		c.challengeName = Part<CurvedText>(card.transform, "Name");
+		c.challengeDescription = Part<SpriteText>(card.transform, "Description");
+		c.selectChallengeModeButton = Part<UIActionBtn>(card.transform, "Select");
+		ChallengeModeScreen picker = menu.challengeModeScreen = Part<ChallengeModeScreen>(root, "Challenge Screen");
+		picker.transform.position = new Vector3(40f, 0f, 0f);
+		picker.topAnimateIn = Part<AnimateItIn>(picker.transform, "Top");
+		picker.bottomAnimateIn = Part<AnimateItIn>(picker.transform, "Bottom");
+		UIActionBtn back = Part<UIActionBtn>(picker.transform, "Back");
+		back.scriptWithMethodToInvoke = picker;
+		back.methodToInvoke = "GoBack";
+		picker.challengeCardPrefab = card;
+		picker.challengeCardPositions = new[] { ChallengeMode.None, ChallengeMode.TimeChallenge, ChallengeMode.UnitChallenge }
+			.Select(mode => new ChallengeCardPosition { challengeMode = mode, position = Point(picker.transform, mode + " Position") }).ToArray();
+		root.gameObject.SetActive(true);
+		EngineDriver.RunFrames(2);
+		return picker;
+	}
+
+	static ChallengeCard CardAt(ChallengeModeScreen picker, int index)
+	{
+		return picker.challengeCardPositions[index].position.GetComponentInChildren<ChallengeCard>();
+	}
+
+	static void Tap(UIButton button)
+	{
+		button.OnInput(new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP });
+		EngineDriver.RunFrames(30);
+	}
+
+	[Fact]
+	public void PickerShowsACardPerModeAndAPressReportsTheModeToTheLatestCallerAndGoesBack()
+	{
+		BootGame();
+		AppManager.Current.currentLevel = Level.Level1;
+		ChallengeModeScreen picker = CreateMenu();
+		List<string> picked = new List<string>();
+		MenuScreenManager.Current.OpenChallengeModeScreen(mode => picked.Add("first " + mode));
+		MenuScreenManager.Current.GoBackToPreviousMenuScreen(2);
+		EngineDriver.RunFrames(30);
+		MenuScreenManager.Current.OpenChallengeModeScreen(mode => picked.Add("second " + mode));
+		EngineDriver.Frame();
+
+		Assert.Equal(picker.endPosiiton, picker.transform.position);
+		ChallengeCard time = CardAt(picker, 1);
+		Assert.Single(picker.challengeCardPositions[1].position.GetComponentsInChildren<ChallengeCard>());
+		Assert.Equal("Time", time.challengeName.text);
+		Assert.Equal("Win the battle within 05:00.", time.challengeDescription.Text);
+		Assert.True(CardAt(picker, 0).leftWreath.IsHidden());
+
+		Tap(time.selectChallengeModeButton);
+		Assert.Equal(new[] { "second TimeChallenge" }, picked);
+		Assert.Equal(new Vector3(40f, 0f, 0f), picker.transform.position);
+	}
+
+	[Fact]
+	public void BackButtonTracksTheCloseAndGoesBack()
+	{
+		BootGame();
+		ChallengeModeScreen picker = CreateMenu();
+		MenuScreenManager.Current.OpenChallengeModeScreen(mode => Assert.Fail("picked"));
+		EngineDriver.Frame();
+
+		Tap(picker.transform.Find("Back").GetComponent<UIActionBtn>());
+
+		Assert.Equal(new Vector3(40f, 0f, 0f), picker.transform.position);
+		RunUntil(() => Server.Tracked.Any(body => body.Contains("CloseButton") && body.Contains("ChallengeModeScreen")));
+	}
+}
+
+// E. Statistics tab of the game-over screen
+public class StatisticsTabTests : BootedDataTest
+{
+	[Fact]
+	public void TabListsTheStatsOfTheBroughtUnitsWithAStarOnTheBetterSide()
+	{
+		BootGame();
+		AppManager app = AppManager.Current;
+		app.LeftPlayerSelectedUnits = app.GetSelectedUnitsListWithNoUpgradesBasedOnUnitTypes(new[] { UnitType.Peasant, UnitType.Footman });
+		app.RightPlayerSelectedUnits = app.GetSelectedUnitsListWithNoUpgradesBasedOnUnitTypes(new[] { UnitType.Peasant, UnitType.Archer });
+		StatsManager stats = new GameObject("Stats").AddComponent<StatsManager>();
+		stats.Initialize();
+		stats.IncreaseStatValue(GameStats.UnitsKilled, 3, "Right");
+		stats.IncreaseStatValue(GameStats.ResourcesHarvested, 12.9f, "Left");
+
+		GameObject row = EngineDriver.CreatePrefab("Stat Row");
+		StatisticsDisplayItem item = row.AddComponent<StatisticsDisplayItem>();
+		item.background = Part<PackedSprite>(row, "Background");
+		item.statNameLabel = Part<SpriteText>(row, "Name");
+		item.leftPlayerStatisticValueLabel = Part<SpriteText>(row, "Left");
+		item.rightPlayerStatisticValueLabel = Part<SpriteText>(row, "Right");
+		item.bestResultLeftStar = Part<PackedSprite>(row, "Left Star");
+		item.bestResultRightStar = Part<PackedSprite>(row, "Right Star");
+		GameObject tabObject = new GameObject("Statistics Tab");
+		StatisticsTab tab = tabObject.AddComponent<StatisticsTab>();
+		tab.statsScrollList = tabObject.AddComponent<VirtualizedScrollList>();
+		tab.statsScrollList.rowDisplayPrefab = row;
+		tab.statsScrollList.scrollList = tabObject.AddComponent<UIScrollList>();
+		EngineDriver.Frame();
+
+		tab.Initialize();
+		tab.Initialize();
+		EngineDriver.Frame();
+
+		StatisticsDisplayItem[] rows = tabObject.GetComponentsInChildren<StatisticsDisplayItem>();
+		Assert.Equal(new[] { "Units killed", "Resources gathered", "Peasants trained", "Footmen trained", "Archers trained", "Missile kills", "Ice Blast kills" },
+			rows.Select(r => r.statNameLabel.Text));
+		Assert.Equal(7, tab.statsScrollList.scrollList.Count);
+		Assert.Equal("3", rows[0].rightPlayerStatisticValueLabel.Text);
+		Assert.False(rows[0].bestResultRightStar.IsHidden());
+		Assert.True(rows[0].bestResultLeftStar.IsHidden());
+		Assert.Equal("12", rows[1].leftPlayerStatisticValueLabel.Text);
+		Assert.False(rows[1].bestResultLeftStar.IsHidden());
+		Assert.True(rows[2].bestResultLeftStar.IsHidden() && rows[2].bestResultRightStar.IsHidden());
+		Assert.False(rows[0].background.IsHidden());
+		Assert.True(rows[1].background.IsHidden());
+	}
+
+	static T Part<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject child = new GameObject(name);
+		child.transform.parent = parent.transform;
+		return child.AddComponent<T>();
+	}
+}
+
+// F. Terrain query
+public class TerrainTests : EngineTest
+{
+	const int Water = 1, Land = 2, Shore = 3, Bridge = 4, Lake = 5, LakeRest = 6;
+
+	static TileMapAtlasTileGroup Group(TileLandscapeType type, params TileMapAtlasTile[] tiles)
+	{
+		return new TileMapAtlasTileGroup { landscapeType = type, tiles = tiles };
+	}
+
+	/// <summary>A level's tile map: 4 x 2 tiles of 6 x 8.4 world units; the top layer (hills) is
+	/// checked before the ground layer.</summary>
+	static TileLevelLandscapeMetadata CreateMap()
+	{
+		GameObject level = new GameObject("Tile Map");
+		level.SetActive(false);
+		TileMapAtlas atlas = level.AddComponent<TileMapAtlas>();
+		atlas.tileGroups = new[]
+		{
+			Group(TileLandscapeType.Water, new TileMapAtlasTile { tileId = Water }, new TileMapAtlasTile { tileId = Lake, additionalTileIds = new[] { LakeRest } }),
+			Group(TileLandscapeType.Regular, new TileMapAtlasTile { tileId = Land }),
+			Group(TileLandscapeType.RegularPartiallyWater, new TileMapAtlasTile { tileId = Shore }),
+			Group(TileLandscapeType.RegularPartiallyTransparent, new TileMapAtlasTile { tileId = Bridge })
+		};
+		TileLayer hills = level.AddComponent<TileLayer>();
+		hills.layerSize = new Vector2(4f, 2f);
+		hills.tileIds = new[] { Bridge, Bridge, Shore, -1, -1, -1, -1, -1 };
+		TileLayer ground = level.AddComponent<TileLayer>();
+		ground.layerSize = new Vector2(4f, 2f);
+		ground.tileIds = new[] { Water, Land, Land, -1, Lake, LakeRest, Land, Land };
+		TileLevelLandscapeMetadata map = level.AddComponent<TileLevelLandscapeMetadata>();
+		map.tileLayers = new[] { hills, ground };
+		map.tileMapAtlas = atlas;
+		level.SetActive(true);
+		return map;
+	}
+
+	[Fact]
+	public void WaterIsFoundThroughTheLayersFromTheTileGroups()
+	{
+		CreateMap();
+		TileLevelLandscapeMetadata map = TileLevelLandscapeMetadata.Current;
+
+		// Row 1 (z > 0): a lake tile and its second slot, then land.
+		Assert.True(map.IsWaterAtWorldPosition(-9f, 4f));
+		Assert.True(map.IsWaterAtWorldPosition(-3f, 4f));
+		Assert.False(map.IsWaterAtWorldPosition(3f, 4f));
+		// Row 0: a bridge over water shows the water below only when partial water counts.
+		Assert.True(map.IsWaterAtWorldPosition(-9f, -4f));
+		Assert.False(map.IsWaterAtWorldPosition(-9f, -4f, false));
+		Assert.False(map.IsWaterAtWorldPosition(-3f, -4f));
+		// A shore tile on the hills decides before the land below it.
+		Assert.True(map.IsWaterAtWorldPosition(3f, -4f));
+		Assert.False(map.IsWaterAtWorldPosition(3f, -4f, false));
+		// No tile on any layer is dry.
+		Assert.False(map.IsWaterAtWorldPosition(9f, -4f));
+		Assert.Equal(TileLandscapeType.RegularPartiallyTransparent, map.GetLandscapeTypeAtWorldPosition(-3f, -4f));
 	}
 }

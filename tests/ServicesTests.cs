@@ -75,6 +75,36 @@ public class IAPTests : ServicesTest
 		Assert.True(status.success);
 		Assert.Empty(status.successfullyRestoredIAPIds);
 	}
+
+	[Fact]
+	public void Lock_shows_its_locked_parts_and_the_products_name()
+	{
+		GameObject widget = new GameObject("Lock");
+		widget.SetActive(false);
+		IAPLock iapLock = widget.AddComponent<IAPLock>();
+		PackedSprite chain = new GameObject("Chain").AddComponent<PackedSprite>();
+		PackedSprite open = new GameObject("Open").AddComponent<PackedSprite>();
+		UIActionBtn buy = new GameObject("Buy").AddComponent<UIActionBtn>();
+		UIActionBtn play = new GameObject("Play").AddComponent<UIActionBtn>();
+		SpriteText name = new GameObject("Name").AddComponent<SpriteText>();
+		iapLock.visibleSpritesWhenLocked = new[] { chain };
+		iapLock.visibleSpritesWhenUnlocked = new[] { open };
+		iapLock.visibleButtonsWhenLocked = new[] { buy };
+		iapLock.visibleButtonsWhenUnlocked = new[] { play };
+		iapLock.visibleSpriteTextsWhenLocked = iapLock.visibleSpriteTextsWhenUnlocked = new SpriteText[0];
+		iapLock.iapLabelsToUpdate = new[] { name, new GameObject("Price").AddComponent<SpriteText>() };
+		iapLock.iapProductId = Unlock;
+		widget.SetActive(true);
+		EngineDriver.Frame();
+
+		Assert.True(iapLock.IsLocked);
+		Assert.Equal(1f, chain.color.a);
+		Assert.Equal(0f, open.color.a);
+		Assert.True(buy.controlIsEnabled);
+		Assert.False(play.controlIsEnabled);
+		Assert.Equal(-10f, play.transform.localPosition.y);
+		Assert.Equal(IAPManager.Current.GetIAPFromProductIdentifier(Unlock).displayName, name.Text);
+	}
 }
 
 public class GameServicesTests : ServicesTest
@@ -266,17 +296,33 @@ public class AccountTests : ServicesTest
 		Assert.False(notifications.IsSubscribedToNotification("EnergyFull"));
 	}
 
-	static BribetiaTransactionManager Transactions()
+	static BribetiaTransactionManager Transactions(int batchSize = 10, long lastSyncTime = 0L)
 	{
 		BribetiaTransactionManager transactions = new GameObject("Transactions").AddComponent<BribetiaTransactionManager>();
-		transactions.Initialize(10, "player-7", "/batch", () => 0L, (data, type) => MatchScore.CreateFromHashtable(data));
+		transactions.Initialize(batchSize, "player-7", "/batch", () => lastSyncTime, (data, type) => MatchScore.CreateFromHashtable(data));
 		return transactions;
+	}
+
+	static bool Keep(ref IHashable added, ref IHashable stored, string type, out bool isNew, out bool store)
+	{
+		isNew = false;
+		store = true;
+		return false;
+	}
+
+	static BribetiaHTTPError Config()
+	{
+		bool done = false;
+		BribetiaHTTPError error = null;
+		GameBribetiaManager.Current.GetConfig((e, o) => { error = e; done = true; });
+		RunUntil(() => done);
+		return error;
 	}
 
 	[Fact]
 	public void Match_results_wait_over_a_restart_until_they_are_sent()
 	{
-		Transactions().Register(new MatchScore("castleraid2.level1.normal", 1234), TransactionType.SCORE_KEY, (ref IHashable added, ref IHashable stored, string type, out bool isNew, out bool store) => { isNew = false; store = true; return false; });
+		Transactions().Register(new MatchScore("castleraid2.level1.normal", 1234), TransactionType.SCORE_KEY, Keep);
 
 		Restart();
 		List<MatchScore> waiting = Transactions().GetUnsyncedTransactionsDataObjects<MatchScore>(TransactionType.SCORE_KEY);
@@ -284,5 +330,181 @@ public class AccountTests : ServicesTest
 		Assert.Single(waiting);
 		Assert.Equal("castleraid2.level1.normal", waiting[0].key);
 		Assert.Equal(1234, waiting[0].score);
+	}
+
+	[Fact]
+	public void Match_results_go_to_the_server_in_batches_of_the_set_size()
+	{
+		BribetiaTransactionManager transactions = Transactions(2, long.MaxValue);
+		foreach (int level in new[] { 1, 2, 3 })
+			transactions.Register(new MatchScore("castleraid2.level" + level + ".normal", level * 100), TransactionType.SCORE_KEY, Keep);
+		int batches = 0;
+		Callback onSynced = () => batches++;
+		Messenger.AddListener(BribetiaTransactionManager.BatchSyncedMessage, onSynced);
+		try
+		{
+			// The manager sends what waits every 5 seconds.
+			RunSeconds(5f);
+			RunUntil(() => batches == 1);
+			Assert.Single(transactions.GetUnsyncedTransactionsDataObjects<MatchScore>(TransactionType.SCORE_KEY));
+			RunSeconds(5f);
+			RunUntil(() => batches == 2);
+		}
+		finally
+		{
+			Messenger.RemoveListener(BribetiaTransactionManager.BatchSyncedMessage, onSynced);
+		}
+
+		Assert.Empty(transactions.GetUnsyncedTransactionsDataObjects<MatchScore>(TransactionType.SCORE_KEY));
+		string[] sent = server.Requests.Where(r => r.StartsWith("POST /batch")).ToArray();
+		Assert.Equal(2, sent.Length);
+		Assert.Contains("castleraid2.level2.normal", sent[0]);
+		Assert.Contains("castleraid2.level3.normal", sent[1]);
+	}
+
+	[Fact]
+	public void Device_token_reaches_the_server_once_the_cached_login_is_back()
+	{
+		EncryptedPlayerPrefs.SetString(BribetiaManager.CACHED_AUTHENTICATION_TOKEN_KEY, "token-1");
+		GameObject backend = new GameObject("Backend");
+		backend.AddComponent<FacebookAuthenticationManager>();
+		BribetiaManager manager = backend.AddComponent<BribetiaManager>();
+		backend.AddComponent<BribetiaPushNotificationsManager>();
+		// The native plug-in hands the device token over by message.
+		backend.SendMessage("OnRemoteRegistrationDidSucceed", "device-7", SendMessageOptions.RequireReceiver);
+
+		manager.Initialize(new[] { "email" }, new[] { "publish_actions" }, "friends", false);
+		RunUntil(() => server.Requests.Any(r => r.StartsWith("POST /devicetokens")));
+
+		Assert.True(manager.IsLoggedIn);
+		Assert.Contains("device-7", server.Requests.First(r => r.StartsWith("POST /devicetokens")));
+	}
+
+	[Fact]
+	public void Signed_answers_keep_the_session_and_a_not_logged_in_answer_ends_it()
+	{
+		BribetiaAuthManager session = BribetiaAuthManager.Current;
+		Assert.True(session.IsLoggedIn);
+		Assert.True(session.IsConnected);
+		bool loggedOut = false;
+		Callback onLoggedOut = () => loggedOut = true;
+		Messenger.AddListener("NotifyLoggedOut", onLoggedOut);
+		server.ErrorCode = 1;
+		try
+		{
+			Assert.Equal("NotLoggedIn", Config().type);
+		}
+		finally
+		{
+			Messenger.RemoveListener("NotifyLoggedOut", onLoggedOut);
+		}
+
+		Assert.False(session.IsLoggedIn);
+		Assert.True(loggedOut);
+	}
+
+	[Fact]
+	public void An_answer_signed_with_another_secret_is_refused()
+	{
+		server.Secret = "someone else";
+
+		Assert.Equal("bad or no signature from bribetia", Config().message);
+	}
+
+	[Fact]
+	public void Offline_requests_fail_at_once_without_reaching_the_server()
+	{
+		int before = server.Requests.Count;
+		EngineDriver.InternetReachability = NetworkReachability.NotReachable;
+
+		Assert.Equal(BribetiaHTTPError.Type.InternetNotReachable, Config().type);
+		Assert.False(BribetiaAuthManager.Current.IsConnected);
+		Assert.Equal(before, server.Requests.Count);
+	}
+
+	[Fact]
+	public void Undecodable_config_answer_is_reported_as_a_failed_reload()
+	{
+		string bad = Path.Combine(stateFolder, "bad-config.json");
+		File.WriteAllText(bad, "{ not json");
+		server.PatchFilePath = bad;
+		bool? reloaded = null;
+
+		CRGameSettingsManager.Current.LoadSettingsFromSR(ok => reloaded = ok);
+		RunUntil(() => reloaded != null);
+
+		Assert.False(reloaded);
+		Assert.Equal("2", CRGameSettingsManager.Current.GetActiveGameSettings().configVersion);
+	}
+}
+
+public class ReviewTests : ServicesTest
+{
+	[Fact]
+	public void Review_prompt_opens_the_store_page_or_stops_asking_for_good()
+	{
+		AskForReview review = AppManager.Current.askForReview;
+		review.askAfterNumberOfTimes = 1;
+		review.androidPackageId = "com.example.game";
+
+		Assert.True(AppManager.Current.TryToShowAskForReview());
+		Assert.Equal(new[] { "Yes, rate it!", "Don't ask again" }, EtceteraAndroid.TestAlerts.Last().Skip(2));
+		EtceteraAndroid.TestPressAlertButton("Yes, rate it!");
+		Assert.Contains("https://play.google.com/store/apps/details?id=com.example.game&reviewId=0", EngineDriver.OpenedUrls);
+
+		EtceteraAndroid.TestPressAlertButton("Don't ask again");
+		Restart();
+		// One try is counted already: without the choice the second try would ask.
+		AppManager.Current.askForReview.askAfterNumberOfTimes = 2;
+		Assert.False(AppManager.Current.TryToShowAskForReview());
+	}
+}
+
+public class ExpansionFileTests : EngineTest
+{
+	[Fact]
+	public void Boot_scene_finds_the_expansion_file_and_loads_Init()
+	{
+		GameObject scene = new GameObject("OBB Downloader");
+		scene.SetActive(false);
+		OBBDownloader downloader = scene.AddComponent<OBBDownloader>();
+		downloader.obbScreen = new GameObject("Screen");
+		downloader.obbText = new GameObject("Text");
+		downloader.obbStorageNotAvailableText = new GameObject("No Storage");
+		downloader.obbLoadingText = new GameObject("Loading");
+		downloader.downloadOBBButton = new GameObject("Download").AddComponent<UIButton>();
+		downloader.mediumTexture = new Texture2D(4, 4);
+		downloader.material = new Material((Shader)null);
+		downloader.sprites = new SpriteRoot[0];
+		scene.SetActive(true);
+
+		EngineDriver.Frame();
+
+		Assert.False(downloader.obbScreen.activeSelf);
+		Assert.Same(downloader.mediumTexture, downloader.material.mainTexture);
+		Assert.Equal("Init", Application.loadedLevelName);
+	}
+}
+
+public class MatchStatsTests : GameTest
+{
+	[Fact]
+	public void Trained_units_and_kills_count_for_their_side()
+	{
+		Match();
+		StatsManager stats = new GameObject("StatsManager").AddComponent<StatsManager>();
+		stats.Initialize();
+		new GameObject("RegisterStatManager").AddComponent<RegisterStatManager>();
+
+		List<LivingUnit> blue = Spawn(right, new Vector3(3f, 0f, 1f), UnitType.Peasant, UnitType.Footman, UnitType.Footman);
+		List<LivingUnit> red = Spawn(left, new Vector3(-3f, 0f, 1f), UnitType.Archer);
+		red[0].Damage(10000f, 0f, false, blue[1], null);
+		EngineDriver.Frame();
+
+		Assert.Equal(1, stats.GetStatIntValue(GameStats.PeasantsBuilt, -1, "Right"));
+		Assert.Equal(2, stats.GetStatIntValue(GameStats.FootmenBuilt, -1, "Right"));
+		Assert.Equal(1, stats.GetStatIntValue(GameStats.ArchersBuilt, -1, "Left"));
+		Assert.Equal(1, stats.GetStatIntValue(GameStats.UnitsKilled, -1, "Right"));
+		Assert.Equal(0, stats.GetStatIntValue(GameStats.UnitsKilled, -1, "Left"));
 	}
 }

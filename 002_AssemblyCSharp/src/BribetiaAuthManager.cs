@@ -542,13 +542,9 @@ public class BribetiaAuthManager : MonoBehaviour
                 catch (Exception ex)
                 {
                     Debug.Log("ex: " + ex.Message);
-                    callback(null, response); //Since we didn't manage to parse to JSON, we return the whole request (to the real handler)
                 }
 
-                if (data != null)
-                {
-                    callback(null, data);
-                }
+                callback(null, data ?? response);
             }
             else
             {

@@ -330,10 +330,7 @@ public class BribetiaTransactionManager : MonoBehaviour
 				((List<TransactionObject>)batch[transactionObject.transactionType]).Add(transactionObject);
 				((ArrayList)batchPayload[transactionObject.transactionType]).Add(transactionObject.transactionDataObject.GetHashtable());
 				
-				// The counter is incremented after the comparison, so one batch holds up to
-				// _batchSize + 1 objects. For example, with a size of 10, the loop breaks after
-				// the 11th object.
-				if(countBatchedObjects++ >= _batchSize) 
+				if(++countBatchedObjects >= _batchSize) 
 				{
 					break;
 				}

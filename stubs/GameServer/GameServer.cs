@@ -1,11 +1,13 @@
-// Stand-in for the game's backend server: serves /games/config from a patch file, keeps /track bodies, refuses /iap/validate.
+// Stand-in for the game's backend server: serves /games/config from a patch file, keeps /track bodies, accepts /batch, refuses /iap/validate.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.Json;
 using System.Threading;
 
 public class GameServer
@@ -17,6 +19,8 @@ public class GameServer
 	public int? ErrorCode;
 	/// <summary>Bodies received on POST /track, in arrival order.</summary>
 	public readonly ConcurrentQueue<string> Tracked = new ConcurrentQueue<string>();
+	/// <summary>Every request as "METHOD /path body", in arrival order.</summary>
+	public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
 	public string BaseUrl { get; private set; }
 
 	int _port;
@@ -64,6 +68,7 @@ public class GameServer
 	void Answer(HttpListenerContext context)
 	{
 		string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+		Requests.Enqueue(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath + " " + body);
 		int status = 200;
 		string reply;
 		try
@@ -73,6 +78,7 @@ public class GameServer
 				case "error": status = 400; reply = "{\"error\":{\"code\":" + ErrorCode + "}}"; break;
 				case "GET /games/config": reply = File.ReadAllText(PatchFilePath); break;
 				case "POST /track": Tracked.Enqueue(body); reply = "{}"; break;
+				case "POST /batch": reply = AcceptBatch(body); break;
 				case "POST /iap/validate": status = 400; reply = "{\"error\":{\"code\":0,\"message\":\"purchase not verified\"}}"; break;
 				default: status = 404; reply = "{\"error\":{\"code\":0,\"message\":\"not found\"}}"; break;
 			}
@@ -91,6 +97,15 @@ public class GameServer
 		response.ContentLength64 = bytes.Length;
 		response.OutputStream.Write(bytes, 0, bytes.Length);
 		response.Close();
+	}
+
+	/// <summary>A transaction batch {type:[entries]} is answered {type:["OK", ...]}, one status per entry in order.</summary>
+	static string AcceptBatch(string body)
+	{
+		var answer = new Dictionary<string, string[]>();
+		foreach (JsonProperty type in JsonDocument.Parse(body).RootElement.EnumerateObject())
+			answer[type.Name] = Array.ConvertAll(new string[type.Value.GetArrayLength()], _ => "OK");
+		return JsonSerializer.Serialize(answer);
 	}
 
 	/// <summary>As the client checks it: lowercase hex HMAC-SHA1 of the ASCII body, keyed with the ASCII secret.</summary>
