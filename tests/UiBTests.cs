@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -11,6 +12,8 @@ using Xunit;
 public abstract class UiBTest : EngineTest
 {
 	GameServer _server;
+
+	protected GameServer Server { get { return _server; } }
 
 	protected void BootGame()
 	{
@@ -38,6 +41,56 @@ public abstract class UiBTest : EngineTest
 	protected static T Add<T>(Transform parent, string name) where T : Component
 	{
 		return Node(parent, name).gameObject.AddComponent<T>();
+	}
+
+	static readonly Type[] Parts = { typeof(SpriteRoot), typeof(SpriteText), typeof(AnimateItIn), typeof(UnitLevelStarBar), typeof(Transform) };
+
+	/// <summary>Gives each empty sprite, button, text, slide-in, star bar and transform field of the
+	/// component a child object of its own named after the field, as the scene and prefabs hold them.</summary>
+	protected static T Fill<T>(T c) where T : Component
+	{
+		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+		{
+			if (f.GetValue(c) != null || !Parts.Any(p => p.IsAssignableFrom(f.FieldType)))
+			{
+				continue;
+			}
+			Transform t = Node(c.transform, f.Name);
+			object part = f.FieldType == typeof(Transform) ? t : typeof(GameObject).GetMethods().First(m => m.Name == "AddComponent" && m.IsGenericMethod)
+				.MakeGenericMethod(f.FieldType).Invoke(t.gameObject, null);
+			if (part is UnitLevelStarBar bar)
+			{
+				bar.stars = Enumerable.Range(1, 3).Select(i => Add<PackedSprite>(t, "Star " + i)).ToList();
+				bar.stars.ForEach(star => Anims(star, "Filled"));
+			}
+			f.SetValue(c, part);
+		}
+		return c;
+	}
+
+	protected static void Anims(AutoSpriteBase sprite, params string[] names)
+	{
+		foreach (string name in names)
+		{
+			sprite.GetAnim(name);
+		}
+	}
+
+	/// <summary>A curved label with its glyph prefab and curve control point.</summary>
+	protected static CurvedText Curved(Transform parent, string name)
+	{
+		CurvedText text = Add<CurvedText>(parent, name);
+		text.spriteTextPrefab = Add<SpriteText>(text.transform, "Glyph");
+		text.spriteTextPrefab.anchor = SpriteText.Anchor_Pos.Lower_Left;
+		text.controlPosition = Node(text.transform, "Control");
+		return text;
+	}
+
+	protected static GameObject Particles(string name)
+	{
+		GameObject prefab = EngineDriver.CreatePrefab(name);
+		prefab.AddComponent<ParticleSystem>();
+		return prefab;
 	}
 
 	/// <summary>A root filled while inactive, so that every Awake sees its fields, as in a scene.</summary>
@@ -89,14 +142,24 @@ public abstract class UiBTest : EngineTest
 		return toggle;
 	}
 
-	/// <summary>The menu scene's screen stack with the main screen and the options screen.</summary>
+	/// <summary>The menu scene: the screen stack with the main and options screens and the screens
+	/// of the maps, the difficulty, unit picking and info, challenges, unlocking and side selection.</summary>
 	protected sealed class MenuScene
 	{
 		public readonly MenuScreenManager manager;
 		public readonly MainScreen main;
 		public readonly OptionsMenuScreen options;
-		public readonly UIButton optionsClose;
-		public static readonly Vector3 MainOff = new Vector3(40f, 0f, 0f), OptionsOff = new Vector3(60f, 0f, 0f);
+		public readonly UIButton optionsClose, difficultyClose, challengesClose;
+		public readonly MsgBoxScreen msgBox;
+		public readonly LoadingScreen loading;
+		public readonly WorldMapScreen map;
+		public readonly SinglePlayerDifficultyScreen difficulty;
+		public readonly SelectUnitsScreen pickerBlue, pickerRed;
+		public readonly UnitInfoScreen unitInfo;
+		public readonly ChallengeModeScreen challenges;
+		public readonly UnlockLevelsScreen unlock;
+		public readonly MultiPlayerSideSelectScreen sides;
+		public static readonly Vector3 MainOff = new Vector3(40f, 0f, 0f), OptionsOff = new Vector3(60f, 0f, 0f), Off = new Vector3(80f, 0f, 0f);
 
 		public MenuScene()
 		{
@@ -178,8 +241,142 @@ public abstract class UiBTest : EngineTest
 			};
 			optionsClose = Button(t, "Close", o, "CloseButtonClicked");
 
+			msgBox = manager.msgBoxScreen = Screen<MsgBoxScreen>(root, "Msg Box");
+			loading = manager.loadingLevelScreen = Screen<LoadingScreen>(root, "Loading");
+			Add<ConfettiParticleSystem>(root, "Confetti").confettiParticlesPrefab = Particles("Confetti Particles");
+
+			map = manager.worldMapScreen = Screen<WorldMapScreen>(root, "World Map");
+			map.mapScrollList = Add<UIScrollList>(map.transform, "Scroll List");
+			map.scrollListPaddingsAtEnd = new DeviceModifier[0];
+			map.worldMapPrefab = EngineDriver.CreatePrefab("World Map Item");
+			map.worldMapPrefab.AddComponent<UIListItemContainer>();
+			WorldMapListContainer world = Fill(map.worldMapPrefab.AddComponent<WorldMapListContainer>());
+			world.winterParticleSystemPrefab = Particles("Snow");
+			world.grassParticleSystemPrefab = Particles("Grass");
+			world.worldMapPart1BannerPlaceholders = Placeholders(world.grassMap, Level.Level1, Level.Level2, Level.Level3);
+			world.worldMapPart2BannerPlaceholders = Placeholders(world.winterMap, Level.Level4);
+			world.levelBannerPrefab = EngineDriver.CreatePrefab("Level Banner");
+			LevelBanner banner = Fill(world.levelBannerPrefab.AddComponent<LevelBanner>());
+			Anims(banner.bannerSprite, "Multiplayer", "Locked");
+			Anims(banner.dotSprite, "Enabled", "Disabled");
+			Anims(banner.medalSprite, "Casual", "Normal", "Heroic");
+			banner.currentLevelArrow = Fill(Add<CurrentLevelArrow>(banner.transform, "Arrow"));
+			banner.unlockParticleSystem = Add<ParticleSystem>(banner.transform, "Unlock Particles");
+
+			SinglePlayerDifficultyScreen d = difficulty = manager.singlePlayerDifficultyScreen = Screen<SinglePlayerDifficultyScreen>(root, "Difficulty");
+			d.levelPreviewer = Add<LevelPreviewer>(d.transform, "Previewer");
+			d.levelPreviewer.levelPreviews = new LevelPreview[0];
+			Invokes(d.reduceDifficultyButton, d, "ReduceDifficulty");
+			Invokes(d.increaseDifficultyButton, d, "IncreaseDifficulty");
+			Invokes(d.nextButton, d, "NextButtonClicked");
+			difficultyClose = Button(d.transform, "Close", d, "CloseButtonClicked");
+			Anims(d.reduceDifficultyArrow, "Disabled");
+			Anims(d.increaseDifficultyArrow, "Disabled");
+			Anims(d.smallMedal, "Casual", "Normal", "Heroic");
+			d.nextLabel.Text = "Next";
+
+			GameObject row = EngineDriver.CreatePrefab("Unit Row");
+			SelectUnitDisplayItem item = Fill(row.AddComponent<SelectUnitDisplayItem>());
+			Anims(item.selectUnitButtonFrame, "Selected");
+			Anims(item.backgroundRowSprite, "Gold");
+			GameObject slot = EngineDriver.CreatePrefab("Unit Slot");
+			SelectedUnitsButton slotButton = Fill(slot.AddComponent<SelectedUnitsButton>());
+			Button(slot.transform, "Remove", slotButton, "RemoveUnitFromSelected");
+			pickerBlue = manager.selectUnitsScreenBlue = Picker(root, "Select Units Blue", row, slot);
+			pickerRed = manager.selectUnitsScreenRed = Picker(root, "Select Units Red", row, slot);
+
+			unitInfo = manager.unitInfoScreen = Screen<UnitInfoScreen>(root, "Unit Info");
+			unitInfo.unitInfoCardPrefab = EngineDriver.CreatePrefab("Unit Info Card");
+			UnitInfoCard card = Fill(unitInfo.unitInfoCardPrefab.AddComponent<UnitInfoCard>());
+			card.unitName = Curved(card.transform, "Name");
+			GameObject icon = Node(card.transform, "Icon").gameObject;
+			icon.AddComponent<PackedSprite>();
+			icon.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+			icon.AddComponent<MeshFilter>().sharedMesh = new Mesh { uv = new[] { new Vector2(0f, 1f), Vector2.zero, new Vector2(1f, 0f), new Vector2(1f, 1f) } };
+			card.unitIcon = icon.AddComponent<UpdateSpriteShaderWithAlphaFromDifferentTexture>();
+
+			challenges = manager.challengeModeScreen = Screen<ChallengeModeScreen>(root, "Challenges");
+			challenges.challengeCardPrefab = EngineDriver.CreatePrefab("Challenge Card");
+			Fill(challenges.challengeCardPrefab.AddComponent<ChallengeCard>()).challengeName = Curved(challenges.challengeCardPrefab.transform, "Name");
+			challenges.challengeCardPositions = new[] { ChallengeMode.TimeChallenge, ChallengeMode.UnitChallenge }
+				.Select(c => new ChallengeCardPosition { challengeMode = c, position = Node(challenges.transform, c.ToString()) }).ToArray();
+			challengesClose = Button(challenges.transform, "Close", challenges, "GoBack");
+
+			unlock = manager.unlockLevelsScreen = Screen<UnlockLevelsScreen>(root, "Unlock Levels");
+
+			MultiPlayerSideSelectScreen m2 = sides = manager.sideSelectScreen = Screen<MultiPlayerSideSelectScreen>(root, "Side Select");
+			m2.levelPreviewer = Add<LevelPreviewer>(m2.transform, "Previewer");
+			m2.levelPreviewer.levelPreviews = new LevelPreview[0];
+			m2.leftTextAndPortrait.localPosition = new Vector3(-2f, 0f, 0f);
+			m2.rightTextAndPortrait.localPosition = new Vector3(2f, 0f, 0f);
+			m2.orcIconFlippedPosition.localPosition = new Vector3(1f, 0f, 1f);
+			m2.humanIconFlippedPosition.localPosition = new Vector3(-1f, 0f, 1f);
+			m2.panelTabs = Fill(Add<PanelTabs>(m2.transform, "Tabs"));
+			m2.panelTabs.tab1ContentParent = Node(m2.panelTabs.transform, "Sides Tab").gameObject;
+			m2.panelTabs.tab2ContentParent = Node(m2.panelTabs.transform, "Options Tab").gameObject;
+			m2.multiplayerOptionTab = m2.panelTabs.tab2ContentParent.AddComponent<MultiPlayerOptionsTab>();
+			m2.multiplayerOptionTab.optionsToShow = new MultiplayerOptionItemPosition[0];
+
 			root.gameObject.SetActive(true);
 			EngineDriver.RunFrames(5);
+		}
+
+		public static bool Shown(MenuScreen screen)
+		{
+			return screen.transform.position == Vector3.zero;
+		}
+
+		/// <summary>The map's banners in level order.</summary>
+		public static LevelBanner[] Banners()
+		{
+			return ((LevelBanner[])UnityEngine.Object.FindObjectsOfType(typeof(LevelBanner))).OrderBy(b => b.level).ToArray();
+		}
+
+		static T Screen<T>(Transform root, string name) where T : MenuScreen
+		{
+			T screen = Add<T>(root, name);
+			screen.transform.position = Off;
+			return Fill(screen);
+		}
+
+		static void Invokes(UIButton button, MonoBehaviour target, string method)
+		{
+			button.scriptWithMethodToInvoke = target;
+			button.methodToInvoke = method;
+		}
+
+		static System.Collections.Generic.List<WorldMapLevelBannerPlaceholder> Placeholders(Transform part, params Level[] levels)
+		{
+			return levels.Select((level, i) =>
+			{
+				Transform place = Node(part, "Placeholder " + level);
+				place.localPosition = new Vector3(2f * i, 0f, 0f);
+				return new WorldMapLevelBannerPlaceholder { level = level, placeholderPosition = place };
+			}).ToList();
+		}
+
+		/// <summary>A unit picker: its rows from the row prefab, five slots from the slot prefab.</summary>
+		static SelectUnitsScreen Picker(Transform root, string name, GameObject row, GameObject slot)
+		{
+			SelectUnitsScreen s = Screen<SelectUnitsScreen>(root, name);
+			s.minSelectedUnitsAllowed = 3;
+			s.nextButtonLabel.Text = "Next";
+			s.curvedCaption = Add<CurvedText>(s.transform, "Caption");
+			s.curvedCaption.text = "";
+			s.unitScrollList = Add<VirtualizedScrollList>(s.transform, "Unit List");
+			s.unitScrollList.scrollList = Add<UIScrollList>(s.unitScrollList.transform, "Scroll List");
+			s.unitScrollList.additionalRowDisplayPrefabs = new RowDisplayPrefabBind[0];
+			s.unitScrollList.rowDisplayPrefab = s.unitScrollListItemPrefab = row;
+			SelectedUnitsBar bar = s.selectedUnitsBar = Add<SelectedUnitsBar>(s.transform, "Selected Units");
+			bar.buttonPositions = Enumerable.Range(0, 5).Select(i => Node(bar.transform, "Slot " + i)).ToList();
+			bar.buttonScale = 1f;
+			bar.selectedUnitButtonPrefab = slot;
+			return s;
+		}
+
+		public static SelectUnitDisplayItem Row(SelectUnitsScreen picker, UnitType unit)
+		{
+			return picker.GetComponentsInChildren<SelectUnitDisplayItem>().Single(r => r.UnitType == unit);
 		}
 
 		static SettingsPage Page(OnOffButton[] toggles, SpriteText[] labels, params SpriteBase[] sprites)
@@ -565,5 +762,465 @@ public class UiBVisualPartsTests : UiBTest
 		RunFor(0.3f);
 		Assert.False(sprite.IsHidden());
 		Assert.Equal(1f, sprite.color.a);
+	}
+}
+
+public class UiBWorldMapTests : UiBTest
+{
+	[Fact]
+	public void SinglePlayerMapRevealsTheBannersOnceAndTheArrowOpensTheCurrentLevel()
+	{
+		BootGame();
+		MenuScene menu = new MenuScene();
+		Tap(menu.main.singlePlayerButton);
+		Assert.True(MenuScene.Shown(menu.map));
+		Assert.False(menu.map.mapScrollList.controlIsEnabled);
+
+		RunFor(6.5f);
+		LevelBanner[] banners = MenuScene.Banners();
+		Assert.Equal(new[] { Level.Level1, Level.Level2, Level.Level3, Level.Level4 }, banners.Select(b => b.level));
+		Assert.True(menu.map.mapScrollList.controlIsEnabled);
+		Assert.Equal(1, PlayerPrefs.GetInt("HAS_SHOWN_MAP_KEY"));
+		Assert.False(banners[0].bannerSprite.IsHidden());
+		Assert.True(banners[1].bannerSprite.IsHidden());
+		Assert.Equal("Disabled", banners[1].dotSprite.GetCurAnim().name);
+		Assert.False(banners[0].currentLevelArrow.buttonWithAction.IsHidden());
+		Assert.True(banners[1].currentLevelArrow.buttonWithAction.IsHidden());
+
+		Tap(banners[0].currentLevelArrow.buttonWithAction);
+		RunFor(1f);
+		Assert.True(MenuScene.Shown(menu.difficulty));
+		Assert.Equal(Level.Level1, AppManager.Current.currentLevel);
+		Assert.Equal(Levels.GetLevelFormattedName(Level.Level1), menu.difficulty.mapNameLabel.Text);
+
+		// Back through the map to the main screen.
+		Tap(menu.difficultyClose);
+		RunFor(1f);
+		Assert.True(MenuScene.Shown(menu.map));
+		Assert.False(banners[0].bannerSprite.IsHidden());
+		Tap(menu.map.backButton);
+		RunFor(1f);
+		Assert.Equal(Vector3.zero, menu.main.transform.position);
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void MultiPlayerMapLeadsLockedLevelsToTheUnlockScreenAndOpenOnesToSideSelect()
+	{
+		BootGame();
+		PlayerPrefs.SetInt("HAS_SHOWN_MAP_KEY", 1);
+		MenuScene menu = new MenuScene();
+		Tap(menu.main.multiPlayerButton);
+		RunFor(0.5f);
+		LevelBanner[] banners = MenuScene.Banners();
+		Assert.Equal("Multiplayer", banners[0].bannerSprite.GetCurAnim().name);
+		Assert.Equal("Locked", banners[1].bannerSprite.GetCurAnim().name);
+		Assert.False(banners[1].lockSprite.IsHidden());
+		Assert.True(banners[0].currentLevelArrow.buttonWithAction.IsHidden());
+
+		Tap(banners[1].bannerButton);
+		RunFor(1f);
+		Assert.True(MenuScene.Shown(menu.unlock));
+		Tap(menu.unlock.closeButton);
+		RunFor(1f);
+		Assert.False(MenuScene.Shown(menu.unlock));
+
+		Tap(banners[0].bannerButton);
+		RunFor(1f);
+		Assert.True(MenuScene.Shown(menu.sides));
+		Assert.False(MenuScene.Shown(menu.map));
+		Assert.Equal(Level.Level1, AppManager.Current.currentLevel);
+	}
+
+	[Fact]
+	public void LeaderboardButtonShowsTheLeaderboards()
+	{
+		BootGame();
+		MenuScene menu = new MenuScene();
+		Tap(menu.main.singlePlayerButton);
+		Tap(menu.map.leaderboardsButton);
+		Assert.Equal(new[] { "leaderboards" }, PlayGameServices.TestShownViews);
+	}
+
+	[Fact]
+	public void SnowAndGrassComeBackOnTheNextVisit()
+	{
+		BootGame();
+		PlayerPrefs.SetInt("HAS_SHOWN_MAP_KEY", 1);
+		MenuScene menu = new MenuScene();
+		Tap(menu.main.singlePlayerButton);
+		Tap(menu.map.backButton);
+		RunFor(1f);
+		Tap(menu.main.singlePlayerButton);
+		RunFor(0.5f);
+		WorldMapListContainer world = menu.map.GetComponentInChildren<WorldMapListContainer>();
+		// The banners (with their own unlock particles) sit under the map parts too.
+		Assert.Contains(world.winterMap.Cast<Transform>(), c => c.GetComponent<ParticleSystem>() != null);
+		Assert.Contains(world.grassMap.Cast<Transform>(), c => c.GetComponent<ParticleSystem>() != null);
+	}
+}
+
+public class UiBDifficultyTests : UiBTest
+{
+	static MenuScene OpenLevel1WithCasualBeaten()
+	{
+		MenuScene menu = new MenuScene();
+		AppManager.Current.currentPlayerProfile.GetLevelProgressByLevel(Level.Level1).progressionItems[0].defeated = true;
+		menu.manager.GoToSinglePlayerDifficultyScreen(Level.Level1);
+		RunFor(1f);
+		return menu;
+	}
+
+	[Fact]
+	public void ArrowsStepTheDifficultyAndChallengesStayLockedUntilItIsBeaten()
+	{
+		BootGame();
+		MenuScene menu = OpenLevel1WithCasualBeaten();
+		SinglePlayerDifficultyScreen d = menu.difficulty;
+		Assert.Equal(DifficultyMode.Casual, AppManager.Current.currentLevelDifficulty);
+		Assert.False(d.reduceDifficultyButton.controlIsEnabled);
+		Assert.True(d.selectChallengeModeLock.IsHidden());
+		Assert.Equal("Casual", d.smallMedal.GetCurAnim().name);
+
+		Tap(d.increaseDifficultyButton);
+		RunFor(1f);
+		Assert.Equal(DifficultyMode.Normal, AppManager.Current.currentLevelDifficulty);
+		Assert.Equal(1f, d.difficultySpriteNormal.color.a);
+		Assert.Equal(0f, d.difficultySpriteCasual.color.a);
+		Assert.True(d.reduceDifficultyButton.controlIsEnabled);
+		Assert.Equal("LOCKED", d.selectChallengeModeButtonLabel.Text);
+		Assert.True(d.smallMedal.IsHidden());
+
+		Tap(d.goToLeaderboardButton);
+		Leaderboard board = GameServicesManager.Current.GetLeaderboard(GameLeaderboards.GetLeaderboardIdForLevel(Level.Level1, DifficultyMode.Normal));
+		Assert.Equal(new[] { board.GetGameServiceId(GameServiceType.GooglePlayGameServices) }, PlayGameServices.TestShownViews);
+
+		Tap(d.selectChallengeModeButton);
+		RunFor(1f);
+		Assert.True(MenuScene.Shown(menu.msgBox));
+		Assert.Equal("Challenges Locked", menu.msgBox.titleLabel.Text);
+		Assert.False(MenuScene.Shown(menu.challenges));
+	}
+
+	[Fact]
+	public void ChallengeScreenSetsTheChallengeAndAUnitChallengeStartsWithoutPickingUnits()
+	{
+		BootGame();
+		MenuScene menu = OpenLevel1WithCasualBeaten();
+		SinglePlayerDifficultyScreen d = menu.difficulty;
+		Tap(d.selectChallengeModeButton);
+		RunFor(1f);
+		Assert.True(MenuScene.Shown(menu.challenges));
+		ChallengeCard[] cards = menu.challenges.GetComponentsInChildren<ChallengeCard>();
+		Assert.Equal(2, cards.Length);
+
+		Tap(cards[1].selectChallengeModeButton);
+		RunFor(1f);
+		Assert.False(MenuScene.Shown(menu.challenges));
+		Assert.Equal(ChallengeMode.UnitChallenge, AppManager.Current.currentLevelChallenge);
+		Assert.Equal("Start challenge", d.nextLabel.Text);
+		Assert.False(d.selectChallengeModeUnitIcon.IsHidden());
+
+		Tap(d.nextButton);
+		RunFor(1.5f);
+		Assert.Equal("Level1", EngineDriver.LastRequestedScene);
+		Assert.Equal(4, AppManager.Current.RightPlayerSelectedUnits.Count);
+		Assert.False(MenuScene.Shown(menu.pickerBlue));
+	}
+}
+
+public class UiBUnitPickerTests : UiBTest
+{
+	/// <summary>The single-player picker for the right side, reached by Next on the difficulty screen.</summary>
+	static MenuScene OpenPicker()
+	{
+		MenuScene menu = new MenuScene();
+		menu.manager.GoToSinglePlayerDifficultyScreen(Level.Level1);
+		RunFor(1f);
+		Tap(menu.difficulty.nextButton);
+		RunFor(1f);
+		return menu;
+	}
+
+	[Fact]
+	public void PickingAddsAndRemovesUnitsKeepsThePeasantAndNeedsEnoughUnitsForBattle()
+	{
+		BootGame();
+		MenuScene menu = OpenPicker();
+		SelectUnitsScreen picker = menu.pickerBlue;
+		SelectedUnitsBar bar = picker.selectedUnitsBar;
+		Assert.True(MenuScene.Shown(picker));
+		Assert.Equal("Battle", picker.nextButtonLabel.Text);
+		Assert.Equal(new[] { UnitType.Peasant }, bar.GetSelectedUnits());
+		Assert.Single(bar.GetComponentsInChildren<SelectedUnitsButton>(), b => b.IsUnavailable);
+		Assert.True(picker.randomizeUnitsButton.IsHidden());
+
+		Tap(MenuScene.Row(picker, UnitType.Peasant).selectUnitButton);
+		Tap(MenuScene.Row(picker, UnitType.Footman).selectUnitButton);
+		Tap(MenuScene.Row(picker, UnitType.Rogue).selectUnitButton);
+		Assert.Equal(new[] { UnitType.Peasant, UnitType.Footman }, bar.GetSelectedUnits());
+		Assert.Equal("Selected", MenuScene.Row(picker, UnitType.Footman).selectUnitButtonFrame.GetCurAnim().name);
+
+		Tap(picker.nextButton);
+		RunFor(1f);
+		Assert.True(MenuScene.Shown(menu.msgBox));
+		Tap(menu.msgBox.okButton);
+		RunFor(1f);
+
+		Tap(MenuScene.Row(picker, UnitType.Knight).selectUnitButton);
+		Tap(MenuScene.Row(picker, UnitType.Archer).selectUnitButton);
+		Tap(MenuScene.Row(picker, UnitType.Footman).selectUnitButton);
+		Assert.Null(MenuScene.Row(picker, UnitType.Footman).selectUnitButtonFrame.GetCurAnim());
+		SelectedUnitsButton knight = bar.GetComponentsInChildren<SelectedUnitsButton>().Single(b => !b.IsFree && b.UnitType == UnitType.Knight);
+		Tap(knight.GetComponentInChildren<UIActionBtn>());
+		Assert.Equal(new[] { UnitType.Peasant, UnitType.Archer }, bar.GetSelectedUnits().OrderBy(u => u));
+		Tap(MenuScene.Row(picker, UnitType.Footman).selectUnitButton);
+
+		Tap(picker.nextButton);
+		RunFor(1.5f);
+		Assert.Equal("Level1", EngineDriver.LastRequestedScene);
+		Assert.Equal(new[] { UnitType.Peasant, UnitType.Footman, UnitType.Archer }.OrderBy(u => u), AppManager.Current.RightPlayerSelectedUnits.Select(u => u.unitType).OrderBy(u => u));
+	}
+
+	[Fact]
+	public void UpgradeSpendsGoldRaisesTheStarsAndIsRefusedWhenGoldRunsShort()
+	{
+		BootGame();
+		MenuScene menu = OpenPicker();
+		CastleRaidPlayerProfile profile = AppManager.Current.currentPlayerProfile;
+		profile.AddGoldbars(300);
+		SelectUnitDisplayItem footman = MenuScene.Row(menu.pickerBlue, UnitType.Footman);
+		Assert.Equal("200", footman.buyUpgradeCostLabel.Text);
+
+		Tap(footman.buyUpgradeInfoButtonBlue);
+		RunFor(1f);
+		UnitInfoScreen info = menu.unitInfo;
+		Assert.True(MenuScene.Shown(info));
+		Assert.Equal("200", info.costLabel.Text);
+		UnitInfoCard card = info.GetComponentInChildren<UnitInfoCard>();
+		Assert.Equal("Footman", card.unitName.text);
+
+		Tap(info.actionButton);
+		Assert.Equal(1, profile.GetUpgradeLevelForUnit(UnitType.Footman));
+		Assert.Equal(100, profile.GoldBars);
+		Assert.Equal("Filled", card.unitLevelStarBar.stars[0].GetCurAnim().name);
+		Assert.Null(card.unitLevelStarBar.stars[1].GetCurAnim());
+		Assert.Equal("400", info.costLabel.Text);
+		Assert.Equal("400", footman.buyUpgradeCostLabel.Text);
+
+		Tap(info.actionButton);
+		RunFor(1f);
+		Assert.Equal(1, profile.GetUpgradeLevelForUnit(UnitType.Footman));
+		Assert.Equal(100, profile.GoldBars);
+		Assert.True(MenuScene.Shown(menu.msgBox));
+		Assert.Equal("UPGRADE UNIT", menu.msgBox.titleLabel.Text);
+	}
+
+	[Fact]
+	public void BuyingAnUnlockedUnitIsRefusedWithTooLittleGoldThenPaysAndClosesTheInfo()
+	{
+		BootGame();
+		CastleRaidPlayerProfile profile = AppManager.Current.currentPlayerProfile;
+		profile.GetUnitProfileByUnitType(UnitType.Rogue).locked = false;
+		profile.AddGoldbars(400);
+		MenuScene menu = OpenPicker();
+		SelectUnitsScreen picker = menu.pickerBlue;
+		SelectUnitDisplayItem rogue = MenuScene.Row(picker, UnitType.Rogue);
+		Assert.Equal("Purchase", rogue.buyUpgradeLabel.Text);
+
+		Tap(rogue.selectUnitButton);
+		RunFor(1f);
+		Assert.True(MenuScene.Shown(menu.unitInfo));
+		Assert.Equal("500", menu.unitInfo.costLabel.Text);
+		Tap(menu.unitInfo.actionButton);
+		RunFor(1f);
+		Assert.False(profile.GetUnitProfileByUnitType(UnitType.Rogue).purchased);
+		Assert.Equal("PURCHASE UNIT", menu.msgBox.titleLabel.Text);
+		Tap(menu.msgBox.okButton);
+		RunFor(1f);
+
+		profile.AddGoldbars(200);
+		Tap(menu.unitInfo.actionButton);
+		RunFor(1f);
+		Assert.True(profile.GetUnitProfileByUnitType(UnitType.Rogue).purchased);
+		Assert.Equal(100, profile.GoldBars);
+		Assert.False(MenuScene.Shown(menu.unitInfo));
+		Assert.True(MenuScene.Shown(picker));
+		Assert.Equal("Upgrade", rogue.buyUpgradeLabel.Text);
+		Assert.DoesNotContain(picker.selectedUnitsBar.GetComponentsInChildren<SelectedUnitsButton>(), b => b.IsUnavailable);
+		Tap(rogue.selectUnitButton);
+		Assert.Contains(UnitType.Rogue, picker.selectedUnitsBar.GetSelectedUnits());
+	}
+
+	[Fact]
+	public void RandomRosterIsTrackedAsRandom()
+	{
+		BootGame();
+		CastleRaidPlayerProfile profile = AppManager.Current.currentPlayerProfile;
+		foreach (UnitType unit in new[] { UnitType.Rogue, UnitType.Wizard })
+		{
+			profile.GetUnitProfileByUnitType(unit).locked = false;
+			profile.GetUnitProfileByUnitType(unit).purchased = true;
+		}
+		MenuScene menu = OpenPicker();
+		SelectUnitsScreen picker = menu.pickerBlue;
+		Assert.False(picker.randomizeUnitsButton.IsHidden());
+		Tap(picker.randomizeUnitsButton);
+		Assert.Equal(5, picker.selectedUnitsBar.GetSelectedUnits().Length);
+		while (Server.Tracked.TryDequeue(out _)) { }
+
+		Tap(picker.nextButton);
+		RunUntil(() => Server.Tracked.Any(b => b.Contains("\"UnitsSelected")));
+		Assert.Contains("\"UnitsSelectedRandomly\"", Server.Tracked.Single(b => b.Contains("\"UnitsSelected")));
+	}
+}
+
+public class UiBUnlockLevelsTests : UiBTest
+{
+	[Fact]
+	public void UnpaidUnlockFailsAndTheMessageSaysSo()
+	{
+		BootGame();
+		MenuScene menu = new MenuScene();
+		menu.manager.OpenMultiPlayerWorldMap();
+		RunFor(0.5f);
+		menu.manager.GoToUnlockLevelsScreen();
+		RunFor(1f);
+		UnlockLevelsScreen unlock = menu.unlock;
+		Assert.True(MenuScene.Shown(unlock));
+
+		Tap(unlock.purchaseButton);
+		Tap(unlock.closeButton);
+		RunUntil(() => menu.msgBox.titleLabel.Text == "Whoops!");
+		RunFor(1f);
+		Assert.True(MenuScene.Shown(menu.msgBox));
+		Assert.Contains("could not unlock", menu.msgBox.textLabel.Text);
+		Assert.Null(EtceteraAndroid.TestProgressDialog);
+		Assert.True(unlock.purchaseButton.controlIsEnabled);
+		CastleRaidPlayerProfile profile = AppManager.Current.currentPlayerProfile;
+		Assert.DoesNotContain(profile.GetLevelProgressByLevel(Level.Level2).progressionItems, i => i.unlockedMultiplayer);
+
+		Tap(menu.msgBox.okButton);
+		RunFor(1f);
+		Assert.True(MenuScene.Shown(unlock));
+	}
+}
+
+public class UiBSideSelectTests : UiBTest
+{
+	static MenuScene OpenSides()
+	{
+		PlayerPrefs.SetInt("HAS_SHOWN_MAP_KEY", 1);
+		MenuScene menu = new MenuScene();
+		Tap(menu.main.multiPlayerButton);
+		RunFor(0.5f);
+		Tap(MenuScene.Banners()[0].bannerButton);
+		RunFor(1f);
+		return menu;
+	}
+
+	[Fact]
+	public void VsSwapsTheSidesAndNextLetsEachPlayerPickInTheirColour()
+	{
+		BootGame();
+		MenuScene menu = OpenSides();
+		MultiPlayerSideSelectScreen sides = menu.sides;
+		Assert.True(sides.panelTabs.IsTab1Selected);
+		Tap(sides.vsButton);
+		RunFor(0.5f);
+		Assert.Equal(new Vector3(2f, 0f, 0f), sides.leftTextAndPortrait.localPosition);
+		Assert.Equal(sides.humanIconFlippedPosition.position, sides.humanSprite.transform.position);
+
+		Tap(sides.nextButton);
+		RunFor(1f);
+		Assert.Equal(PlayerColor.Blue, AppManager.Current.leftPlayerColor);
+		Assert.True(MenuScene.Shown(menu.pickerBlue));
+		Assert.Equal("Next", menu.pickerBlue.nextButtonLabel.Text);
+		Tap(MenuScene.Row(menu.pickerBlue, UnitType.Footman).selectUnitButton);
+		Tap(MenuScene.Row(menu.pickerBlue, UnitType.Archer).selectUnitButton);
+		Tap(menu.pickerBlue.nextButton);
+		RunFor(1f);
+		Assert.Equal(3, AppManager.Current.LeftPlayerSelectedUnits.Count);
+		Assert.True(MenuScene.Shown(menu.pickerRed));
+		Assert.Equal("Battle", menu.pickerRed.nextButtonLabel.Text);
+
+		// Closing the picker goes back to the map.
+		Tap(menu.pickerRed.closeButton);
+		RunFor(1f);
+		Assert.True(MenuScene.Shown(menu.map));
+	}
+
+	[Fact]
+	public void RandomStartsABattleWithRandomRostersAndCloseGoesBack()
+	{
+		BootGame();
+		MenuScene menu = OpenSides();
+		Tap(menu.sides.closeButton);
+		RunFor(1f);
+		Assert.True(MenuScene.Shown(menu.map));
+
+		Tap(MenuScene.Banners()[0].bannerButton);
+		RunFor(1f);
+		Tap(menu.sides.randomButton);
+		RunFor(1.5f);
+		Assert.Equal((PlayerColor.Red, PlayerColor.Blue), (AppManager.Current.leftPlayerColor, AppManager.Current.rightPlayerColor));
+		Assert.Equal(UnitType.Peasant, AppManager.Current.LeftPlayerSelectedUnits[0].unitType);
+		Assert.Equal(4, AppManager.Current.RightPlayerSelectedUnits.Count);
+		Assert.Equal("Level1", EngineDriver.LastRequestedScene);
+	}
+
+	[Fact]
+	public void APickerUsedForTheRightSideFirstShowsNextWhenItPicksForTheLeft()
+	{
+		BootGame();
+		MenuScene menu = OpenSides();
+		Tap(menu.sides.nextButton);
+		RunFor(1f);
+		Tap(MenuScene.Row(menu.pickerRed, UnitType.Footman).selectUnitButton);
+		Tap(MenuScene.Row(menu.pickerRed, UnitType.Archer).selectUnitButton);
+		Tap(menu.pickerRed.nextButton);
+		RunFor(1f);
+		Assert.Equal("Battle", menu.pickerBlue.nextButtonLabel.Text);
+		Tap(menu.pickerBlue.backButton);
+		RunFor(1f);
+		Tap(menu.pickerRed.backButton);
+		RunFor(1f);
+
+		Tap(menu.sides.vsButton);
+		RunFor(0.5f);
+		Tap(menu.sides.nextButton);
+		RunFor(1f);
+		Assert.True(MenuScene.Shown(menu.pickerBlue));
+		Assert.Equal("Next", menu.pickerBlue.nextButtonLabel.Text);
+	}
+}
+
+public class UiBOptionsServicesTests : UiBTest
+{
+	[Fact]
+	public void RestoreFromOptionsWithNothingOwnedReportsSuccessAndUnlocksNothing()
+	{
+		BootGame();
+		MenuScene menu = new MenuScene();
+		Tap(menu.main.optionsButton);
+		Tap(menu.options.rightPageButton);
+		UIActionBtn restore = menu.options.GetComponentsInChildren<UIActionBtn>().Single(b => b.methodToInvoke == "RestoreIAPs");
+		CastleRaidPlayerProfile profile = AppManager.Current.currentPlayerProfile;
+
+		Tap(restore);
+		RunUntil(() => EtceteraAndroid.TestAlerts.Count == 1);
+		Assert.Equal("Success", EtceteraAndroid.TestAlerts[0][0]);
+		Assert.Null(EtceteraAndroid.TestProgressDialog);
+		Assert.DoesNotContain(profile.GetLevelProgressByLevel(Level.Level2).progressionItems, i => i.unlockedMultiplayer);
+	}
+
+	[Fact]
+	public void LeaderboardAndAchievementLinksOpenTheirViews()
+	{
+		BootGame();
+		MenuScene menu = new MenuScene();
+		Tap(Button(menu.main.transform, "Leaderboards Link", menu.manager, "GoToLeaderboardsView"));
+		Tap(Button(menu.main.transform, "Achievements Link", menu.manager, "GoToAchievementsView"));
+		Assert.Equal(new[] { "leaderboards", "achievements" }, PlayGameServices.TestShownViews);
 	}
 }

@@ -27,7 +27,7 @@ public class SelectUnitsScreen : MenuScreen
 
     private PlayerSide _selectForPlayerSide;
     /// <summary>
-    /// Never set to true here, so Next always reports UnitsSelected.
+    /// Set by the randomize button and cleared when a unit is picked by hand; Next reports it.
     /// </summary>
     private bool _randomlySelected = false;
 
@@ -40,6 +40,7 @@ public class SelectUnitsScreen : MenuScreen
     private List<UnitType> _availableUnitTypes;
 
     private bool _initialized = false;
+    private string _orgNextButtonLabelText;
 
     public List<UnitType> AvailableUnitTypes
     {
@@ -112,6 +113,7 @@ public class SelectUnitsScreen : MenuScreen
             // one per unit.
             this.TryToSelectUnit(selectedUnit.unitType, false, false);
         }
+        _randomlySelected = true;
     }
 
     private void OnNextButtonClicked()
@@ -274,7 +276,7 @@ public class SelectUnitsScreen : MenuScreen
             closeButton.actionToInvoke = () => {this.OnCloseButtonClicked(); };
             backButton.actionToInvoke = () => { this.OnBackButtonClicked(); };
             nextButton.actionToInvoke = () => { this.OnNextButtonClicked(); };
-
+            _orgNextButtonLabelText = nextButtonLabel.Text;
         }
         _initialized = true;
         
@@ -303,11 +305,14 @@ public class SelectUnitsScreen : MenuScreen
         }
         unitScrollList.UpdateAllDisplayItems();
 
+        // The Blue and Red instances swap sides when the colours switch, so the label is set both ways.
         if (_selectForPlayerSide == PlayerSide.Right)
         {
-            // Never set back, so a later left-side visit that reuses this instance keeps showing
-            // "Battle".
             nextButtonLabel.Text = "Battle";
+        }
+        else
+        {
+            nextButtonLabel.Text = _orgNextButtonLabelText;
         }
 
     }

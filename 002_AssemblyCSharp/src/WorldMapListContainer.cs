@@ -34,7 +34,7 @@ public class WorldMapListContainer : MonoBehaviour
 
     public void Initialize()
     {
-        // Only the first call builds anything; the placeholders are destroyed and cleared during
+        // Only the first call builds the banners; the placeholders are destroyed and cleared during
         // it, so a second build would find none.
         if (!_initialized)
         {
@@ -46,24 +46,24 @@ public class WorldMapListContainer : MonoBehaviour
 
             InstantiateLevelBanners(worldMapPart1BannerPlaceholders, _worldMapPart1Levels);
             InstantiateLevelBanners(worldMapPart2BannerPlaceholders, _worldMapPart2Levels);
-            
-            // start particle systems
-            if (winterParticleSystemPrefab != null)
-            {
-                _winterParticleSystem = InstantiateUtility.Instantiate<ParticleSystem>(winterParticleSystemPrefab, false);
-                _winterParticleSystem.transform.parent = winterMap;
-                // Negative z places the particles in front of the map.
-                _winterParticleSystem.transform.localPosition = new Vector3(0,0,-1);
-                _winterParticleSystem.transform.localRotation = Quaternion.identity;
-            }
-            
-            if (grassParticleSystemPrefab != null)
-            {
-                _grassParticleSystem = InstantiateUtility.Instantiate<ParticleSystem>(grassParticleSystemPrefab, false);
-                _grassParticleSystem.transform.parent = grassMap;
-                _grassParticleSystem.transform.localPosition = new Vector3(1,0,-1);
-                _grassParticleSystem.transform.localRotation = Quaternion.identity;
-            }
+        }
+
+        // start particle systems (again after StopAllAnimationsAndParticleSystem destroyed them)
+        if (winterParticleSystemPrefab != null && _winterParticleSystem == null)
+        {
+            _winterParticleSystem = InstantiateUtility.Instantiate<ParticleSystem>(winterParticleSystemPrefab, false);
+            _winterParticleSystem.transform.parent = winterMap;
+            // Negative z places the particles in front of the map.
+            _winterParticleSystem.transform.localPosition = new Vector3(0,0,-1);
+            _winterParticleSystem.transform.localRotation = Quaternion.identity;
+        }
+        
+        if (grassParticleSystemPrefab != null && _grassParticleSystem == null)
+        {
+            _grassParticleSystem = InstantiateUtility.Instantiate<ParticleSystem>(grassParticleSystemPrefab, false);
+            _grassParticleSystem.transform.parent = grassMap;
+            _grassParticleSystem.transform.localPosition = new Vector3(1,0,-1);
+            _grassParticleSystem.transform.localRotation = Quaternion.identity;
         }
     }
 
@@ -82,8 +82,7 @@ public class WorldMapListContainer : MonoBehaviour
             levelBanner.StopAllAnimationsAndParticleSystem();
         }
         
-        // The particle systems are destroyed, not only stopped, and Initialize will not recreate
-        // them since _initialized stays true.
+        // The particle systems are destroyed, not only stopped; the next Initialize recreates them.
         CleanUpParticleSystems();
     }
 

@@ -256,7 +256,7 @@ public class WorldMapScreen : MenuScreen
 
     public void OnGameCenterButtonClicked()
     {
-        GameServicesManager.Current.ShowLeaderboards(GameServiceType.GooglePlayGameServices, GameServicesTimeScope.AllTime, null, null);
+        GameServicesManager.Current.ShowLeaderboards(GameServiceType.GooglePlayGameServices, GameServicesTimeScope.AllTime, null);
     }
 
     private void OnBackButtonClicked()

@@ -15,6 +15,7 @@ internal class P31Runner : MonoBehaviour
 	internal readonly Dictionary<string, GPGAchievementMetadata> achievements = new Dictionary<string, GPGAchievementMetadata>();
 	internal readonly List<GPGScore> scores = new List<GPGScore>();
 	internal readonly List<string[]> alerts = new List<string[]>();
+	internal readonly List<string> views = new List<string>();
 	internal string[] progressDialog;
 
 	internal static P31Runner Current

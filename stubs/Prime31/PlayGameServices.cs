@@ -1,4 +1,4 @@
-// Stand-in for Prime31's Play Game Services plug-in (PlayGameServices, GPGManager, GPGScore, GPGAchievementMetadata, GPG enums): a local player, progress kept in memory.
+// Stand-in for Prime31's Play Game Services plug-in (PlayGameServices, GPGManager, GPGScore, GPGAchievementMetadata, GPG enums): a local player, progress kept in memory, the views it shows recorded.
 using System;
 using System.Collections.Generic;
 
@@ -32,9 +32,15 @@ public static class PlayGameServices
 	public static void enableDebugLog(bool shouldEnable) { }
 	public static void setWelcomeBackToastSettings(GPGToastPlacement placement, int offset) { }
 	public static void setAchievementToastSettings(GPGToastPlacement placement, int offset) { }
-	public static void showAchievements() { }
-	public static void showLeaderboards() { }
-	public static void showLeaderboard(string leaderboardId, GPGLeaderboardTimeScope timeScope) { }
+	public static void showAchievements() { P31Runner.Current.views.Add("achievements"); }
+	public static void showLeaderboards() { P31Runner.Current.views.Add("leaderboards"); }
+	public static void showLeaderboard(string leaderboardId, GPGLeaderboardTimeScope timeScope) { P31Runner.Current.views.Add(leaderboardId); }
+
+	/// <summary>Test-only: the views shown so far: "achievements", "leaderboards" or a leaderboard's id.</summary>
+	public static List<string> TestShownViews
+	{
+		get { return P31Runner.Current.views; }
+	}
 
 	/// <summary>Signs the local player in and answers on a later frame.</summary>
 	public static void authenticate()
