@@ -109,7 +109,7 @@ public abstract class GameTest : EngineTest
 	/// <summary>The level's managers: UnitManager (health bar, level symbol and unit prefabs),
 	/// projectiles, blood, combat texts, obstacles, resources (with the chest prefab), PlayerManager
 	/// and SuperWeaponManager with its four tower cooldowns.</summary>
-	protected static void Level()
+	protected static void Level(bool runMatch = false)
 	{
 		UnitManager units = Add<UnitManager>("UnitManager");
 		units.buildingHealthBarPrefab = HealthBar();
@@ -133,20 +133,160 @@ public abstract class GameTest : EngineTest
 		texts.damageWords = texts.critWords = texts.heroicWords = texts.harvestReturnWords = new List<string> { "Hit" };
 		Add<ObstacleManager>("ObstacleManager");
 		Add<ResourceManager>("ResourceManager").chestUnitPrefab = ChestPrefab();
-		Add<PlayerManager>("PlayerManager");
+		PlayerManager players = Add<PlayerManager>("PlayerManager");
+		players.playerPrefab = PlayerPrefab();
+		players.playerStartPositions = new[] { new PlayerStartPosition { startPosition = Point("RightStart", null) }, new PlayerStartPosition { startPosition = Point("LeftStart", null) } };
+		players.playerStartPositions[0].startPosition.position = new Vector3(6f, 0f, 0f);
+		players.playerStartPositions[1].startPosition.position = new Vector3(-6f, 0f, 0f);
+		players.materialsForUnitTypes = new MaterialsForUnitType[0];
 		SuperWeaponManager weapons = Add<SuperWeaponManager>("SuperWeaponManager");
 		weapons.leftMissileTowerCooldown = Add<Cooldown>("LeftMissile", weapons.transform);
 		weapons.rightMissileTowerCooldown = Add<Cooldown>("RightMissile", weapons.transform);
 		weapons.leftMagicTowerCooldown = Add<Cooldown>("LeftMagic", weapons.transform);
 		weapons.rightMagicTowerCooldown = Add<Cooldown>("RightMagic", weapons.transform);
 		weapons.Initialize();
-		// The scene's GameManager, awake but kept from its match set-up (Start), which needs the
-		// whole level.
+		// The scene's GameManager; without runMatch it is awake but kept from its match set-up
+		// (Start) and its listeners.
 		GameObject game = new GameObject("GameManager");
 		game.SetActive(false);
-		game.AddComponent<GameManager>().pauseManager = Point("Pause", null);
+		GameManager manager = game.AddComponent<GameManager>();
+		manager.pauseManager = Point("Pause", null);
+		if (runMatch)
+		{
+			SceneParts(manager);
+		}
 		game.SetActive(true);
-		GameManager.Current.enabled = false;
+		manager.enabled = runMatch;
+	}
+
+	/// <summary>Single player on the level with both rosters from AppManager, the level's tutorial
+	/// already played: the level scene with its GameManager, run until the loadout is over and the
+	/// match has started.</summary>
+	protected void LevelMatch(Level level, params UnitType[] roster)
+	{
+		AppManager app = AppManager.Current;
+		app.activeGameSessionMode = GameSessionMode.SinglePlayer;
+		app.currentLevel = level;
+		app.currentLevelDifficulty = DifficultyMode.Casual;
+		app.LeftPlayerSelectedUnits = app.GetSelectedUnitsListWithNoUpgradesBasedOnUnitTypes(roster);
+		app.RightPlayerSelectedUnits = app.GetSelectedUnitsListWithNoUpgradesBasedOnUnitTypes(roster);
+		PlayerPrefs.SetInt("CHAPTER_KEY_" + CRGameSettingsManager.Current.offlineGameSettings.TutorialChapterToPlay(level), 1);
+		Level(true);
+		// StartGame made the opponent's brain.
+		RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(AIBrain)) != null);
+		right = PlayerManager.Current.GetPlayerOnSide(PlayerSide.Right);
+		left = PlayerManager.Current.GetPlayerOnSide(PlayerSide.Left);
+	}
+
+	/// <summary>The level scene's parts that the GameManager's set-up and game over reach: screen
+	/// and cameras, shaker, sudden-death banner, spline lines, challenge panel, tutorials, notices,
+	/// stats, tree zones, pause button, loadout, outcome banner and the AI brain.</summary>
+	static void SceneParts(GameManager manager)
+	{
+		GameObject screen = new GameObject("Scene Manager");
+		screen.SetActive(false);
+		IglooSceneManager igloo = screen.AddComponent<IglooSceneManager>();
+		igloo.preloadedMaterials = new Material[0];
+		igloo.preloadedFontMaterials = new Material[0];
+		igloo.mainCamera = Add<Camera>("Main Camera");
+		igloo.hudCamera = Add<Camera>("Hud Camera");
+		screen.SetActive(true);
+		// Built inactive, as loaded from the scene: the parts wake with their fields set.
+		Transform scene = new GameObject("Level").transform;
+		scene.gameObject.SetActive(false);
+		CameraShaker shaker = Add<CameraShaker>("CameraShaker", scene);
+		shaker.cam = igloo.mainCamera;
+		manager.suddenDeath = Add<SuddenDeath>("SuddenDeath", scene);
+		manager.suddenDeath.bannerBack = Add<PackedSprite>("BannerBack", manager.suddenDeath.transform);
+		manager.suddenDeath.bannerFront = Add<PackedSprite>("BannerFront", manager.suddenDeath.transform);
+		manager.suddenDeath.sword = Add<PackedSprite>("Sword", manager.suddenDeath.transform);
+		manager.suddenDeath.cracks = Add<PackedSprite>("Cracks", manager.suddenDeath.transform);
+		Add<DrawDottedSplineManager>("DrawDottedSplineManager", scene);
+		ChallengeManager challenge = Add<ChallengeManager>("Challenge Panel", scene);
+		challenge.background = Add<PackedSprite>("Background", challenge.transform);
+		challenge.timebarBg = Add<PackedSprite>("Timebar", challenge.transform);
+		challenge.challengeIcon = Add<PackedSprite>("Icon", challenge.transform);
+		challenge.countdown = Add<SpriteText>("Countdown", challenge.transform);
+		challenge.panelAnchor = challenge.gameObject.AddComponent<ScreenAnchor>();
+		challenge.panelAnimateItIn = challenge.gameObject.AddComponent<AnimateItIn>();
+		Add<TutorialManager>("TutorialManager", scene).chapterList = new TutorialChapterInfo[0];
+		Add<GameNoticeManager>("GameNoticeManager", scene).gameNoticeSetups = new GameNoticeSetup[0];
+		Add<StatsManager>("StatsManager", scene);
+		Add<RegisterStatManager>("RegisterStatManager", scene);
+		Add<ResourceSpawnZoneGroups>("ResourceSpawnZoneGroups", scene).spawnZoneGroups = new ResourceSpawnZoneGroup[0];
+		manager.pauseButton = Add<UIActionBtn>("PauseButton", scene);
+		manager.pauseButtonAnimateItIn = manager.pauseButton.gameObject.AddComponent<AnimateItIn>();
+		manager.unitLoadoutPresenter = Loadout(scene);
+		manager.matchOutcomePresenter = Outcome(scene);
+		manager.aiBrainPrefab = EngineDriver.CreatePrefab("AIBrain");
+		manager.aiBrainPrefab.AddComponent<AIBrain>().designBTTree = manager.aiBrainPrefab.AddComponent<DesignBTTree>();
+		Add<DesignBTNode>("Root", manager.aiBrainPrefab.transform).nodeType = BTDesignNodeType.Sequence;
+		scene.gameObject.SetActive(true);
+	}
+
+	/// <summary>The loadout presenter: card path points, sigil, tap-to-continue and the unit card
+	/// prefab (icon with its sprite mesh, name on a curve, texts, stars).</summary>
+	static UnitLoadoutPresenter Loadout(Transform scene)
+	{
+		GameObject card = EngineDriver.CreatePrefab("UnitInfoCard");
+		UnitInfoCard info = card.AddComponent<UnitInfoCard>();
+		info.unitIcon = Add<UpdateSpriteShaderWithAlphaFromDifferentTexture>("Icon", card.transform);
+		info.unitIcon.gameObject.AddComponent<PackedSprite>();
+		info.unitIcon.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+		info.unitIcon.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh { uv = new[] { new Vector2(0f, 1f), new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(1f, 1f) } };
+		info.colorFlareBg = Add<PackedSprite>("Flare", card.transform);
+		info.fullBodyShot = Add<PackedSprite>("Body", card.transform);
+		info.unitLevelStarBar = Add<UnitLevelStarBar>("Stars", card.transform);
+		info.unitLevelStarBar.stars = new List<PackedSprite>();
+		info.unitName = Curve("Name", card.transform);
+		info.unitDescription = Add<SpriteText>("Description", card.transform);
+		info.unitFlavorText = Add<SpriteText>("Flavor", card.transform);
+		UnitLoadoutPresenter loadout = Add<UnitLoadoutPresenter>("UnitLoadoutPresenter", scene);
+		loadout.unitInfoCardPrefab = card;
+		loadout.cardMoveInPosition = Point("In", loadout.transform);
+		loadout.cardMoveOutPosition = Point("Out", loadout.transform);
+		loadout.cardMoveControlPosition = Point("Control", loadout.transform);
+		loadout.cardLookAtPosition = Point("LookAt", loadout.transform);
+		loadout.cardMoveInPosition.position = new Vector3(-8f, 5f, 0f);
+		loadout.cardMoveOutPosition.position = new Vector3(8f, 5f, 0f);
+		loadout.cardMoveControlPosition.position = new Vector3(0f, 5f, -3f);
+		loadout.cardLookAtPosition.position = new Vector3(0f, 5f, -10f);
+		loadout.cardScale = 1f;
+		loadout.cardsShowTime = 1f;
+		loadout.sigilSprite = Add<PackedSprite>("Sigil", loadout.transform);
+		loadout.sigilSprite.gameObject.AddComponent<AnimateItIn>();
+		loadout.tapToContinueAnchor = Add<ScreenAnchor>("TapAnchor", loadout.transform);
+		loadout.tapToContinueParent = loadout.tapToContinueAnchor.transform;
+		loadout.tapToContinuePrefab = EngineDriver.CreatePrefab("TapToContinue");
+		loadout.tapToContinuePrefab.AddComponent<TapToContinue>().tapToContinueText = Add<SpriteText>("Text", loadout.tapToContinuePrefab.transform);
+		return loadout;
+	}
+
+	static CurvedText Curve(string name, Transform parent)
+	{
+		CurvedText text = Add<CurvedText>(name, parent);
+		text.text = "";
+		text.controlPosition = Point("Control", text.transform);
+		text.spriteTextPrefab = Add<SpriteText>("Character", text.transform);
+		text.spriteTextPrefab.anchor = SpriteText.Anchor_Pos.Lower_Left;
+		return text;
+	}
+
+	/// <summary>The match outcome presenter: banner, sigil and glow, the victory label and one
+	/// side art for each side.</summary>
+	static MatchOutcomePresenter Outcome(Transform scene)
+	{
+		MatchOutcomePresenter outcome = Add<MatchOutcomePresenter>("MatchOutcomePresenter", scene);
+		outcome.victoryBanner = Add<PackedSprite>("Banner", outcome.transform);
+		outcome.sigil = Add<PackedSprite>("Sigil", outcome.transform);
+		outcome.glow = Add<PackedSprite>("Glow", outcome.transform);
+		outcome.sigilAndGlowAnimate = outcome.sigil.gameObject.AddComponent<AnimateItIn>();
+		outcome.victoryLabel = Curve("Label", outcome.transform);
+		outcome.unionSprites = new[] { Add<PackedSprite>("Union", outcome.transform) };
+		outcome.reaverSprites = new[] { Add<PackedSprite>("Reaver", outcome.transform) };
+		outcome.unionAnimates = new[] { outcome.unionSprites[0].gameObject.AddComponent<AnimateItIn>() };
+		outcome.reaverAnimates = new[] { outcome.reaverSprites[0].gameObject.AddComponent<AnimateItIn>() };
+		return outcome;
 	}
 
 	static GameObject HealthBar()
@@ -247,29 +387,118 @@ public abstract class GameTest : EngineTest
 		return b;
 	}
 
-	/// <summary>A player with its three buildings, tower wizard and HUD prefab, initialised as
-	/// PlayerManager does and registered with it.</summary>
-	protected static Player Player(PlayerSide side, PlayerColor color, params UnitType[] roster)
+	/// <summary>The level's player prefab: three buildings, the tower wizard and the HUD prefab.</summary>
+	static GameObject PlayerPrefab()
 	{
-		GameObject hud = EngineDriver.CreatePrefab("PlayerHUD");
-		PlayerHUDManager hudManager = hud.AddComponent<PlayerHUDManager>();
-		hudManager.unitMenuBar = Add<UnitMenuBar>("UnitMenuBar", hud.transform);
-		hudManager.unitMenuBar.playerHudManager = hudManager;
-		hudManager.unitMenuBar.availableSuperWeaponCountBadge = Add<PackedSprite>("Badge", hud.transform);
-		hudManager.unitMenuBar.unitButtons = new HudActionButton[0];
-		hudManager.resourceBar = Add<ResourceBar>("ResourceBar", hud.transform);
-		hudManager.resourceBar.resourceLabel = Add<SpriteText>("Label", hud.transform);
-
-		Player player = Add<Player>("Player " + side);
-		player.transform.position = new Vector3(side == PlayerSide.Right ? 6f : -6f, 0f, 0f);
-		player.homeBase = Building("HomeBase", UnitType.HomeBase, player.transform, 0f);
-		player.magicTower = Building("MagicTower", UnitType.MagicTower, player.transform, 2f);
-		player.missileTower = Building("MissileTower", UnitType.MissileTower, player.transform, -2f);
+		GameObject g = EngineDriver.CreatePrefab("Player");
+		Player player = g.AddComponent<Player>();
+		player.homeBase = Building("HomeBase", UnitType.HomeBase, g.transform, 0f);
+		player.magicTower = Building("MagicTower", UnitType.MagicTower, g.transform, 2f);
+		player.missileTower = Building("MissileTower", UnitType.MissileTower, g.transform, -2f);
 		player.allPlayerBuildings = new[] { player.homeBase, player.magicTower, player.missileTower };
 		player.towerWizard = Add<TowerWizard>("TowerWizard", player.magicTower.transform);
 		player.towerWizard.towerMagician = Add<PackedSprite>("Magician", player.towerWizard.transform);
 		player.towerWizard.lightningSprites = new PackedSprite[0];
-		player.playerHudManagerPrefab = hud;
+		player.playerHudManagerPrefab = Hud();
+		return g;
+	}
+
+	/// <summary>A player's HUD prefab: the unit bar (five slots, the unit button prefab, bottom
+	/// button, badge, spawn zone), the super-weapon bar (tower buttons, cast bar, its spawn zone) and
+	/// the resource bar.</summary>
+	static GameObject Hud()
+	{
+		GameObject hud = EngineDriver.CreatePrefab("PlayerHUD");
+		PlayerHUDManager manager = hud.AddComponent<PlayerHUDManager>();
+		manager.menuBarMoveInPosition = Point("MoveIn", hud.transform);
+		manager.menuBarMoveOutPosition = Point("MoveOut", hud.transform);
+		manager.menuBarMoveOutPosition.localPosition = new Vector3(0f, 0f, -3f);
+		ResourceBar resources = manager.resourceBar = Add<ResourceBar>("ResourceBar", hud.transform);
+		resources.bigGoldIcon = Add<PackedSprite>("Gold", resources.transform);
+		resources.bg = Add<PackedSprite>("Bg", resources.transform);
+		resources.resourceLabel = Add<SpriteText>("Label", resources.transform);
+		UnitMenuBar units = manager.unitMenuBar = Bar<UnitMenuBar>("UnitMenuBar", hud.transform, 5);
+		units.playerHudManager = manager;
+		units.unitActionButtonPrefab = ActionButton(EngineDriver.CreatePrefab("UnitButton")).gameObject;
+		units.unitButtons = new HudActionButton[0];
+		units.hudBarBg = Add<UIActionBtn>("Bg", units.transform);
+		units.hudBottomButton = BottomButton(units.transform);
+		units.availableSuperWeaponCountBadge = Add<PackedSprite>("Badge", units.transform);
+		units.spawnZone = manager.spawnZone = Zone(units.transform);
+		SuperWeaponMenuBar weapons = manager.superWeaponMenuBar = Bar<SuperWeaponMenuBar>("SuperWeaponMenuBar", hud.transform, 2);
+		weapons.playerHudManager = manager;
+		weapons.missileTowerButton = ActionButton(weapons.buttonPositions[0].gameObject);
+		weapons.magicTowerButton = ActionButton(weapons.buttonPositions[1].gameObject);
+		weapons.hudBarBg = Add<UIActionBtn>("Bg", weapons.transform);
+		weapons.hudBottomButton = BottomButton(weapons.transform);
+		weapons.spawnZone = Zone(weapons.transform);
+		weapons.castBar = Add<CastBar>("CastBar", weapons.transform);
+		weapons.castBar.gameObject.AddComponent<PackedSprite>();
+		weapons.castBar.castbarBg = Add<PackedSprite>("CastBg", weapons.castBar.transform);
+		weapons.castBar.castbarRed = Add<PackedSprite>("CastRed", weapons.castBar.transform);
+		weapons.castBar.castbarGlow = Add<PackedSprite>("CastGlow", weapons.castBar.transform);
+		weapons.castBar.playerHudManager = manager;
+		return hud;
+	}
+
+	static T Bar<T>(string name, Transform parent, int slots) where T : MenuBar
+	{
+		T bar = Add<T>(name, parent);
+		bar.buttonOffsetsTransform = Point("Offsets", bar.transform);
+		bar.buttonPositions = new Transform[slots];
+		for (int i = 0; i < slots; i++)
+		{
+			bar.buttonPositions[i] = Point("Slot" + i, bar.buttonOffsetsTransform);
+		}
+		return bar;
+	}
+
+	static HudActionButton ActionButton(GameObject g)
+	{
+		HudActionButton button = g.AddComponent<HudActionButton>();
+		button.actionButton = Add<UIActionBtn>("Button", g.transform);
+		button.buttonFrame = Add<PackedSprite>("Frame", g.transform);
+		button.buttonIcon = Add<PackedSprite>("Icon", button.actionButton.transform);
+		button.maxedOut = Add<PackedSprite>("Maxed", g.transform);
+		button.outOfOrder = Add<PackedSprite>("OutOfOrder", g.transform);
+		button.costLabel = Add<SpriteText>("Cost", g.transform);
+		button.countLabel = Add<SpriteText>("Count", g.transform);
+		button.uiBlocker = Add<BoxCollider>("Blocker", g.transform);
+		GameObject cooldown = Point("Cooldown", g.transform).gameObject;
+		cooldown.AddComponent<MeshFilter>();
+		cooldown.AddComponent<MeshRenderer>();
+		cooldown.AddComponent<PiechartMesh>();
+		button.cooldownIndicator = cooldown.AddComponent<CooldownIndicator>();
+		return button;
+	}
+
+	static HudBottomButton BottomButton(Transform bar)
+	{
+		HudBottomButton bottom = Add<HudBottomButton>("Bottom", bar);
+		bottom.bottomButton = Add<UIActionBtn>("Button", bottom.transform);
+		bottom.bottomButton.scriptWithMethodToInvoke = bottom;
+		bottom.bottomButton.methodToInvoke = "BottomButtonPressed";
+		bottom.buttonFrame = Add<PackedSprite>("Frame", bottom.bottomButton.transform);
+		bottom.buttonIcon = Add<PackedSprite>("Icon", bottom.bottomButton.transform);
+		return bottom;
+	}
+
+	static SpawnZone Zone(Transform bar)
+	{
+		SpawnZone zone = Add<SpawnZone>("SpawnZone", bar);
+		zone.uiButton = zone.gameObject.AddComponent<UIActionBtn>();
+		zone.spriteFader = zone.gameObject.AddComponent<SpriteFader>();
+		zone.spriteFader.fadeObject = zone.gameObject;
+		return zone;
+	}
+
+	/// <summary>A player from the level's player prefab, initialised as PlayerManager does and
+	/// registered with it.</summary>
+	protected static Player Player(PlayerSide side, PlayerColor color, params UnitType[] roster)
+	{
+		Player player = InstantiateUtility.Instantiate<Player>(PlayerManager.Current.playerPrefab, true);
+		player.name = "Player " + side;
+		player.transform.position = new Vector3(side == PlayerSide.Right ? 6f : -6f, 0f, 0f);
 		var selected = new List<SelectedUnit>();
 		foreach (UnitType type in roster)
 		{
@@ -740,5 +969,163 @@ public class TreeTests : GameTest
 		Assert.False(tree.CanPlayerSideUseResources(PlayerSide.Left));
 		Assert.True(tree.CanPlayerSideUseResources(PlayerSide.Right));
 		Assert.False(tree.CanPlayerSideUseResources(PlayerSide.Left));
+	}
+}
+
+/// <summary>The match run by the level's own GameManager: set-up, income, pause and the game-over
+/// chain into the GameOver scene.</summary>
+public class MatchTests : GameTest
+{
+	static readonly UnitType[] Roster = { UnitType.Peasant, UnitType.Footman, UnitType.Archer };
+
+	/// <summary>A peasant chops the tree and brings its load home (the settings' carry cap, 3).</summary>
+	float Harvest()
+	{
+		Tree(new Vector3(2f, 0f, 0f), 100f).Show();
+		Spawn(right, new Vector3(3f, 0f, 0f), UnitType.Peasant);
+		right.AddRemovePlayerResources(-right.Resources);
+		List<HarvestUnit> returned = Listen<HarvestUnit>("NotifyHarvestUnitReturnedToBase");
+		RunUntil(() => returned.Count > 0);
+		return returned[0].ResourceCurrentCarryAmount;
+	}
+
+	[Fact]
+	public void MatchSetsUpBothRostersTheHudAndTheAiOpponent()
+	{
+		LevelMatch(global::Level.Level3, Roster);
+
+		Assert.Equal(new[] { right, left }, PlayerManager.Current.GetAllPlayers());
+		Assert.Equal(Roster, right.SelectedUnits.ConvertAll(u => u.unitType));
+		Assert.Equal(Roster, left.SelectedUnits.ConvertAll(u => u.unitType));
+		Assert.Equal((PlayerController.Human, PlayerController.Computer), (right.playerController, left.playerController));
+		AIBrain brain = Assert.Single((AIBrain[])UnityEngine.Object.FindObjectsOfType(typeof(AIBrain)));
+		Assert.Same(left, brain.playerControlledByAI);
+		HudActionButton[] buttons = right.PlayerHudManager.unitMenuBar.unitButtons;
+		Assert.Equal(Roster, Array.ConvertAll(Array.FindAll(buttons, b => b.gameObject.activeSelf), b => b.buttonUnitType));
+		Assert.Equal("4", buttons[0].costLabel.Text);
+		Assert.Equal(CRGameSettingsManager.Current.GetActiveGameSettings().GetPlayerStartResources(), right.Resources, 0);
+		Assert.False(GameManager.Current.pauseButton.IsHidden());
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void HarvestedLoadIsPaidIntoThePlayersWallet()
+	{
+		LevelMatch(global::Level.Level3, Roster);
+		var wallet = new List<float>();
+		Callback<Player> onUpdate = p => { if (p == right) wallet.Add(p.Resources); };
+		Messenger<Player>.AddListener("NotifyPlayerResourcesUpdated", onUpdate);
+
+		float load = Harvest();
+		Messenger<Player>.RemoveListener("NotifyPlayerResourcesUpdated", onUpdate);
+
+		// The wallet rises by the load once (the regen adds 1 at a time).
+		Assert.Equal(3f, load);
+		var steps = new List<float>();
+		for (int i = 1; i < wallet.Count; i++)
+		{
+			steps.Add(wallet[i] - wallet[i - 1]);
+		}
+		Assert.Single(steps, load);
+	}
+
+	[Fact]
+	public void DestroyedEnemyBaseEndsTheMatchWithScoreAndGemsCreditedAndTheGameOverScene()
+	{
+		LevelMatch(global::Level.Level3, Roster);
+		CastleRaidPlayerProfile profile = AppManager.Current.currentPlayerProfile;
+		int gold = profile.GoldBars;
+		float load = Harvest();
+		List<BuildingUnit> destroyed = Listen<BuildingUnit>("NotifyBuildingDestroyed");
+
+		left.homeBase.Damage(0f, 5000f, false, null, null);
+		RunUntil(() => destroyed.Count > 0);
+		Assert.NotEqual("GameOver", EngineDriver.LastRequestedScene);
+		RunUntil(() => EngineDriver.LastRequestedScene == "GameOver");
+
+		GameSessionResult result = AppManager.Current.lastGameSessionResult;
+		CRGameSettings settings = CRGameSettingsManager.Current.GetActiveGameSettings();
+		Assert.Equal(PlayerSide.Right, result.winningPlayerSide);
+		Assert.True(result.matchDuration > 0f);
+		Assert.Equal(settings.GetCalculatedScoreFromParameters(DifficultyMode.Casual, global::Level.Level3, result.matchDuration, 0), result.matchScore);
+		// The harvest part of the gems is the winner's gathered resources.
+		Assert.Equal(settings.GetCalculatedDiamondGainFromParameters(global::Level.Level3, DifficultyMode.Casual, PlayerSide.Right, 0, (int)load), result.gemsEarned);
+		Assert.Equal(gold + result.gemsEarned, profile.GoldBars);
+		Assert.True(profile.GetIfLevelHasBeenBeaten(global::Level.Level3));
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void EscapePausesTheMatchAndResumesIt()
+	{
+		LevelMatch(global::Level.Level3, Roster);
+		Time.timeScale = 2f;
+
+		Input.keysUp.Add(KeyCode.Escape);
+		EngineDriver.Frame();
+		Input.keysUp.Clear();
+		float clocked = RegisterStatManager.Current.GetMatchStopWatchTimeSinceStart();
+		EngineDriver.RunFrames(60);
+		Assert.True(GameManager.Current.GamePaused);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal(0f, GameManager.Current.pauseManager.position.z);
+
+		Messenger.Invoke("RequestToggleGamePause");
+		Assert.False(GameManager.Current.GamePaused);
+		Assert.Equal(2f, Time.timeScale);
+		Assert.Equal(30f, GameManager.Current.pauseManager.position.z);
+		// The paused second is left out of the match time.
+		Assert.InRange(RegisterStatManager.Current.GetMatchStopWatchTimeSinceStart(), clocked, clocked + 0.05f);
+	}
+
+	[Fact]
+	public void EndingFromThePauseMenuIsAnAbortWithNoReward()
+	{
+		LevelMatch(global::Level.Level3, Roster);
+		int gold = AppManager.Current.currentPlayerProfile.GoldBars;
+		Input.keysUp.Add(KeyCode.Escape);
+		EngineDriver.Frame();
+		Input.keysUp.Clear();
+
+		GameManager.Current.GoToEndGame();
+		RunUntil(() => EngineDriver.LastRequestedScene == "GameOver");
+
+		GameSessionResult result = AppManager.Current.lastGameSessionResult;
+		Assert.Equal(PlayerSide.None, result.winningPlayerSide);
+		Assert.Equal((0, 0), (result.matchScore, result.gemsEarned));
+		Assert.Equal(gold, AppManager.Current.currentPlayerProfile.GoldBars);
+		Assert.False(AppManager.Current.currentPlayerProfile.GetIfLevelHasBeenBeaten(global::Level.Level3));
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
+	public void SpikeTrapsRiseAfterTheirDelayAndHurtOnlyUnitsOnThem()
+	{
+		GameObject traps = new GameObject("SpikeTraps");
+		traps.SetActive(false);
+		SpiketrapGroup group = traps.AddComponent<SpiketrapGroup>();
+		Spiketrap trap = Add<Spiketrap>("Spiketrap", traps.transform);
+		trap.transform.position = new Vector3(0f, 0f, 2f);
+		trap.spikeTrapSprite = Add<PackedSprite>("Sprite", trap.transform);
+		trap.spikeTrapSprite.width = trap.spikeTrapSprite.height = 1f;
+		trap.spikes = new[] { new Spike { spike = Add<PackedSprite>("Spike", trap.transform) } };
+		trap.smokeParticleSystem = Add<ParticleSystem>("Smoke", trap.transform);
+		trap.spikesDownOffsetZ = -0.3f;
+		group.spiketrapsInGroup = new List<Spiketrap> { trap };
+		traps.SetActive(true);
+		LevelMatch(global::Level.Level3, Roster);
+		LivingUnit onTrap = Spawn(left, new Vector3(0f, 0f, 2f), UnitType.Footman)[0];
+		LivingUnit beside = Spawn(right, new Vector3(0f, 0f, -2f), UnitType.Footman)[0];
+		onTrap.stateManager.GoToState<Idle>();
+		beside.stateManager.GoToState<Idle>();
+		EngineDriver.RunFrames(60);
+		Assert.False(trap.SpikesUp);
+
+		RunUntil(() => trap.SpikesUp);
+
+		Assert.Equal(onTrap.MaxHealth - group.spikeDamage, onTrap.CurrentHealth);
+		Assert.Equal(beside.MaxHealth, beside.CurrentHealth);
+		RunUntil(() => !trap.SpikesUp);
+		Assert.Empty(EngineDriver.Errors);
 	}
 }

@@ -855,3 +855,585 @@ public class UiAScreenPartTests : UiATest
 		Assert.Empty(EngineDriver.Errors);
 	}
 }
+
+/// <summary>Gives a scene part what its prefab holds: each unset public component or GameObject field
+/// gets a child of that name carrying it, lists and arrays start empty, and the game's own parts are
+/// filled in turn down to the given depth (skipping the given runtime-set types and back-references);
+/// each game object and game part made so is drawn with its sprite.</summary>
+static class UiAParts
+{
+	static readonly Assembly Game = typeof(AppManager).Assembly;
+	static readonly MethodInfo AddComponent = typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes);
+
+	public static T Fill<T>(T part, int depth, params Type[] skip) where T : Component
+	{
+		Fill(part, depth, new List<Type>(skip));
+		return part;
+	}
+
+	static void Fill(Component part, int depth, List<Type> skip)
+	{
+		skip.Add(part.GetType());
+		foreach (FieldInfo f in part.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+		{
+			Type t = f.FieldType;
+			if (f.GetValue(part) != null || skip.Exists(s => t.IsAssignableFrom(s)))
+			{
+				continue;
+			}
+			if (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				f.SetValue(part, t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : Activator.CreateInstance(t));
+				continue;
+			}
+			if (t != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract || t == typeof(MonoBehaviour) || t == typeof(Behaviour) || t == typeof(Component)))
+			{
+				continue;
+			}
+			GameObject child = new GameObject(f.Name);
+			child.transform.parent = part.transform;
+			child.transform.localPosition = Vector3.zero;
+			object value = t == typeof(GameObject) ? child : t == typeof(Transform) ? child.transform : AddComponent.MakeGenericMethod(t).Invoke(child, null);
+			f.SetValue(part, value);
+			if (t == typeof(GameObject))
+			{
+				child.AddComponent<PackedSprite>();
+			}
+			if (value is MonoBehaviour c && t.Assembly == Game)
+			{
+				child.AddComponent<PackedSprite>();
+				if (depth > 0)
+				{
+					Fill(c, depth - 1, skip);
+				}
+			}
+		}
+		skip.RemoveAt(skip.Count - 1);
+	}
+
+	public static GameObject Node(string name, Transform parent)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent;
+		go.transform.localPosition = Vector3.zero;
+		return go;
+	}
+
+	public static T Child<T>(string name, Transform parent) where T : Component
+	{
+		return Node(name, parent).AddComponent<T>();
+	}
+
+	/// <summary>The level's notice boxes for the right player, initialised as GameManager does.</summary>
+	public static GameNoticeManager Notices()
+	{
+		GameObject go = new GameObject("Notices");
+		go.SetActive(false);
+		GameNoticeManager manager = go.AddComponent<GameNoticeManager>();
+		GameNotice notice = Fill(Child<GameNotice>("Right Notice", go.transform), 1);
+		notice.nineGrid.uiButton.gameObject.AddComponent<BoxCollider>();
+		manager.gameNoticeSetups = new[]
+		{
+			new GameNoticeSetup
+			{
+				gameNotice = notice, gameNoticePosition = GameNoticeManager.GameNoticePosition.RightPlayer, animateItIn = notice.gameObject.AddComponent<AnimateItIn>(),
+				moveInFrom = AnimateFromDirection.Top, nineGridGrowRelativePosition = ScreenAnchorPosition.UpperLeft, maxMessagesShownAtATime = 1
+			}
+		};
+		go.SetActive(true);
+		EngineDriver.Frame();
+		manager.Initialize();
+		return manager;
+	}
+
+	/// <summary>A HUD action button with its pie-chart cooldown.</summary>
+	public static HudActionButton ActionButton(GameObject go)
+	{
+		HudActionButton button = go.AddComponent<HudActionButton>();
+		MeshRenderer pie = Child<MeshRenderer>("Cooldown", button.transform);
+		pie.gameObject.AddComponent<MeshFilter>();
+		pie.gameObject.AddComponent<PiechartMesh>();
+		button.cooldownIndicator = pie.gameObject.AddComponent<CooldownIndicator>();
+		return Fill(button, 1);
+	}
+
+	/// <summary>The player HUD prefab: the unit bar (five slots, the action-button prefab) and the
+	/// super-weapon bar (two tower buttons) over one spawn zone, each bar with its bottom button wired
+	/// by method name as in the scene, and the resource bar.</summary>
+	public static GameObject HudPrefab()
+	{
+		GameObject hud = EngineDriver.CreatePrefab("PlayerHUD");
+		PlayerHUDManager manager = hud.AddComponent<PlayerHUDManager>();
+		SpawnZone zone = manager.spawnZone = Child<SpawnZone>("Spawn Zone", hud.transform);
+		zone.uiButton = zone.gameObject.AddComponent<UIActionBtn>();
+		Fill(zone, 1);
+		UnitMenuBar units = manager.unitMenuBar = Child<UnitMenuBar>("Unit Bar", hud.transform);
+		SuperWeaponMenuBar weapons = manager.superWeaponMenuBar = Child<SuperWeaponMenuBar>("Super Weapon Bar", hud.transform);
+		units.playerHudManager = weapons.playerHudManager = manager;
+		units.spawnZone = weapons.spawnZone = zone;
+		units.unitActionButtonPrefab = ActionButton(EngineDriver.CreatePrefab("Action Button")).gameObject;
+		units.buttonPositions = Enumerable.Range(0, 5).Select(i => Node("Slot " + i, units.transform).transform).ToArray();
+		weapons.buttonPositions = Enumerable.Range(0, 2).Select(i => Node("Slot " + i, weapons.transform).transform).ToArray();
+		weapons.missileTowerButton = ActionButton(Node("Missile", weapons.buttonPositions[0]));
+		weapons.magicTowerButton = ActionButton(Node("Magic", weapons.buttonPositions[1]));
+		Fill(units, 1, typeof(PlayerHUDManager));
+		Fill(weapons, 1, typeof(PlayerHUDManager));
+		Fill(manager, 1, typeof(Player));
+		weapons.castBar.playerHudManager = manager;
+		foreach (HudBottomButton bottom in new[] { units.hudBottomButton, weapons.hudBottomButton })
+		{
+			bottom.bottomButton.scriptWithMethodToInvoke = bottom;
+			bottom.bottomButton.methodToInvoke = "BottomButtonPressed";
+		}
+		return hud;
+	}
+}
+
+// ---------- The player HUD in a match (PlayerHUDManager, UnitMenuBar, SuperWeaponMenuBar) ----------
+
+public class UiAMatchHudTests : GameTest
+{
+	/// <summary>The match, with the right (human) player's HUD made from the full HUD prefab and
+	/// initialised as PlayerManager does.</summary>
+	PlayerHUDManager MatchWithHud(params UnitType[] roster)
+	{
+		GameObject scene = new GameObject("Level");
+		scene.SetActive(false);
+		IglooSceneManager sceneManager = UiAParts.Child<IglooSceneManager>("Scene Manager", scene.transform);
+		sceneManager.mainCamera = UiAParts.Child<Camera>("Main Camera", scene.transform);
+		sceneManager.hudCamera = UiAParts.Child<Camera>("HUD Camera", scene.transform);
+		sceneManager.preloadedMaterials = sceneManager.preloadedFontMaterials = new Material[0];
+		scene.SetActive(true);
+		EngineDriver.Frame();
+		UiAParts.Notices();
+		Match(roster);
+		UnityEngine.Object.Destroy(right.PlayerHudManager.gameObject);
+		typeof(Player).GetField("_playerHudManager", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(right, null);
+		right.playerHudManagerPrefab = UiAParts.HudPrefab();
+		right.Initialize(PlayerSide.Right, PlayerColor.Blue, right.SelectedUnits, new LevelSetting());
+		right.PlayerHudManager.Initialize();
+		EngineDriver.Frame();
+		return right.PlayerHudManager;
+	}
+
+	static void Tap(AutoSpriteControlBase button)
+	{
+		POINTER_INFO ptr = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
+		button.OnInput(ref ptr);
+		EngineDriver.Frame();
+	}
+
+	[Fact]
+	public void UnitBarShowsACostOrderedButtonPerSelectedUnitAndQueuesOnTap()
+	{
+		PlayerHUDManager hud = MatchWithHud(UnitType.Footman, UnitType.Peasant, UnitType.Archer);
+		UnitMenuBar bar = hud.unitMenuBar;
+		HudActionButton[] shown = bar.unitButtons.Where(b => b.gameObject.activeSelf).ToArray();
+		Assert.Equal(right.SelectedUnits.Select(u => u.unitType).OrderBy(t => UnitManager.Current.GetUnitBuildCost(t)), shown.Select(b => b.buttonUnitType));
+		Assert.Equal(UnitManager.Current.GetUnitBuildCost(shown[1].buttonUnitType).ToString(), shown[1].costLabel.Text);
+		right.AddRemovePlayerResources(right.MaxResources);
+		Assert.Equal(((int)right.Resources).ToString(), hud.resourceBar.resourceLabel.Text);
+		Tap(shown[1].actionButton);
+		Assert.Equal("1", shown[1].countLabel.Text);
+		Assert.Equal(HudBottomButtonStates.Abort, bar.hudBottomButton._currentHudBottomButtonStates);
+		Tap(hud.spawnZone.uiButton);
+		Assert.Equal(1, UnitManager.Current.GetAmountOfUnitsForPlayer(right));
+		Assert.Equal(HudBottomButtonStates.Normal, bar.hudBottomButton._currentHudBottomButtonStates);
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void BottomButtonsSwitchBarsAndTowerButtonsShowTheirCooldown()
+	{
+		PlayerHUDManager hud = MatchWithHud();
+		List<Player> switched = Listen<Player>("NotifyPlayerSwitchedToSuperWeaponsBar");
+		Tap(hud.unitMenuBar.hudBottomButton.bottomButton);
+		EngineDriver.RunFrames(20);
+		Assert.Equal(MenuBarType.SuperWeapon, hud.GetActiveMenuBarType());
+		Assert.Equal(new[] { right }, switched);
+		Assert.Same(hud.superWeaponMenuBar.transform, hud.resourceBar.transform.parent);
+		HudActionButton tower = hud.superWeaponMenuBar.missileTowerButton;
+		Cooldown missile = SuperWeaponManager.Current.GetSuperWeaponCooldown(SuperWeaponType.Missile, PlayerSide.Right);
+		missile.InitializeAndReset(1f);
+		EngineDriver.RunFrames(70);
+		tower.SetButtonState(HudActionButtonState.Disabled);
+		Assert.True(missile.ConsumeCooldown());
+		EngineDriver.RunFrames(5);
+		Assert.True(tower.cooldownIndicator.GetComponent<MeshRenderer>().enabled);
+		Assert.True(tower.uiBlocker.enabled);
+		EngineDriver.RunFrames(70);
+		Assert.False(tower.uiBlocker.enabled);
+		Assert.Equal("Missile ready", GameNoticeManager.Current.gameNoticeSetups[0].gameNotice.spriteText.Text);
+		Tap(hud.superWeaponMenuBar.hudBottomButton.bottomButton);
+		EngineDriver.RunFrames(20);
+		Assert.Equal(MenuBarType.Unit, hud.GetActiveMenuBarType());
+		Assert.Same(hud.unitMenuBar.transform, hud.resourceBar.transform.parent);
+	}
+}
+
+// ---------- Bar layout, match outcome, result screen ----------
+
+public class UiAResultTests : UiATest
+{
+	[Fact]
+	public void MenuBarLaysButtonsOutPerVirtualScreenType()
+	{
+		BootToLevelScene();
+		MenuBar bar = Make<MenuBar>("Menu Bar");
+		bar.buttonOffsetsTransform = UiAParts.Node("Offsets", bar.transform).transform;
+		bar.buttonPositions = Enumerable.Range(0, 5).Select(i => UiAParts.Node("Slot " + i, bar.transform).transform).ToArray();
+		Assert.Equal(VirtualScreenType.iPad, MelneVelManager.GetUsedVirtualScreenType());
+		bar.UpdateActionButtonPositionsAndScale(true);
+		Assert.Equal(-4 * 1.7f, bar.buttonPositions[0].localPosition.z, 4);
+		Assert.Equal(0f, bar.buttonPositions[4].localPosition.z);
+		Assert.Equal(0.975f, bar.buttonPositions[0].localScale.x, 4);
+		Assert.Equal(-0.6f, bar.buttonOffsetsTransform.localPosition.z, 4);
+		bar.UpdateActionButtonPositionsAndScale(false);
+		Assert.Equal(-8f, bar.buttonPositions[0].localPosition.z, 4);
+		Assert.Equal(-0.85f, bar.buttonOffsetsTransform.localPosition.z, 4);
+		SetField(MelneVelManager.Current, "_currentDeviceType", DeviceType.WidescreenMediumRes);
+		bar.UpdateActionButtonPositionsAndScale(true);
+		Assert.Equal(-8f, bar.buttonPositions[0].localPosition.z, 4);
+		Assert.Equal(1f, bar.buttonPositions[0].localScale.x);
+		Assert.Equal(0f, bar.buttonOffsetsTransform.localPosition.z);
+	}
+
+	static string Letters(CurvedText text)
+	{
+		return string.Concat(text.GetAllCharacters().Select(c => c.Text));
+	}
+
+	[Fact]
+	public void OutcomeShowsTheWinnersBannerThenCallsBackAndHidesOnCleanup()
+	{
+		BootToLevelScene();
+		GameObject go = new GameObject("Match Outcome");
+		go.SetActive(false);
+		MatchOutcomePresenter outcome = UiAParts.Fill(go.AddComponent<MatchOutcomePresenter>(), 1);
+		outcome.unionSprites = new[] { UiAParts.Child<PackedSprite>("Union", go.transform) };
+		outcome.reaverSprites = new[] { UiAParts.Child<PackedSprite>("Reaver", go.transform) };
+		outcome.unionAnimates = new[] { UiAParts.Child<AnimateItIn>("Union In", go.transform) };
+		outcome.reaverAnimates = new[] { UiAParts.Child<AnimateItIn>("Reaver In", go.transform) };
+		outcome.victoryLabel.controlPosition.localPosition = new Vector3(0f, 0f, 1f);
+		outcome.victoryBanner.GetAnim("Red");
+		outcome.victoryBanner.GetAnim("Blue");
+		go.SetActive(true);
+		EngineDriver.Frame();
+		int done = 0;
+		outcome.InitializeAndShow(PlayerSide.Right, PlayerColor.Red, PlayerColor.Blue, GameSessionMode.SinglePlayer, 1f, () => done++);
+		Assert.True(outcome.victoryBanner.IsHidden());
+		RunSeconds(0.6f);
+		Assert.Equal("Blue", outcome.victoryBanner.GetCurAnim().name);
+		Assert.False(outcome.unionSprites[0].IsHidden());
+		Assert.True(outcome.reaverSprites[0].IsHidden());
+		Assert.Equal("Victory", Letters(outcome.victoryLabel));
+		Assert.Equal(0, done);
+		RunSeconds(1f);
+		Assert.Equal(1, done);
+		bool hidden = false;
+		outcome.CleanupHideAndRunCallback(() => hidden = true);
+		RunSeconds(1f);
+		Assert.True(hidden);
+		Assert.True(outcome.victoryBanner.IsHidden() && outcome.unionSprites[0].IsHidden());
+	}
+
+	/// <summary>The GameOver scene's result screen for the given result, all its parts as the scene
+	/// holds them (the statistics rows from their prefab), started after the Init boot.</summary>
+	GameOverScreen GameOver(GameSessionResult result)
+	{
+		BootToLevelScene();
+		AppManager.Current.lastGameSessionResult = result;
+		AppManager.Current.askForReview.askAfterNumberOfTimes = 100;
+		Make<StatsManager>("Stats Manager");
+		GameObject go = new GameObject("Game Over Screen");
+		go.SetActive(false);
+		go.transform.position = new Vector3(40f, 0f, 0f);
+		GameOverScreen screen = go.AddComponent<GameOverScreen>();
+		screen.statisticsTab = UiAParts.Child<StatisticsTab>("Statistics", go.transform);
+		VirtualizedScrollList list = screen.statisticsTab.statsScrollList = UiAParts.Child<VirtualizedScrollList>("Stats List", go.transform);
+		list.rowDisplayPrefab = EngineDriver.CreatePrefab("Stat Row");
+		UiAParts.Fill(list.rowDisplayPrefab.AddComponent<StatisticsDisplayItem>(), 0);
+		UiAParts.Fill(list, 0);
+		UiAParts.Fill(screen, 2);
+		screen.screenLabel.controlPosition.localPosition = new Vector3(0f, 0f, 1f);
+		screen.diamondGroup.localPosition = new Vector3(1f, 0f, -2f);
+		foreach (string anim in new[] { "Red", "Blue" })
+		{
+			screen.topBanner.GetAnim(anim);
+		}
+		go.SetActive(true);
+		EngineDriver.Frame();
+		return screen;
+	}
+
+	static GameSessionResult Result(GameSessionMode mode, PlayerSide winner)
+	{
+		return new GameSessionResult
+		{
+			level = Level.Level3, difficultyMode = DifficultyMode.Normal, gameSessionMode = mode, winningPlayerSide = winner,
+			leftPlayerColor = PlayerColor.Red, rightPlayerColor = PlayerColor.Blue, matchDuration = 95f, matchScore = 1234, gemsEarned = 50
+		};
+	}
+
+	[Fact]
+	public void SinglePlayerWinShowsVictoryAndContinueGoesToTheMenu()
+	{
+		GameOverScreen screen = GameOver(Result(GameSessionMode.SinglePlayer, PlayerSide.Right));
+		AppManager.Current.activeGameSessionMode = GameSessionMode.SinglePlayer;
+		Assert.Empty(EngineDriver.Errors);
+		Assert.Equal("Victory!", Letters(screen.screenLabel));
+		Assert.Equal("Blue", screen.topBanner.GetCurAnim().name);
+		Assert.Equal(("CONTINUE", "1234", "50"), (screen.continueButtonLabel.Text, screen.matchScoreLabel.Text, screen.matchGemsEarnedLabel.Text));
+		RunSeconds(3f);
+		Assert.Equal(Vector3.zero, screen.transform.position);
+		Assert.Equal(AppManager.Current.currentPlayerProfile.GoldBars.ToString(), screen.moneyBar.gemLabel.Text);
+		Tap(screen.continueButton);
+		RunSeconds(2f);
+		Assert.Equal("Menu", EngineDriver.LastRequestedScene);
+		Assert.Equal(DifficultyMode.Normal, AppManager.Current.lastSinglePlayerDifficultyMode);
+	}
+
+	[Fact]
+	public void MultiplayerRematchWithSwitchedSidesSwapsRostersAndColoursAndReloadsTheLevel()
+	{
+		GameOverScreen screen = GameOver(Result(GameSessionMode.MultiPlayer, PlayerSide.Left));
+		AppManager app = AppManager.Current;
+		app.leftPlayerColor = PlayerColor.Red;
+		app.rightPlayerColor = PlayerColor.Blue;
+		app.LeftPlayerSelectedUnits = app.GetSelectedUnitsListWithNoUpgradesBasedOnUnitTypes(new[] { UnitType.Peasant, UnitType.Knight });
+		app.RightPlayerSelectedUnits = app.GetSelectedUnitsListWithNoUpgradesBasedOnUnitTypes(new[] { UnitType.Peasant, UnitType.Archer });
+		Assert.Equal("Reavers Won", Letters(screen.screenLabel));
+		Assert.Equal("Red", screen.topBanner.GetCurAnim().name);
+		RunSeconds(1f);
+		Tap(screen.rematchButton);
+		Tap(screen.switchSidesScreen.switchButton);
+		RunSeconds(3f);
+		Assert.Equal("Level3", EngineDriver.LastRequestedScene);
+		Assert.Equal((PlayerColor.Blue, PlayerColor.Red), (app.leftPlayerColor, app.rightPlayerColor));
+		Assert.True(app.IsUnitSelected(UnitType.Archer, app.LeftPlayerSelectedUnits));
+	}
+
+	[Fact]
+	public void ChallengeResultShowsItsCardAndTheSecondTabListsTheStatistics()
+	{
+		GameSessionResult result = Result(GameSessionMode.SinglePlayer, PlayerSide.Right);
+		result.challengeMode = ChallengeMode.TimeChallenge;
+		result.challengeModeCompleted = true;
+		GameOverScreen screen = GameOver(result);
+		Assert.Equal("Challenge Passed!", Letters(screen.screenLabel));
+		Assert.False(screen.challengeCardSpriteTime.IsHidden());
+		Assert.True(screen.matchScoreLabel.IsHidden());
+		RunSeconds(1f);
+		Tap(screen.panelTabs.tab2Button);
+		Assert.NotEmpty(screen.statisticsTab.statsScrollList.GetAllDisplayItems());
+		Tap(screen.panelTabs.tab1Button);
+		Assert.Empty(screen.statisticsTab.statsScrollList.GetAllDisplayItems());
+	}
+
+	[Fact]
+	public void GemsKeepTheirPlaceOnTheResultScreen()
+	{
+		GameOverScreen screen = GameOver(Result(GameSessionMode.SinglePlayer, PlayerSide.Left));
+		RunSeconds(1f);
+		Assert.Equal(new Vector3(1f, 0f, -2f), screen.diamondGroup.localPosition);
+	}
+}
+
+// ---------- Tutorials (CRTutorialChapter, CRTutorialStep, CRUnitUnlockedTutorialChapter, CRUnitInfoStep) ----------
+
+public class UiATutorialTests : UiATest
+{
+	static TutorialManager Manager(TutorialChapter chapter)
+	{
+		chapter.materialsUsed = new Material[0];
+		TutorialManager manager = Make<TutorialManager>("Tutorial Manager");
+		manager.chapterList = new[] { new TutorialChapterInfo { chapterType = chapter.chapterType, TutorialChapterPrefab = chapter.gameObject } };
+		manager.Initialize();
+		return manager;
+	}
+
+	[Fact]
+	public void DialogStepsShowTheirTextAndContentAndTheDialogButtonsGoOnOrSkip()
+	{
+		BootToLevelScene();
+		GameObject prefab = EngineDriver.CreatePrefab("Barricades Chapter");
+		CRTutorialChapter chapter = prefab.AddComponent<CRTutorialChapter>();
+		chapter.chapterType = TutorialChapterType.Barricades;
+		chapter.tutorialDialogPrefab = UiAParts.Fill(EngineDriver.CreatePrefab("Dialog").AddComponent<CRTutorialDialog>(), 0).gameObject;
+		chapter.steps = new TutorialStep[3];
+		for (int i = 0; i < 3; i++)
+		{
+			CRTutorialStep step = UiAParts.Child<CRTutorialStep>("Step " + i, prefab.transform);
+			step.title = "Title " + i;
+			step.description = "Text " + i;
+			UiAParts.Node("Picture " + i, step.transform).transform.localPosition = new Vector3(1f, 0f, 2f);
+			chapter.steps[i] = step;
+		}
+		bool skipped = false, finished = false;
+		Manager(chapter).PlayChapter(TutorialChapterType.Barricades, () => skipped = true, () => finished = true);
+		EngineDriver.Frame();
+		CRTutorialStep[] steps = UnityEngine.Object.FindObjectsOfType(typeof(CRTutorialChapter)).Cast<CRTutorialChapter>().Single().steps.Cast<CRTutorialStep>().ToArray();
+		CRTutorialDialog first = steps[0].tutorialDialog;
+		Assert.Equal(("Title 0", "Text 0"), (first.headerLabel.Text, first.descriptionLabel.Text));
+		Assert.Equal(new Vector3(1f, 0f, 2f), first.customContent.transform.Find("Picture 0").localPosition);
+		Tap(first.nextButton);
+		RunSeconds(0.6f);
+		Assert.False(steps[0].gameObject.activeSelf);
+		Assert.True(steps[1].gameObject.activeSelf);
+		Tap(steps[1].tutorialDialog.skipButton);
+		RunSeconds(0.6f);
+		Assert.True(skipped);
+		Assert.False(finished);
+		Assert.False(steps[1].gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void UnlockedUnitCardShowsWithConfettiAndAClickFinishesTheChapterOnce()
+	{
+		BootToLevelScene();
+		GameObject prefab = EngineDriver.CreatePrefab("Unit Unlocked Chapter");
+		CRUnitUnlockedTutorialChapter chapter = prefab.AddComponent<CRUnitUnlockedTutorialChapter>();
+		chapter.chapterType = TutorialChapterType.UnitUnlocked;
+		chapter.tapToContinuePrefab = UiAParts.Fill(EngineDriver.CreatePrefab("Tap To Continue").AddComponent<TapToContinue>(), 0).gameObject;
+		UnitInfoCard card = UiAParts.Fill(EngineDriver.CreatePrefab("Unit Info Card").AddComponent<UnitInfoCard>(), 1);
+		card.unitName.controlPosition.localPosition = new Vector3(0f, 0f, 1f);
+		card.unitIcon.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+		card.unitIcon.gameObject.AddComponent<MeshFilter>().mesh.uv = new[] { new Vector2(0f, 1f), Vector2.zero, new Vector2(0.5f, 1f), new Vector2(0.5f, 0f) };
+		chapter.unitInfoCardPrefab = card.gameObject;
+		UiAParts.Fill(chapter, 0);
+		CRUnitInfoStep step = UiAParts.Fill(UiAParts.Child<CRUnitInfoStep>("Unit Info", prefab.transform), 0);
+		step.useNextButton = step.useSkipButton = step.useBackground = false;
+		chapter.steps = new TutorialStep[] { step };
+		int finished = 0;
+		Manager(chapter).PlayChapter(TutorialChapterType.UnitUnlocked, null, () => finished++, UnitType.Archer);
+		RunSeconds(1.3f);
+		step = (CRUnitInfoStep)UnityEngine.Object.FindObjectsOfType(typeof(CRUnitInfoStep)).Single();
+		UnitInfoCard shown = step.cardContainer.GetComponentInChildren<UnitInfoCard>();
+		UnitTypeInfo archer = CRGameSettingsManager.Current.GetActiveGameSettings().GetUnitSettingsForUnit(UnitType.Archer);
+		Assert.Equal(archer.GetUnitShortDescription(), shown.unitDescription.Text);
+		Assert.Equal(Vector3.one, shown.transform.localScale);
+		Assert.Equal(200, step.confettiParticleSystem.particleCount);
+		Assert.True(((TapToContinue)UnityEngine.Object.FindObjectsOfType(typeof(TapToContinue)).Single()).IsShowing);
+		for (int i = 0; i < 2; i++)
+		{
+			Input.mouseButtonsDown.Add(0);
+			EngineDriver.Frame();
+			Input.mouseButtonsDown.Clear();
+		}
+		RunSeconds(1f);
+		Assert.Equal(1, finished);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType(typeof(UnitInfoCard)));
+	}
+}
+
+// ---------- Text and icon effects, debug menu, background depth ----------
+
+public class UiAEffectTests : UiATest
+{
+	[Fact]
+	public void CurvedTextLaysOneGlyphPerLetterAlongItsCurve()
+	{
+		BootToLevelScene();
+		GameObject go = new GameObject("Title");
+		go.SetActive(false);
+		CurvedText text = UiAParts.Fill(go.AddComponent<CurvedText>(), 0);
+		text.spriteTextPrefab.anchor = SpriteText.Anchor_Pos.Lower_Left;
+		text.controlPosition.localPosition = new Vector3(0f, 0f, 1f);
+		go.SetActive(true);
+		text.Initialize("ABC");
+		EngineDriver.Frame();
+		Vector3[] at = text.GetAllCharacters().Select(c => c.transform.position).ToArray();
+		Assert.Equal("ABC", string.Concat(text.GetAllCharacters().Select(c => c.Text)));
+		Assert.True(at[0].x < at[1].x && at[1].x < at[2].x);
+		Assert.True(at[1].z > at[0].z);
+		Assert.Equal(at[1].z, at[2].z, 3);
+		text.Initialize("Hi");
+		Assert.Equal("Hi", string.Concat(text.GetAllCharacters().Select(c => c.Text)));
+		Assert.False(text.spriteTextPrefab.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ExtendedTextCountsUpPulsesAndStopsCountingWhenSet()
+	{
+		BootToLevelScene();
+		ExtendedSpriteText label = Make<ExtendedSpriteText>("Score");
+		label.pulsateSize = 1.5f;
+		label.pulsateSpeed = 0.4f;
+		EngineDriver.Frame();
+		label.SetAndIncrementIntOverTime(0, 800, 1f);
+		RunSeconds(0.5f);
+		Assert.InRange(int.Parse(label.Text), 300, 500);
+		RunSeconds(0.6f);
+		Assert.Equal("800", label.Text);
+		label.SetTextAndPulsate("900", false);
+		RunSeconds(0.15f);
+		Assert.Equal(1.5f, label.transform.localScale.x, 1);
+		RunSeconds(0.5f);
+		Assert.Equal(Vector3.one, label.transform.localScale);
+		label.SetAndIncrementIntOverTime(0, 500, 1f);
+		label.Text = "7";
+		RunSeconds(0.5f);
+		Assert.Equal("7", label.Text);
+	}
+
+	[Fact]
+	public void IconFliesAlongItsCurveThenGoes()
+	{
+		BootToLevelScene();
+		IconCurveAnimation curve = Make<IconCurveAnimation>("Gem Curve");
+		curve.startPoint = UiAParts.Node("Start", null).transform;
+		curve.controlPoint = UiAParts.Node("Control", null).transform;
+		curve.controlPoint.position = new Vector3(2f, 0f, 2f);
+		curve.endPoint = UiAParts.Node("End", null).transform;
+		curve.endPoint.position = new Vector3(4f, 0f, 0f);
+		curve.iconSpritePrefab = EngineDriver.CreatePrefab("Gem").AddComponent<PackedSprite>();
+		UiAParts.Child<ParticleSystem>("Flares", curve.iconSpritePrefab.transform);
+		curve.animationTime = 0.5f;
+		curve.fadeOutTime = 0.2f;
+		curve.usePooledIcon = false;
+		EngineDriver.Frame();
+		curve.DoAnimation();
+		RunSeconds(0.25f);
+		PackedSprite gem = ((PackedSprite[])UnityEngine.Object.FindObjectsOfType(typeof(PackedSprite))).Single(s => s.name.StartsWith("Gem"));
+		Assert.InRange(gem.transform.position.x, 1f, 3f);
+		Assert.True(gem.transform.position.z > 0.5f);
+		Assert.True(gem.GetComponentInChildren<ParticleSystem>().particleCount > 0);
+		RunSeconds(1.2f);
+		Assert.DoesNotContain((PackedSprite[])UnityEngine.Object.FindObjectsOfType(typeof(PackedSprite)), s => s.name.StartsWith("Gem"));
+	}
+
+	[Fact]
+	public void DebugMenuOpensOnADownwardSwipeAndIsGoneInReleaseBuilds()
+	{
+		BootToLevelScene();
+		Camera camera = IglooSceneManager.Current.mainCamera;
+		camera.gameObject.tag = "MainCamera";
+		camera.transform.eulerAngles = new Vector3(90f, 0f, 0f);
+		DebugMenu menu = Make<DebugMenu>("Debug Menu");
+		EngineDriver.Frame();
+		Input.mouseButtonsDown.Add(0);
+		EngineDriver.Frame();
+		Input.mouseButtonsDown.Clear();
+		Input.mousePosition = new Vector3(0f, Screen.height, 0f);
+		Input.mouseButtonsUp.Add(0);
+		EngineDriver.Frame();
+		Input.mouseButtonsUp.Clear();
+		Assert.True((bool)typeof(DebugMenu).GetField("_visible", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu));
+		MelneVelManager.Current.releaseBuild = true;
+		DebugMenu released = Make<DebugMenu>("Release Debug Menu");
+		EngineDriver.Frame();
+		Assert.True(released == null);
+	}
+
+	[Fact]
+	public void BackgroundElementSitsAtTheGroundDepthOfItsFoot()
+	{
+		BootToLevelScene();
+		GameObject go = new GameObject("Rock");
+		go.transform.position = new Vector3(0f, 0f, 4f);
+		go.AddComponent<PackedSprite>().Setup(1f, 2f);
+		go.AddComponent<BackgroundElement>().positionForDepthCalculationOffset = 0.3f;
+		EngineDriver.Frame();
+		Assert.Equal(SceneDepths.GetSceneDepth(SceneDepth.OnGround, new Vector3(0f, 0f, 3.3f)), go.transform.position.y, 5);
+	}
+}

@@ -11,8 +11,8 @@ public enum VirtualScreenType
     Widescreen,
     SmallWidescreenMonitor,
     WidescreenMonitor,
-    IPad = iPad,
     Web_954x600_HDPI,
     Web_1024x768_HDPI2,
-    Web_1280x720_720P
+    Web_1280x720_720P,
+    IPad = iPad
 }

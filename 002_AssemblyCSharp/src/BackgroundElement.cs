@@ -21,7 +21,7 @@ public class BackgroundElement : MonoBehaviour {
 	private void UpdateDepthPosition() {
 		Vector3 position = this._spriteTransform.position;
 		position.z += -(this._sprite.height * 0.5f) + this.positionForDepthCalculationOffset;
-		SceneDepths.SetSceneDepth(this._spriteTransform, SceneDepth.OnGround);
+		SceneDepths.SetSceneDepth(this._spriteTransform, SceneDepth.OnGround, position);
 	}
 	
 	/// <summary>

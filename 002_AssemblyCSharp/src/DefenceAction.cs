@@ -120,9 +120,11 @@ public class DefenceAction : CRBTAction {
             // Each enemy demolition unit is countered once. It stays marked until it dies, and the
             // death handler removes it from the list.
             if (enemyDemo != null && !enemyDemo.IsKilled && !_demoUnitsAlreadyDealtWith.Contains(enemyDemo)) {
-                // The counter aims at where the enemy demolition unit is heading, not at where it
-                // is now.
+                // The counter aims at where the enemy demolition unit is heading, or where it
+                // stands once it has stopped (its agent then has no target).
                 Vector3 enemyDemoPosition = enemyDemo.GetNavmeshAgentTargetPosition();
+                if (enemyDemoPosition == VectorUtility.undefined)
+                    enemyDemoPosition = enemyDemo.GetCenterPosition();
                 bool spawnUnits = false;
                 UnitType[] bestCounterUnitTypes;
                 if (AIUtility.TryToGetBestCounterUnitsForUnit(UnitType.Demolition, _playerSelectedCombatUnitsWithoutDemo, out bestCounterUnitTypes)) {

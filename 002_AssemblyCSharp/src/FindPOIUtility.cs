@@ -350,7 +350,7 @@ public static class FindPOIUtility
 		List<LivingUnit> result = new List<LivingUnit>();
 		foreach (Collider hit in hits) {
 			LivingUnit livingUnit = hit.GetComponent<UnitReference>().LivingUnit;
-			if (livingUnit != null && livingUnit.ownedByPlayer != playerSearching) {
+			if (livingUnit != null && livingUnit.ownedByPlayer != playerSearching && !livingUnit.IsKilled) {
 				result.Add (livingUnit);
 			}
 		}

@@ -1254,7 +1254,7 @@ public class GameManager : MonoBehaviour
 
 		if(AppManager.Current.activeGameSessionMode == GameSessionMode.SinglePlayer && winningPlayer != null)
 		{
-			int resourcesHarvested = StatsManager.Current.GetStatIntValue("ResourcesHarvested", 0, winningPlayer.PlayerSide.ToString());
+			int resourcesHarvested = (int)StatsManager.Current.GetStatFloatValue("ResourcesHarvested", 0f, winningPlayer.PlayerSide.ToString());
 			gameSessionResult.gemsEarned = CRGameSettingsManager.Current.GetActiveGameSettings().GetCalculatedDiamondGainFromParameters(AppManager.Current.currentLevel, AppManager.Current.currentLevelDifficulty, winningPlayer.PlayerSide, _rightPlayerKilledUnitsResourceAmount, resourcesHarvested);
 		}
 		else

@@ -500,8 +500,7 @@ public class GameOverScreen : MenuScreen {
 			if(isChallengePosition) {
 				diamondGroup.transform.position = challengeDiamondPosition.transform.position;
 			} else {
-				// An original local position is assigned here to the world position.
-				diamondGroup.transform.position = _orgDiamondLocalPosition;
+				diamondGroup.transform.localPosition = _orgDiamondLocalPosition;
 			}
 		}
 

@@ -46,6 +46,7 @@ public class Taunt : MonoBehaviour
         // The first taunt waits a random time between the min and max cooldown, so units spawned
         // together do not taunt in sync.
         _tauntCooldownTracker.InitializeAndReset( UnityEngine.Random.Range( _tauntMinCooldown, _tauntMaxCooldown ) );
+        _tauntCooldownTracker.ConsumeCooldown();
 
         if(!tauntOnlyOnAttack) {
             _tauntCR.StartIfNotRunning( TauntCR() );
