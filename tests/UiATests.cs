@@ -924,8 +924,9 @@ static class UiAParts
 		return Node(name, parent).AddComponent<T>();
 	}
 
-	/// <summary>The level's notice boxes for the right player, initialised as GameManager does.</summary>
-	public static GameNoticeManager Notices()
+	/// <summary>The level's notice box at the given place (the right player's by default),
+	/// initialised as GameManager does.</summary>
+	public static GameNoticeManager Notices(GameNoticeManager.GameNoticePosition position = GameNoticeManager.GameNoticePosition.RightPlayer)
 	{
 		GameObject go = new GameObject("Notices");
 		go.SetActive(false);
@@ -936,7 +937,7 @@ static class UiAParts
 		{
 			new GameNoticeSetup
 			{
-				gameNotice = notice, gameNoticePosition = GameNoticeManager.GameNoticePosition.RightPlayer, animateItIn = notice.gameObject.AddComponent<AnimateItIn>(),
+				gameNotice = notice, gameNoticePosition = position, animateItIn = notice.gameObject.AddComponent<AnimateItIn>(),
 				moveInFrom = AnimateFromDirection.Top, nineGridGrowRelativePosition = ScreenAnchorPosition.UpperLeft, maxMessagesShownAtATime = 1
 			}
 		};
@@ -1435,5 +1436,211 @@ public class UiAEffectTests : UiATest
 		go.AddComponent<BackgroundElement>().positionForDepthCalculationOffset = 0.3f;
 		EngineDriver.Frame();
 		Assert.Equal(SceneDepths.GetSceneDepth(SceneDepth.OnGround, new Vector3(0f, 0f, 3.3f)), go.transform.position.y, 5);
+	}
+}
+
+// ---------- The intro tutorial on Level1 and the loadout show (GameManager's own match set-up) ----------
+
+public class UiAIntroTests : GameTest
+{
+	static readonly UnitType[] Roster = { UnitType.Peasant, UnitType.Footman, UnitType.Archer };
+	CRTutorialChapter _chapter;
+	GameNotice _notice;
+
+	/// <summary>Adds a step to the intro chapter prefab, its hint boxes (a sprite with its fader
+	/// each) as the prefab holds them.</summary>
+	void Step<T>() where T : CRIntroChapterTutorialStep
+	{
+		if (_chapter == null)
+		{
+			_chapter = EngineDriver.CreatePrefab("Tutorial Intro").AddComponent<CRTutorialChapter>();
+			_chapter.chapterType = TutorialChapterType.TutorialIntro;
+			_chapter.materialsUsed = new Material[0];
+			_chapter.steps = new TutorialStep[0];
+		}
+		T step = UiAParts.Child<T>(typeof(T).Name, _chapter.transform);
+		step.useBackground = false;
+		foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public).Where(f => f.FieldType == typeof(GameObject)))
+		{
+			GameObject box = UiAParts.Child<PackedSprite>(f.Name, step.transform).gameObject;
+			box.AddComponent<SpriteFader>().fadeObject = box;
+			f.SetValue(step, box);
+		}
+		_chapter.steps = _chapter.steps.Append(step).ToArray();
+	}
+
+	/// <summary>Single player on the level with the roster on both sides and the story intro seen.
+	/// The level scene is as the match tests build it, plus the intro chapter prefab and the
+	/// tutorial notice box.</summary>
+	void StartLevel(Level level)
+	{
+		AppManager app = AppManager.Current;
+		app.activeGameSessionMode = GameSessionMode.SinglePlayer;
+		app.currentLevel = level;
+		app.currentLevelDifficulty = DifficultyMode.Casual;
+		app.LeftPlayerSelectedUnits = app.GetSelectedUnitsListWithNoUpgradesBasedOnUnitTypes(Roster);
+		app.RightPlayerSelectedUnits = app.GetSelectedUnitsListWithNoUpgradesBasedOnUnitTypes(Roster);
+		PlayerPrefs.SetInt("CHAPER_Chapter1Intro", 1);
+		Level(true);
+		TutorialManager.Current.chapterList = _chapter == null ? new TutorialChapterInfo[0] :
+			new[] { new TutorialChapterInfo { chapterType = TutorialChapterType.TutorialIntro, TutorialChapterPrefab = _chapter.gameObject } };
+		_notice = UiAParts.Notices(GameNoticeManager.GameNoticePosition.Tutorial).gameNoticeSetups[0].gameNotice;
+		right = PlayerManager.Current.GetPlayerOnSide(PlayerSide.Right);
+		left = PlayerManager.Current.GetPlayerOnSide(PlayerSide.Left);
+	}
+
+	/// <summary>The tutorial replayed from the options (its chapter cleared) on Level1, run until
+	/// the chapter's first step shows; returns the chapter's steps.</summary>
+	TutorialStep[] PlayIntro()
+	{
+		PlayerPrefs.SetInt("CHAPTER_KEY_TutorialIntro", 1);
+		AppManager.Current.clearTutorialProgress = true;
+		StartLevel(global::Level.Level1);
+		RunUntil(() => TutorialManager.Current.GetComponentInChildren<CRTutorialChapter>() != null);
+		EngineDriver.RunFrames(40);
+		return TutorialManager.Current.GetComponentInChildren<CRTutorialChapter>().steps;
+	}
+
+	HudActionButton Button(UnitType type)
+	{
+		return right.PlayerHudManager.unitMenuBar.unitButtons.Single(b => b.gameObject.activeSelf && b.buttonUnitType == type);
+	}
+
+	static void Tap(AutoSpriteControlBase button)
+	{
+		POINTER_INFO ptr = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
+		button.OnInput(ref ptr);
+		EngineDriver.Frame();
+	}
+
+	/// <summary>A tap on a spawn zone (the unit bar's by default) at that spot of the field.</summary>
+	void Deploy(Vector3 at, SpawnZone zone = null)
+	{
+		Camera camera = Camera.allCameras.Last(c => c.name.ToLower() == "main camera");
+		POINTER_INFO ptr = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP, origPos = camera.WorldToScreenPoint(at) };
+		(zone ?? right.PlayerHudManager.spawnZone).uiButton.OnInput(ref ptr);
+		EngineDriver.Frame();
+	}
+
+	/// <summary>The level's frost rain as its prefab holds it: comets, explosions and craters.</summary>
+	static void FrostRain()
+	{
+		MagicSuperWeapon rain = EngineDriver.CreatePrefab("Frost Rain").AddComponent<MagicSuperWeapon>();
+		rain.numberOfFallingComets = 8;
+		rain.maxRandomSpread = 0.3f;
+		rain.fallingCometPrefab = UiAParts.Fill(EngineDriver.CreatePrefab("Comet").AddComponent<MagicComet>(), 0).gameObject;
+		rain.explosionPrefab = UiAParts.Fill(EngineDriver.CreatePrefab("Explosion").AddComponent<Explosion>(), 0).gameObject;
+		SuperWeaponManager.Current.rainOfArrowsPrefab = rain.gameObject;
+		Crater crater = UiAParts.Fill(EngineDriver.CreatePrefab("Crater").AddComponent<Crater>(), 1);
+		crater.crater.fadeObject = crater.crater.gameObject;
+		SuperWeaponManager.Current.craterPrefab = crater.gameObject;
+	}
+
+	static void RunSeconds(float seconds)
+	{
+		EngineDriver.RunFrames(Mathf.CeilToInt(seconds * 60f));
+	}
+
+	static UnitInfoCard[] Cards()
+	{
+		return (UnitInfoCard[])UnityEngine.Object.FindObjectsOfType(typeof(UnitInfoCard));
+	}
+
+	static string[] Flavours(PlayerColor color)
+	{
+		CRGameSettings settings = CRGameSettingsManager.Current.GetActiveGameSettings();
+		return Roster.Select(t => settings.GetUnitSettingsForUnit(t).GetUnitFlavorDescription(color)).OrderBy(s => s).ToArray();
+	}
+
+	[Fact]
+	public void LoadoutShowsTheLeftThenTheRightCardsATapHurriesThemAndThenTheMatchStarts()
+	{
+		PlayerPrefs.SetInt("CHAPTER_KEY_TutorialIntro", 1);
+		StartLevel(global::Level.Level1);
+		RunUntil(() => Cards().Length > 0);
+		Assert.Equal(Flavours(PlayerColor.Red), Cards().Select(c => c.unitFlavorText.Text).OrderBy(s => s));
+		Assert.Equal(new[] { "Card_Archer", "Card_Footman", "Card_Peasant" }, Cards().Select(c => c.transform.parent.name).OrderBy(s => s));
+		Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(AIBrain)));
+		Input.mouseButtonsDown.Add(0);
+		EngineDriver.Frame();
+		Input.mouseButtonsDown.Clear();
+		RunSeconds(1.6f);
+		Assert.Equal(Flavours(PlayerColor.Red).Concat(Flavours(PlayerColor.Blue)).OrderBy(s => s), Cards().Select(c => c.unitFlavorText.Text).OrderBy(s => s));
+		RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(AIBrain)) != null);
+		Assert.Empty(Cards());
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void TrainPeasantsLetsOnlyThePeasantOutAndGoesOnWhenItBroughtItsLoadHome()
+	{
+		Step<TutorialIntroChapterTrainPeasants>();
+		Step<TutorialIntroChapterTrainSoldiers>();
+		TutorialStep[] steps = PlayIntro();
+		Assert.True(steps[0].gameObject.activeSelf);
+		Assert.Equal("Try building a peasant. They gather resources for you!", _notice.spriteText.Text);
+		Tap(Button(UnitType.Footman).actionButton);
+		Assert.Equal(0, UnitManager.Current.GetUnitsSpawnQueueSizeForPlayer(right, UnitType.Footman));
+		Tree(new Vector3(2f, 0f, 0f), 100f).Show();
+		right.AddRemovePlayerResources(right.MaxResources);
+		Tap(Button(UnitType.Peasant).actionButton);
+		Deploy(new Vector3(3f, 0f, 0f));
+		HarvestUnit peasant = (HarvestUnit)UnitManager.Current.GetSpawnedUnitsForPlayer(right).Single();
+		List<HarvestUnit> returned = Listen<HarvestUnit>("NotifyHarvestUnitReturnedToBase");
+		RunUntil(() => steps[1].gameObject.activeSelf);
+		Assert.Equal(6f, returned.Single().ResourceCurrentCarryAmount);
+		Assert.False(steps[0].gameObject.activeSelf);
+		EngineDriver.RunFrames(60);
+		Assert.Equal("Let's try training a soldier.", _notice.spriteText.Text);
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void TrainSoldiersPitsTheTappedFootmanAgainstAWeakEnemyAndItsWinEndsTheChapterAndStartsTheMatch()
+	{
+		Step<TutorialIntroChapterTrainSoldiers>();
+		PlayIntro();
+		Assert.Equal(new[] { UnitType.Peasant, UnitType.Footman, UnitType.Archer, UnitType.Knight }, right.SelectedUnits.Select(u => u.unitType));
+		Assert.Equal("Let's try training a soldier.", _notice.spriteText.Text);
+		Assert.Equal(right.MaxResources, right.Resources);
+		Tap(Button(UnitType.Footman).actionButton);
+		Deploy(new Vector3(3f, 0f, 0f));
+		LivingUnit ours = UnitManager.Current.GetSpawnedUnitsForPlayer(right).Single();
+		LivingUnit enemy = UnitManager.Current.GetSpawnedUnitsForPlayer(left).Single();
+		Assert.Equal(1000f, ours.MaxHealth);
+		Assert.Equal(CRGameSettingsManager.Current.GetActiveGameSettings().GetUnitSettingsForUnit(UnitType.Footman).maxHealth * 0.25f, enemy.MaxHealth, 3);
+		RunUntil(() => TutorialManager.Current.HasPlayedChapter(TutorialChapterType.TutorialIntro));
+		Assert.Null(TutorialManager.Current.GetComponentInChildren<CRTutorialChapter>());
+		Assert.Empty(UnitManager.Current.GetAllAliveUnits());
+		RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(AIBrain)) != null);
+		Assert.Equal(Roster, right.PlayerHudManager.unitMenuBar.unitButtons.Where(b => b.gameObject.activeSelf).Select(b => b.buttonUnitType));
+		Assert.False(GameManager.Current.IsTutorialActive);
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void MagicWeaponStepIsDoneWhenTheIceBlastFromTheSuperWeaponBarKillsTheThreeAttackers()
+	{
+		Step<TutorialIntroChapterMagicWeapon>();
+		PlayIntro();
+		FrostRain();
+		Assert.Equal("Let's try fighting off the enemy attackers  using the Ice Blast tower.", _notice.spriteText.Text);
+		List<LivingUnit> enemies = UnitManager.Current.GetSpawnedUnitsForPlayer(left).ToList();
+		Assert.Equal(3, enemies.Count);
+		Assert.True(right.homeBase.Indestructible);
+		SuperWeaponMenuBar bar = right.PlayerHudManager.superWeaponMenuBar;
+		// The tower button calls the bar by method name, as the scene wires it.
+		bar.magicTowerButton.actionButton.scriptWithMethodToInvoke = bar;
+		bar.magicTowerButton.actionButton.methodToInvoke = "SelectMagicTower";
+		Tap(right.PlayerHudManager.unitMenuBar.hudBottomButton.bottomButton);
+		RunSeconds(1.2f);
+		Tap(bar.magicTowerButton.actionButton);
+		Assert.Equal(HudBottomButtonStates.Abort, bar.hudBottomButton._currentHudBottomButtonStates);
+		Deploy(enemies[0].transform.position, bar.spawnZone);
+		Assert.False(SuperWeaponManager.Current.IsSuperWeaponReady(SuperWeaponType.FrostboltRain, PlayerSide.Right));
+		RunUntil(() => TutorialManager.Current.HasPlayedChapter(TutorialChapterType.TutorialIntro));
+		Assert.All(enemies, e => Assert.True(e.IsKilled));
+		Assert.False(right.homeBase.Indestructible);
+		Assert.Empty(EngineDriver.Errors);
 	}
 }

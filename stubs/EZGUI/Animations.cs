@@ -34,13 +34,6 @@ public class AnimateRotation : EZAnimation
 		return a;
 	}
 
-	public static AnimateRotation Do(GameObject go, ANIM_MODE mode, Vector3 begin, Vector3 dest, Interpolator interp, float dur, float delay = 0f, CompletionDelegate startDel = null, CompletionDelegate del = null)
-	{
-		AnimateRotation a = new AnimateRotation { from = begin, to = dest };
-		a.Setup(go, mode, true, interp, dur, delay, startDel, del);
-		return a;
-	}
-
 	protected override Vector3 Read() { return target.transform.localEulerAngles; }
 
 	protected override void Write(Vector3 v) { target.transform.localEulerAngles = v; }
@@ -78,13 +71,6 @@ public class FadeSprite : EZAnimation
 	{
 		FadeSprite a = new FadeSprite { sprite = sprite, cTo = dest };
 		a.Setup(sprite.gameObject, mode, false, interp, dur, delay, startDel, del);
-		return a;
-	}
-
-	public static FadeSprite Do(SpriteRoot sprite, ANIM_MODE mode, Color begin, Color dest, Interpolator interp, float dur, float delay = 0f, CompletionDelegate startDel = null, CompletionDelegate del = null)
-	{
-		FadeSprite a = new FadeSprite { sprite = sprite, cFrom = begin, cTo = dest };
-		a.Setup(sprite.gameObject, mode, true, interp, dur, delay, startDel, del);
 		return a;
 	}
 

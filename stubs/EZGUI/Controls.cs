@@ -3,7 +3,7 @@ using UnityEngine;
 
 public struct POINTER_INFO
 {
-	public enum INPUT_EVENT { NO_CHANGE, PRESS, RELEASE, TAP, MOVE, MOVE_OFF, RELEASE_OFF, DRAG }
+	public enum INPUT_EVENT { NO_CHANGE, PRESS, RELEASE, TAP, RELEASE_OFF }
 
 	public INPUT_EVENT evt;
 	public Vector3 devicePos;
@@ -43,7 +43,7 @@ public class AutoSpriteControlBase : AutoSpriteBase
 
 public class UIButton : AutoSpriteControlBase
 {
-	public enum CONTROL_STATE { NORMAL, OVER, ACTIVE, DISABLED }
+	public enum CONTROL_STATE { NORMAL, ACTIVE, DISABLED }
 
 	public MonoBehaviour scriptWithMethodToInvoke;
 	public string methodToInvoke = "";

@@ -29,8 +29,6 @@ public class UIScrollList : MonoBehaviour
 
 	public int Count { get { return items.Count; } }
 
-	public IUIListObject GetItem(int index) { return items[index]; }
-
 	public float ScrollPosition
 	{
 		get { return scrollPos; }

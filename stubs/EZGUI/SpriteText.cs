@@ -4,7 +4,7 @@ using UnityEngine;
 public class SpriteText : MonoBehaviour
 {
 	public enum Anchor_Pos { Upper_Left, Upper_Center, Upper_Right, Middle_Left, Middle_Center, Middle_Right, Lower_Left, Lower_Center, Lower_Right }
-	public enum Alignment_Type { Left, Center, Right }
+	public enum Alignment_Type { Left, Right }
 
 	public string text = "";
 	public Color color = Color.white;

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class SpriteRoot : MonoBehaviour
 {
-	public enum ANCHOR_METHOD { UPPER_LEFT, UPPER_CENTER, UPPER_RIGHT, MIDDLE_LEFT, MIDDLE_CENTER, MIDDLE_RIGHT, BOTTOM_LEFT, BOTTOM_CENTER, BOTTOM_RIGHT, TEXTURE_OFFSET }
+	public enum ANCHOR_METHOD { UPPER_LEFT, MIDDLE_LEFT, MIDDLE_CENTER, MIDDLE_RIGHT }
 
 	public float width;
 	public float height;
@@ -123,8 +123,6 @@ public class UVAnimation
 	public string name;
 	public int frameCount = 30;
 	public float framerate = 30f;
-
-	public UVAnimation() { }
 
 	public UVAnimation(string name) { this.name = name; }
 

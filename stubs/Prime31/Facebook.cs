@@ -2,7 +2,7 @@
 using System;
 using System.Collections.Generic;
 
-public enum FacebookSessionDefaultAudience { None, OnlyMe, Friends, Everyone }
+public enum FacebookSessionDefaultAudience { None, Friends, Everyone }
 
 public class P31Error
 {

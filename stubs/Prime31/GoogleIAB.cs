@@ -64,7 +64,7 @@ public static class GoogleIABManager
 
 public class GooglePurchase
 {
-	public enum GooglePurchaseState { Purchased, Canceled, Refunded }
+	public enum GooglePurchaseState { Purchased, Refunded }
 
 	public string productId;
 	public string developerPayload;

@@ -8,7 +8,7 @@ public static class GameCenterBinding
 }
 
 [System.Flags]
-public enum P31RemoteNotificationType { None = 0, Badge = 1, Sound = 2, Alert = 4 }
+public enum P31RemoteNotificationType { None = 0 }
 
 namespace Prime31
 {

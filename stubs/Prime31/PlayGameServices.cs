@@ -2,7 +2,7 @@
 using System;
 using System.Collections.Generic;
 
-public enum GPGToastPlacement { Top, Bottom, Center }
+public enum GPGToastPlacement { Top }
 
 public enum GPGLeaderboardTimeScope { INVALID, TODAY, THIS_WEEK, ALL_TIME }
 

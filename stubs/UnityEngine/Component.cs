@@ -10,7 +10,7 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return attachedTo; } }
 		public Transform transform { get { return attachedTo.transform; } }
-		public string tag { get { return attachedTo.tag; } set { attachedTo.tag = value; } }
+		public string tag { get { return attachedTo.tag; } }
 		public Collider collider { get { return attachedTo.collider; } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 

@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine audio, particles and text assets (plain holders; audio plays on in frame time).
-using System.Text;
 
 namespace UnityEngine
 {
@@ -49,14 +48,12 @@ namespace UnityEngine
 		public float duration = 5f, startSize = 1f, startLifetime = 5f;
 		public Color startColor = Color.white;
 		public float time;
-		bool _playing;
 		int _count;
 
-		public bool isPlaying { get { return _playing; } }
 		public int particleCount { get { return _count; } }
 
-		public void Play() { _playing = true; }
-		public void Stop() { _playing = false; }
+		public void Play() { }
+		public void Stop() { }
 		public void Clear() { _count = 0; }
 		public void Emit(int count) { _count += count; }
 		public void Emit(Vector3 position, Vector3 velocity, float size, float lifetime, Color color) { _count++; }
@@ -64,10 +61,5 @@ namespace UnityEngine
 
 	public class TextAsset : Object
 	{
-		readonly byte[] _bytes;
-
-		public TextAsset(byte[] bytes) { _bytes = bytes; }
-		public byte[] bytes { get { return (byte[])_bytes.Clone(); } }
-		public string text { get { return Encoding.UTF8.GetString(_bytes); } }
 	}
 }

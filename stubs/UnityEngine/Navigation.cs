@@ -2,7 +2,7 @@
 
 namespace UnityEngine
 {
-	public enum ObstacleAvoidanceType { NoObstacleAvoidance = 0, LowQualityObstacleAvoidance = 1, MedQualityObstacleAvoidance = 2, GoodQualityObstacleAvoidance = 3, HighQualityObstacleAvoidance = 4 }
+	public enum ObstacleAvoidanceType { NoObstacleAvoidance = 0, MedQualityObstacleAvoidance = 2, HighQualityObstacleAvoidance = 4 }
 
 	public class NavMeshPath
 	{

@@ -20,7 +20,6 @@ namespace UnityEngine
 			set { if (this is Component c) c.gameObject.name = value; else _name = value; }
 		}
 
-		public int GetInstanceID() { return _id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override bool Equals(object other) { return other is Object o ? this == o : other == null && !this; }
 		public override int GetHashCode() { return _id; }

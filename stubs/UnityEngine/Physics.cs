@@ -25,10 +25,6 @@ namespace UnityEngine
 			_names.Add(layerName);
 			return _names.Count - 1;
 		}
-
-
-		public static implicit operator int(LayerMask mask) { return mask.value; }
-		public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
 	}
 
 	public struct RaycastHit
@@ -36,7 +32,6 @@ namespace UnityEngine
 		public Collider collider;
 		public Vector3 point;
 		public float distance;
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
 	}
 
 	public static class Physics

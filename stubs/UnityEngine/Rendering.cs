@@ -79,7 +79,7 @@ namespace UnityEngine
 		ATF_RGB_DXT1 = 38, ATF_RGBA_JPG = 39, ATF_RGB_JPG = 40
 	}
 
-	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum FilterMode { Point, Bilinear }
 
 	public class Texture : Object
 	{
@@ -164,7 +164,6 @@ namespace UnityEngine
 				}
 				return sharedMesh;
 			}
-			set { sharedMesh = value; _ownMesh = true; }
 		}
 	}
 

@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEngine.Quaternion and Matrix4x4: rotations and 4x4 transforms.
 using System;
 using System.Globalization;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -34,7 +33,6 @@ namespace UnityEngine
 				else { ey = (float)Math.Atan2(-m20, m00); ez = 0f; }
 				return new Vector3(Mathf.Repeat(ex * Mathf.Rad2Deg, 360f), Mathf.Repeat(ey * Mathf.Rad2Deg, 360f), Mathf.Repeat(ez * Mathf.Rad2Deg, 360f));
 			}
-			set { this = Euler(value); }
 		}
 
 		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
@@ -114,19 +112,8 @@ namespace UnityEngine
 
 	public struct Matrix4x4
 	{
-		// Column-major, as Unity stores it: index = row + 4 * column.
-		public float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
-
-		public float this[int i]
-		{
-			get { return Unsafe.Add(ref m00, i); }
-			set { Unsafe.Add(ref m00, i) = value; }
-		}
-		public float this[int row, int column]
-		{
-			get { return this[row + column * 4]; }
-			set { this[row + column * 4] = value; }
-		}
+		// mRowColumn; the bottom row is always 0 0 0 m33.
+		public float m00, m10, m20, m01, m11, m21, m02, m12, m22, m03, m13, m23, m33;
 
 		public static Matrix4x4 identity { get { Matrix4x4 m = new Matrix4x4(); m.m00 = m.m11 = m.m22 = m.m33 = 1f; return m; } }
 
@@ -140,45 +127,5 @@ namespace UnityEngine
 			m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
 			return m;
 		}
-
-		public Matrix4x4 inverse
-		{
-			get
-			{
-				// Gauss-Jordan elimination with partial pivoting.
-				Matrix4x4 a = this, r = identity;
-				for (int c = 0; c < 4; c++)
-				{
-					int p = c;
-					for (int i = c + 1; i < 4; i++)
-						if (Math.Abs(a[i, c]) > Math.Abs(a[p, c]))
-							p = i;
-					if (Math.Abs(a[p, c]) < 1e-12f)
-						return new Matrix4x4();
-					for (int j = 0; j < 4; j++)
-					{
-						float t = a[c, j]; a[c, j] = a[p, j]; a[p, j] = t;
-						t = r[c, j]; r[c, j] = r[p, j]; r[p, j] = t;
-					}
-					float d = a[c, c];
-					for (int j = 0; j < 4; j++) { a[c, j] /= d; r[c, j] /= d; }
-					for (int i = 0; i < 4; i++)
-					{
-						if (i == c)
-							continue;
-						float f = a[i, c];
-						for (int j = 0; j < 4; j++) { a[i, j] -= f * a[c, j]; r[i, j] -= f * r[c, j]; }
-					}
-				}
-				return r;
-			}
-		}
-
-		public Vector3 MultiplyPoint3x4(Vector3 v)
-		{
-			return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z + m03, m10 * v.x + m11 * v.y + m12 * v.z + m13, m20 * v.x + m21 * v.y + m22 * v.z + m23);
-		}
-
-
 	}
 }

@@ -37,10 +37,8 @@ namespace UnityEngine
 		static T Get<T>(string key, T defaultValue) { return Prefs.TryGetValue(key, out object v) && v is T t ? t : defaultValue; }
 
 		public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-		public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
 		public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
 		public static void SetInt(string key, int value) { Prefs[key] = value; }
-		public static void SetFloat(string key, float value) { Prefs[key] = value; }
 		public static void SetString(string key, string value) { Prefs[key] = value; }
 		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
 		public static void DeleteKey(string key) { Prefs.Remove(key); }
@@ -99,7 +97,7 @@ namespace UnityEngine
 		{
 			string ext = Path.GetExtension(file).ToLowerInvariant();
 			if (_texts.Contains(ext))
-				return new TextAsset(File.ReadAllBytes(file));
+				return new TextAsset();
 			if (_images.Contains(ext))
 			{
 				// The size is read from a PNG header; other images keep 0 x 0.

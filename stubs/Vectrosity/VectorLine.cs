@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Vectrosity
 {
-	public enum LineType { Continuous, Discrete }
+	public enum LineType { Continuous }
 
 	public class VectorLine
 	{
