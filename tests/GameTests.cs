@@ -60,9 +60,15 @@ public abstract class GameTest : EngineTest
 	/// collider.</summary>
 	protected static Resource Tree(Vector3 position, float juice = 5f)
 	{
-		GameObject g = new GameObject("Tree");
-		g.SetActive(false);
-		g.transform.position = position;
+		Resource tree = InstantiateUtility.Instantiate<Resource>(TreePrefab(), false);
+		tree.transform.position = position;
+		tree.Initialize(juice, ResourceSize.Small, false, PlayerSide.Both);
+		return tree;
+	}
+
+	static GameObject TreePrefab()
+	{
+		GameObject g = EngineDriver.CreatePrefab("Tree");
 		g.layer = LayerMask.NameToLayer("Resources");
 		g.AddComponent<SphereCollider>().radius = 0.2f;
 		Resource tree = g.AddComponent<Resource>();
@@ -70,9 +76,7 @@ public abstract class GameTest : EngineTest
 		tree.stumpSprite = Add<PackedSprite>("Stump", g.transform);
 		tree.treeBody = tree.sprite.transform;
 		tree.depthCalculationPoint = g.transform;
-		g.SetActive(true);
-		tree.Initialize(juice, ResourceSize.Small, false, PlayerSide.Both);
-		return tree;
+		return g;
 	}
 
 	protected List<T1> Listen<T1, T2>(string message)
@@ -107,8 +111,8 @@ public abstract class GameTest : EngineTest
 	}
 
 	/// <summary>The level's managers: UnitManager (health bar, level symbol and unit prefabs),
-	/// projectiles, blood, combat texts, obstacles, resources (with the chest prefab), PlayerManager
-	/// and SuperWeaponManager with its four tower cooldowns.</summary>
+	/// projectiles, blood, combat texts, obstacles, resources (chest and tree prefabs), PlayerManager
+	/// and SuperWeaponManager with its four tower cooldowns, frost rain and crater prefabs.</summary>
 	protected static void Level(bool runMatch = false)
 	{
 		UnitManager units = Add<UnitManager>("UnitManager");
@@ -132,7 +136,9 @@ public abstract class GameTest : EngineTest
 		texts.combatTextPrefab.AddComponent<CombatText>();
 		texts.damageWords = texts.critWords = texts.heroicWords = texts.harvestReturnWords = new List<string> { "Hit" };
 		Add<ObstacleManager>("ObstacleManager");
-		Add<ResourceManager>("ResourceManager").chestUnitPrefab = ChestPrefab();
+		ResourceManager resources = Add<ResourceManager>("ResourceManager");
+		resources.chestUnitPrefab = ChestPrefab();
+		resources.resourcePrefab = TreePrefab();
 		PlayerManager players = Add<PlayerManager>("PlayerManager");
 		players.playerPrefab = PlayerPrefab();
 		players.playerStartPositions = new[] { new PlayerStartPosition { startPosition = Point("RightStart", null) }, new PlayerStartPosition { startPosition = Point("LeftStart", null) } };
@@ -144,6 +150,8 @@ public abstract class GameTest : EngineTest
 		weapons.rightMissileTowerCooldown = Add<Cooldown>("RightMissile", weapons.transform);
 		weapons.leftMagicTowerCooldown = Add<Cooldown>("LeftMagic", weapons.transform);
 		weapons.rightMagicTowerCooldown = Add<Cooldown>("RightMagic", weapons.transform);
+		weapons.rainOfArrowsPrefab = FrostRainPrefab();
+		weapons.craterPrefab = CraterPrefab();
 		weapons.Initialize();
 		// The scene's GameManager; without runMatch it is awake but kept from its match set-up
 		// (Start) and its listeners.
@@ -164,23 +172,42 @@ public abstract class GameTest : EngineTest
 	/// match has started.</summary>
 	protected void LevelMatch(Level level, params UnitType[] roster)
 	{
+		LevelMatch(GameSessionMode.SinglePlayer, level, roster);
+	}
+
+	protected void LevelMatch(GameSessionMode mode, Level level, params UnitType[] roster)
+	{
+		LevelScene(mode, level, roster);
+		RunToStart();
+	}
+
+	/// <summary>The level scene as LevelMatch sets it up, before its first frame.</summary>
+	protected static void LevelScene(GameSessionMode mode, Level level, params UnitType[] roster)
+	{
 		AppManager app = AppManager.Current;
-		app.activeGameSessionMode = GameSessionMode.SinglePlayer;
+		app.activeGameSessionMode = mode;
 		app.currentLevel = level;
 		app.currentLevelDifficulty = DifficultyMode.Casual;
 		app.LeftPlayerSelectedUnits = app.GetSelectedUnitsListWithNoUpgradesBasedOnUnitTypes(roster);
 		app.RightPlayerSelectedUnits = app.GetSelectedUnitsListWithNoUpgradesBasedOnUnitTypes(roster);
 		PlayerPrefs.SetInt("CHAPTER_KEY_" + CRGameSettingsManager.Current.offlineGameSettings.TutorialChapterToPlay(level), 1);
 		Level(true);
-		// StartGame made the opponent's brain.
-		RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(AIBrain)) != null);
+	}
+
+	/// <summary>Runs the level scene until the loadout is over and the match has started.</summary>
+	protected void RunToStart()
+	{
+		// The set-up hides the pause button in the first frame; StartGame shows it.
+		EngineDriver.Frame();
+		RunUntil(() => !GameManager.Current.pauseButton.IsHidden());
 		right = PlayerManager.Current.GetPlayerOnSide(PlayerSide.Right);
 		left = PlayerManager.Current.GetPlayerOnSide(PlayerSide.Left);
 	}
 
 	/// <summary>The level scene's parts that the GameManager's set-up and game over reach: screen
 	/// and cameras, shaker, sudden-death banner, spline lines, challenge panel, tutorials, notices,
-	/// stats, tree zones, pause button, loadout, outcome banner and the AI brain.</summary>
+	/// stats, tree zones, pause button, loadout, outcome banner, the dragon and its warning sign, the
+	/// tile map, the unit-unlocked tutorial chapter and the AI brain.</summary>
 	static void SceneParts(GameManager manager)
 	{
 		GameObject screen = new GameObject("Scene Manager");
@@ -209,7 +236,7 @@ public abstract class GameTest : EngineTest
 		challenge.countdown = Add<SpriteText>("Countdown", challenge.transform);
 		challenge.panelAnchor = challenge.gameObject.AddComponent<ScreenAnchor>();
 		challenge.panelAnimateItIn = challenge.gameObject.AddComponent<AnimateItIn>();
-		Add<TutorialManager>("TutorialManager", scene).chapterList = new TutorialChapterInfo[0];
+		Add<TutorialManager>("TutorialManager", scene).chapterList = new[] { new TutorialChapterInfo { chapterType = TutorialChapterType.UnitUnlocked, TutorialChapterPrefab = UnitUnlockedChapter() } };
 		Add<GameNoticeManager>("GameNoticeManager", scene).gameNoticeSetups = new GameNoticeSetup[0];
 		Add<StatsManager>("StatsManager", scene);
 		Add<RegisterStatManager>("RegisterStatManager", scene);
@@ -218,6 +245,19 @@ public abstract class GameTest : EngineTest
 		manager.pauseButtonAnimateItIn = manager.pauseButton.gameObject.AddComponent<AnimateItIn>();
 		manager.unitLoadoutPresenter = Loadout(scene);
 		manager.matchOutcomePresenter = Outcome(scene);
+		manager.dragonPrefab = DragonPrefab();
+		DragonWarningSign sign = Add<DragonWarningSign>("DragonWarningSign", scene);
+		sign.sprite = Add<PackedSprite>("Sprite", sign.transform);
+		sign.depthCalculationPoint = sign.transform;
+		// A dry tile map (no tiles) for the chests' water check.
+		TileLevelLandscapeMetadata map = Add<TileLevelLandscapeMetadata>("Tile Map", scene);
+		map.tileLayers = new[] { map.gameObject.AddComponent<TileLayer>() };
+		map.tileLayers[0].layerSize = new Vector2(1f, 1f);
+		map.tileMapAtlas = map.gameObject.AddComponent<TileMapAtlas>();
+		map.tileMapAtlas.tileGroups = new TileMapAtlasTileGroup[0];
+		// The level's sounds that the data gives no clip.
+		SoundClip(GameSounds.ChestFalling);
+		SoundClip(GameSounds.DragonWarning);
 		manager.aiBrainPrefab = EngineDriver.CreatePrefab("AIBrain");
 		manager.aiBrainPrefab.AddComponent<AIBrain>().designBTTree = manager.aiBrainPrefab.AddComponent<DesignBTTree>();
 		Add<DesignBTNode>("Root", manager.aiBrainPrefab.transform).nodeType = BTDesignNodeType.Sequence;
@@ -228,21 +268,8 @@ public abstract class GameTest : EngineTest
 	/// prefab (icon with its sprite mesh, name on a curve, texts, stars).</summary>
 	static UnitLoadoutPresenter Loadout(Transform scene)
 	{
-		GameObject card = EngineDriver.CreatePrefab("UnitInfoCard");
-		UnitInfoCard info = card.AddComponent<UnitInfoCard>();
-		info.unitIcon = Add<UpdateSpriteShaderWithAlphaFromDifferentTexture>("Icon", card.transform);
-		info.unitIcon.gameObject.AddComponent<PackedSprite>();
-		info.unitIcon.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
-		info.unitIcon.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh { uv = new[] { new Vector2(0f, 1f), new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(1f, 1f) } };
-		info.colorFlareBg = Add<PackedSprite>("Flare", card.transform);
-		info.fullBodyShot = Add<PackedSprite>("Body", card.transform);
-		info.unitLevelStarBar = Add<UnitLevelStarBar>("Stars", card.transform);
-		info.unitLevelStarBar.stars = new List<PackedSprite>();
-		info.unitName = Curve("Name", card.transform);
-		info.unitDescription = Add<SpriteText>("Description", card.transform);
-		info.unitFlavorText = Add<SpriteText>("Flavor", card.transform);
 		UnitLoadoutPresenter loadout = Add<UnitLoadoutPresenter>("UnitLoadoutPresenter", scene);
-		loadout.unitInfoCardPrefab = card;
+		loadout.unitInfoCardPrefab = Card();
 		loadout.cardMoveInPosition = Point("In", loadout.transform);
 		loadout.cardMoveOutPosition = Point("Out", loadout.transform);
 		loadout.cardMoveControlPosition = Point("Control", loadout.transform);
@@ -257,9 +284,56 @@ public abstract class GameTest : EngineTest
 		loadout.sigilSprite.gameObject.AddComponent<AnimateItIn>();
 		loadout.tapToContinueAnchor = Add<ScreenAnchor>("TapAnchor", loadout.transform);
 		loadout.tapToContinueParent = loadout.tapToContinueAnchor.transform;
-		loadout.tapToContinuePrefab = EngineDriver.CreatePrefab("TapToContinue");
-		loadout.tapToContinuePrefab.AddComponent<TapToContinue>().tapToContinueText = Add<SpriteText>("Text", loadout.tapToContinuePrefab.transform);
+		loadout.tapToContinuePrefab = TapToContinue();
 		return loadout;
+	}
+
+	/// <summary>The unit card prefab: icon with its sprite mesh, name on a curve, texts, stars.</summary>
+	static GameObject Card()
+	{
+		GameObject card = EngineDriver.CreatePrefab("UnitInfoCard");
+		UnitInfoCard info = card.AddComponent<UnitInfoCard>();
+		info.unitIcon = Add<UpdateSpriteShaderWithAlphaFromDifferentTexture>("Icon", card.transform);
+		info.unitIcon.gameObject.AddComponent<PackedSprite>();
+		info.unitIcon.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+		info.unitIcon.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh { uv = new[] { new Vector2(0f, 1f), new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(1f, 1f) } };
+		info.colorFlareBg = Add<PackedSprite>("Flare", card.transform);
+		info.fullBodyShot = Add<PackedSprite>("Body", card.transform);
+		info.unitLevelStarBar = Add<UnitLevelStarBar>("Stars", card.transform);
+		info.unitLevelStarBar.stars = new List<PackedSprite>();
+		info.unitName = Curve("Name", card.transform);
+		info.unitDescription = Add<SpriteText>("Description", card.transform);
+		info.unitFlavorText = Add<SpriteText>("Flavor", card.transform);
+		return card;
+	}
+
+	static GameObject TapToContinue()
+	{
+		GameObject tap = EngineDriver.CreatePrefab("TapToContinue");
+		tap.AddComponent<TapToContinue>().tapToContinueText = Add<SpriteText>("Text", tap.transform);
+		return tap;
+	}
+
+	/// <summary>The unit-unlocked tutorial chapter prefab: one unit info step (card container,
+	/// confetti, title) with the card and tap-to-continue prefabs.</summary>
+	static GameObject UnitUnlockedChapter()
+	{
+		GameObject g = EngineDriver.CreatePrefab("UnitUnlockedChapter");
+		CRUnitUnlockedTutorialChapter chapter = g.AddComponent<CRUnitUnlockedTutorialChapter>();
+		chapter.chapterType = TutorialChapterType.UnitUnlocked;
+		chapter.materialsUsed = new Material[0];
+		chapter.unitInfoCardPrefab = Card();
+		chapter.tapToContinuePrefab = TapToContinue();
+		chapter.tapToContinueAnchor = Add<ScreenAnchor>("TapAnchor", g.transform);
+		chapter.tapToContinueParent = chapter.tapToContinueAnchor.transform;
+		CRUnitInfoStep step = Add<CRUnitInfoStep>("UnitInfo", g.transform);
+		step.cardContainer = Point("Card", step.transform);
+		step.spriteRotations = new RotateSprite[0];
+		step.spritePulsations = new PulsateSprite[0];
+		step.confettiParticleSystem = Add<ParticleSystem>("Confetti", step.transform);
+		step.titleAnimateIn = Add<AnimateItIn>("Title", step.transform);
+		chapter.steps = new TutorialStep[] { step };
+		return g;
 	}
 
 	static CurvedText Curve(string name, Transform parent)
@@ -287,6 +361,73 @@ public abstract class GameTest : EngineTest
 		outcome.unionAnimates = new[] { outcome.unionSprites[0].gameObject.AddComponent<AnimateItIn>() };
 		outcome.reaverAnimates = new[] { outcome.reaverSprites[0].gameObject.AddComponent<AnimateItIn>() };
 		return outcome;
+	}
+
+	/// <summary>The frost rain prefab: two comets (sprite, particles, trail) falling from the sky
+	/// onto the aim point, each with its explosion.</summary>
+	static GameObject FrostRainPrefab()
+	{
+		GameObject comet = EngineDriver.CreatePrefab("MagicComet");
+		MagicComet c = comet.AddComponent<MagicComet>();
+		c.sprite = Add<PackedSprite>("Sprite", comet.transform);
+		c.particleSystem = Add<ParticleSystem>("Particles", comet.transform);
+		c.trailRenderer = Add<TrailRenderer>("Trail", comet.transform);
+		GameObject rain = EngineDriver.CreatePrefab("FrostboltRain");
+		MagicSuperWeapon magic = rain.AddComponent<MagicSuperWeapon>();
+		magic.fallingCometPrefab = comet;
+		magic.explosionPrefab = ExplosionPrefab();
+		magic.skyZValue = 10f;
+		magic.numberOfFallingComets = 2;
+		return rain;
+	}
+
+	static GameObject ExplosionPrefab()
+	{
+		GameObject g = EngineDriver.CreatePrefab("Explosion");
+		g.AddComponent<Explosion>().sprite = Add<PackedSprite>("Sprite", g.transform);
+		return g;
+	}
+
+	static GameObject CraterPrefab()
+	{
+		GameObject g = EngineDriver.CreatePrefab("Crater");
+		SpriteFader fader = Add<SpriteFader>("Sprite", g.transform);
+		fader.gameObject.AddComponent<PackedSprite>();
+		fader.fadeObject = fader.gameObject;
+		g.AddComponent<Crater>().crater = fader;
+		return g;
+	}
+
+	/// <summary>The level's dragon: its sprite and the three path points of a straight run across
+	/// the field at height 5 (no random spread), leaving explosions behind.</summary>
+	static GameObject DragonPrefab()
+	{
+		GameObject g = EngineDriver.CreatePrefab("Dragon");
+		Dragon dragon = g.AddComponent<Dragon>();
+		dragon.dragonSprite = Add<PackedSprite>("Sprite", g.transform).transform;
+		dragon.startPoint = Point("Start", g.transform);
+		dragon.controlPoint = Point("Control", g.transform);
+		dragon.endPoint = Point("End", g.transform);
+		dragon.startPoint.localPosition = new Vector3(-9f, 5f, 0f);
+		dragon.controlPoint.localPosition = new Vector3(0f, 5f, 0f);
+		dragon.endPoint.localPosition = new Vector3(9f, 5f, 0f);
+		dragon.explosionPrefab = ExplosionPrefab();
+		return g;
+	}
+
+	/// <summary>A sound's clip, given as loading the level scene loads it when the data has none.</summary>
+	protected static AudioClip SoundClip(GameSounds name)
+	{
+		foreach (SoundCategory category in SoundManager.Current.soundCategories)
+		{
+			SoundFile sound = Array.Find(category.sounds, f => f.soundName == name);
+			if (sound != null)
+			{
+				sound.audioClipLoaded = true;
+				return sound.soundFile = sound.soundFile ?? new AudioClip { length = 1f };
+			}
+		}
+		return null;
 	}
 
 	static GameObject HealthBar()
@@ -398,7 +539,7 @@ public abstract class GameTest : EngineTest
 		player.allPlayerBuildings = new[] { player.homeBase, player.magicTower, player.missileTower };
 		player.towerWizard = Add<TowerWizard>("TowerWizard", player.magicTower.transform);
 		player.towerWizard.towerMagician = Add<PackedSprite>("Magician", player.towerWizard.transform);
-		player.towerWizard.lightningSprites = new PackedSprite[0];
+		player.towerWizard.lightningSprites = new[] { Add<PackedSprite>("Lightning", player.towerWizard.transform) };
 		player.playerHudManagerPrefab = Hud();
 		return g;
 	}
@@ -626,17 +767,7 @@ public class ChestTests : GameTest
 {
 	static ChestUnit DropChest(Vector3 at)
 	{
-		// The falling sound's clip, as loading the level scene loads it (the data has no clip).
-		foreach (SoundCategory category in SoundManager.Current.soundCategories)
-		{
-			foreach (SoundFile sound in category.sounds)
-			{
-				if (sound.soundName == GameSounds.ChestFalling)
-				{
-					sound.soundFile = new AudioClip { length = 1f };
-				}
-			}
-		}
+		SoundClip(GameSounds.ChestFalling);
 		ChestUnit chest = InstantiateUtility.Instantiate<ChestUnit>(ResourceManager.Current.chestUnitPrefab, true);
 		chest.InitializeChestUnit(ChestType.Gold, at);
 		return chest;
@@ -889,6 +1020,36 @@ public class SuperWeaponTests : GameTest
 		Assert.Equal(1, fired);
 		Assert.Equal(0f, cannon.transform.localRotation.eulerAngles.y, 1);
 	}
+
+	[Fact]
+	public void FrostRainHurtsOnlyEnemyUnitsAroundTheAimPointAfterItsDelay()
+	{
+		Match();
+		LivingUnit enemy = Spawn(left, new Vector3(-1f, 0f, 0f), UnitType.Footman)[0];
+		LivingUnit far = Spawn(left, new Vector3(-1f, 0f, 4.5f), UnitType.Archer)[0];
+		LivingUnit own = Spawn(right, new Vector3(-0.5f, 0f, -0.5f), UnitType.Footman)[0];
+		foreach (LivingUnit unit in new[] { enemy, far, own })
+		{
+			unit.stateManager.GoToState<Idle>();
+		}
+		List<Player> fired = Listen<Player>("NotifyPlayerFiredMagic");
+
+		GameManager.Current.FireFrostboltRain(right, new Vector3(-1f, 0f, 0f));
+		Assert.Equal(new[] { right }, fired);
+		Assert.False(SuperWeaponManager.Current.IsSuperWeaponReady(SuperWeaponType.FrostboltRain, PlayerSide.Right));
+		EngineDriver.RunFrames(95);
+		Assert.Equal(enemy.MaxHealth, enemy.CurrentHealth);
+		EngineDriver.RunFrames(120);
+
+		// Two comets of 15-25 piercing each (the settings), up to double on a crit.
+		Assert.InRange(enemy.MaxHealth - enemy.CurrentHealth, 30f, 80f);
+		Assert.Equal(far.MaxHealth, far.CurrentHealth);
+		Assert.Equal(own.MaxHealth, own.CurrentHealth);
+		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType(typeof(Crater)).Length);
+		EngineDriver.RunFrames(120);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType(typeof(MagicSuperWeapon)));
+		Assert.Empty(EngineDriver.Errors);
+	}
 }
 
 /// <summary>Projectiles: the arc to the target and the clean-up at game end.</summary>
@@ -1099,6 +1260,25 @@ public class MatchTests : GameTest
 	}
 
 	[Fact]
+	public void TreesGrownDuringTheLoadoutGoWhenTheMatchStartsAfresh()
+	{
+		LevelScene(GameSessionMode.SinglePlayer, global::Level.Level3, Roster);
+		ResourceSpawnZoneGroup zone = Add<ResourceSpawnZoneGroup>("Forest", GameObject.Find("ResourceSpawnZoneGroups").transform);
+		zone.spawnZones = new[] { Add<BoxCollider>("Zone", zone.transform) };
+		zone.spawnZones[0].size = new Vector3(3f, 0.1f, 3f);
+		GameObject.Find("ResourceSpawnZoneGroups").GetComponent<ResourceSpawnZoneGroups>().spawnZoneGroups = new[] { zone };
+		Func<List<Resource>> standing = () => new List<Resource>((Resource[])UnityEngine.Object.FindObjectsOfType(typeof(Resource)));
+		RunToStart();
+		Assert.NotEmpty(standing());
+
+		EngineDriver.RunFrames(50);
+
+		// Every tree left standing is one the harvesters can find; at the start only new ones grow.
+		Assert.Equal(standing().Count, ResourceManager.Current.GetAllResources(PlayerSide.Both).Count);
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
 	public void SpikeTrapsRiseAfterTheirDelayAndHurtOnlyUnitsOnThem()
 	{
 		GameObject traps = new GameObject("SpikeTraps");
@@ -1126,6 +1306,176 @@ public class MatchTests : GameTest
 		Assert.Equal(onTrap.MaxHealth - group.spikeDamage, onTrap.CurrentHealth);
 		Assert.Equal(beside.MaxHealth, beside.CurrentHealth);
 		RunUntil(() => !trap.SpikesUp);
+		Assert.Empty(EngineDriver.Errors);
+	}
+}
+
+/// <summary>The dragon of the later levels: started by the level's GameManager where the level
+/// settings enable it.</summary>
+public class DragonTests : GameTest
+{
+	[Fact]
+	public void DragonWaitsThenWarnsThenFliesAcrossBombingTheUnitsBelowIt()
+	{
+		LevelMatch(global::Level.Level5, UnitType.Peasant, UnitType.Footman);
+		Dragon dragon = (Dragon)UnityEngine.Object.FindObjectOfType(typeof(Dragon));
+		AudioClip warning = SoundClip(GameSounds.DragonWarning);
+		Func<bool> warned = () => Array.Exists((AudioSource[])UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)), s => s.isPlaying && s.clip == warning);
+		Assert.False(((DragonWarningSign)UnityEngine.Object.FindObjectOfType(typeof(DragonWarningSign))).sprite.IsHidden());
+		float start = Time.time;
+		while (!warned() && Time.time < start + 401f)
+		{
+			EngineDriver.Frame(0.5f);
+		}
+
+		// The level settings' wait: 90 to 400 s.
+		Assert.InRange(Time.time - start, 90f, 401f);
+		LivingUnit below = Spawn(left, new Vector3(-1.8f, 0f, 0f), UnitType.Footman)[0];
+		LivingUnit aside = Spawn(right, new Vector3(1.8f, 0f, 3f), UnitType.Footman)[0];
+		below.stateManager.GoToState<Idle>();
+		aside.stateManager.GoToState<Idle>();
+		EngineDriver.RunFrames(50);
+		Assert.Equal(below.MaxHealth, below.CurrentHealth);
+		EngineDriver.RunFrames(210);
+
+		// One explosion of 20-40 piercing (the level settings) under the path at x = +-1.8.
+		Assert.InRange(below.MaxHealth - below.CurrentHealth, 20f, 40f);
+		Assert.Equal(aside.MaxHealth, aside.CurrentHealth);
+		Assert.Equal(9f, Mathf.Abs(dragon.dragonSprite.position.x), 0);
+		Assert.Empty(EngineDriver.Errors);
+	}
+}
+
+/// <summary>The other ends of a single-player match: a failed challenge, a restart from the pause
+/// menu and the first clear of a level that unlocks a unit.</summary>
+public class MatchEndTests : GameTest
+{
+	static readonly UnitType[] Roster = { UnitType.Peasant, UnitType.Footman, UnitType.Archer };
+
+	[Fact]
+	public void TimeChallengeRunOutLosesTheMatchForThePlayer()
+	{
+		AppManager.Current.currentLevelChallenge = ChallengeMode.TimeChallenge;
+		LevelMatch(global::Level.Level2, Roster);
+		LivingUnit footman = Spawn(right, new Vector3(3f, 0f, 0f), UnitType.Footman)[0];
+		footman.stateManager.GoToState<Idle>();
+		Assert.True(GameManager.Current.AddUnitToSpawnQueue(right, UnitType.Peasant));
+		float limit = CRGameSettingsManager.Current.GetActiveGameSettings().GetLevelSettingForLevel(global::Level.Level2).timeChallengeTimeLimit;
+		EngineDriver.RunFrames((int)limit - 2, 1f);
+		Assert.False(right.homeBase.IsKilled);
+
+		EngineDriver.RunFrames(3, 1f);
+		Assert.True(right.homeBase.IsKilled);
+		Assert.True(footman.IsKilled);
+		Assert.Equal(0, UnitManager.Current.GetUnitsSpawnQueueSizeForPlayer(right));
+		RunUntil(() => EngineDriver.LastRequestedScene == "GameOver");
+
+		GameSessionResult result = AppManager.Current.lastGameSessionResult;
+		Assert.Equal(PlayerSide.Left, result.winningPlayerSide);
+		Assert.Equal((ChallengeMode.TimeChallenge, false, 0), (result.challengeMode, result.challengeModeCompleted, result.matchScore));
+		Assert.False(AppManager.Current.currentPlayerProfile.GetIfLevelHasBeenBeaten(global::Level.Level2));
+	}
+
+	[Fact]
+	public void RestartFromThePauseMenuClearsTheFieldAndLoadsTheLevelAgain()
+	{
+		LevelMatch(global::Level.Level3, Roster);
+		List<LivingUnit> units = Spawn(right, new Vector3(3f, 0f, 0f), UnitType.Footman);
+		units.AddRange(Spawn(left, new Vector3(-3f, 0f, 0f), UnitType.Footman));
+		Input.keysUp.Add(KeyCode.Escape);
+		EngineDriver.Frame();
+		Input.keysUp.Clear();
+
+		GameManager.Current.RestartGame();
+
+		Assert.Equal(1f, Time.timeScale);
+		Assert.All(units, u => Assert.False(u.gameObject.activeSelf));
+		Assert.Equal(0, UnitManager.Current.GetAmountOfUnitsForPlayer(right) + UnitManager.Current.GetAmountOfUnitsForPlayer(left));
+		Assert.Equal("Level3", EngineDriver.LastRequestedScene);
+		EngineDriver.Frame();
+		Assert.Equal("Level3", Application.loadedLevelName);
+		Assert.Null(AppManager.Current.lastGameSessionResult);
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void FirstClearOfAnUnlockingLevelShowsTheUnlockedUnitBeforeTheResults()
+	{
+		LevelMatch(global::Level.Level2, Roster);
+		UnitTypeInfo rogue = CRGameSettingsManager.Current.GetActiveGameSettings().GetUnitSettingsForUnit(UnitType.Rogue);
+		Assert.Equal(global::Level.Level2, rogue.lockedByLevel);
+
+		left.homeBase.Damage(0f, 5000f, false, null, null);
+		RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(UnitInfoCard)) != null);
+		EngineDriver.RunFrames(60);
+		UnitInfoCard card = (UnitInfoCard)UnityEngine.Object.FindObjectOfType(typeof(UnitInfoCard));
+		Assert.Equal(rogue.GetUnitShortDescription(), card.unitDescription.Text);
+		Assert.NotEqual("GameOver", EngineDriver.LastRequestedScene);
+		Input.mouseButtonsDown.Add(0);
+		EngineDriver.Frame();
+		Input.mouseButtonsDown.Clear();
+
+		RunUntil(() => EngineDriver.LastRequestedScene == "GameOver");
+		Assert.True(TutorialManager.Current.HasPlayedChapter(TutorialChapterType.UnitUnlocked));
+		Assert.True(AppManager.Current.currentPlayerProfile.GetIfLevelHasBeenBeaten(global::Level.Level2));
+		Assert.Empty(EngineDriver.Errors);
+	}
+}
+
+/// <summary>A two-player match on one device with the options from the multiplayer menu.</summary>
+public class MultiplayerMatchTests : GameTest
+{
+	static void Options(params (MultiPlayerOptionsEnums option, int value)[] values)
+	{
+		foreach (var (option, value) in values)
+		{
+			MultiPlayerOptionsManager.Current.SetOptionValue(option, value);
+		}
+	}
+
+	[Fact]
+	public void OptionsSetHandicapUnitAndMoneyLimitsSpeedAndWeaponsUntilTheMatchStops()
+	{
+		Options((MultiPlayerOptionsEnums.LeftPlayerHandicap, 2), (MultiPlayerOptionsEnums.UnitLimit, 0), (MultiPlayerOptionsEnums.MoneyLimit, 1),
+			(MultiPlayerOptionsEnums.GameSpeed, 2), (MultiPlayerOptionsEnums.UseSuperWeapons, 0));
+		LevelMatch(GameSessionMode.MultiPlayer, global::Level.Level3, UnitType.Peasant, UnitType.Footman);
+
+		Assert.Equal((PlayerController.Human, PlayerController.Human), (right.playerController, left.playerController));
+		Assert.Equal(2f, Time.timeScale);
+		Assert.Equal(9999, UnitManager.Current.GetUnitCap(UnitType.Footman));
+		Assert.Equal(int.MaxValue, left.MaxResources);
+		Assert.True(left.PlayerHudManager.superWeaponMenuBar.magicTowerButton.IsLocked);
+		LivingUnit weak = Spawn(left, new Vector3(-3f, 0f, 0f), UnitType.Footman)[0];
+		LivingUnit full = Spawn(right, new Vector3(3f, 0f, 0f), UnitType.Footman)[0];
+		Assert.Equal(full.MaxHealth / 2f, weak.MaxHealth);
+		Assert.Equal(weak.MaxHealth, weak.CurrentHealth);
+
+		GameManager.Current.RestartGame();
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(10, UnitManager.Current.GetUnitCap(UnitType.Footman));
+	}
+
+	[Fact]
+	public void SuddenDeathOptionShakesEveryBuildingDownAtItsTime()
+	{
+		Options((MultiPlayerOptionsEnums.UseSuddenDeath, 1), (MultiPlayerOptionsEnums.UseDragon, 0), (MultiPlayerOptionsEnums.UseChests, 0));
+		LevelMatch(GameSessionMode.MultiPlayer, global::Level.Level3, UnitType.Peasant, UnitType.Footman);
+		CRGameSettings settings = CRGameSettingsManager.Current.GetActiveGameSettings();
+		SuddenDeath banner = GameManager.Current.suddenDeath;
+		EngineDriver.RunFrames((int)settings.GetTimeBeforeSuddenDeathInSeconds() - 1, 1f);
+		Assert.Equal(right.homeBase.MaxHealth, right.homeBase.CurrentHealth);
+		Assert.True(banner.bannerFront.IsHidden());
+
+		EngineDriver.RunFrames(120);
+		Assert.False(banner.bannerFront.IsHidden());
+		EngineDriver.RunFrames(300);
+
+		Assert.True(banner.bannerFront.IsHidden());
+		foreach (Player player in new[] { right, left })
+		{
+			Assert.Equal(player.homeBase.MaxHealth * settings.GetSuddenDeathEndPercentage(), player.homeBase.CurrentHealth, 2);
+			Assert.Equal(player.missileTower.MaxHealth * settings.GetSuddenDeathEndPercentage(), player.missileTower.CurrentHealth, 2);
+		}
 		Assert.Empty(EngineDriver.Errors);
 	}
 }

@@ -173,13 +173,16 @@ public class ResourceManager : MonoBehaviour
     }
 
     /// <summary>
-    /// This only empties the tracking lists; the tree objects themselves stay in the scene.
+    /// Removes every listed tree from the scene as well as from the lists.
     /// </summary>
     void ClearAllTrees()
     {
         foreach (ResourceSpawnZoneGroup spawnZoneGroup in spawnZoneGroups)
         {
-            spawnZoneGroup.activeResources.Clear();
+            for (int i = spawnZoneGroup.activeResources.Count - 1; i >= 0; i--)
+            {
+                RemoveResource(spawnZoneGroup.activeResources[i]);
+            }
         }
     }
 
