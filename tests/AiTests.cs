@@ -271,8 +271,8 @@ public class AiTests : EngineTest
 	}
 }
 
-/// <summary>The AI's board analysis and actions with players of the level (GameTest's set-up).</summary>
-public class AiPlayerTests : GameTest
+/// <summary>The AI's board analysis and actions with players of the level (GameTest's match, AiFieldTest's brain).</summary>
+public class AiPlayerTests : AiFieldTest
 {
 	[Fact]
 	public void RandomCombatUnitIsPeasantWhenOnlyPeasantAndDemolitionAreSelected()
@@ -290,17 +290,7 @@ public class AiPlayerTests : GameTest
 	public void BrainBoostsItsPlayerWhenTheEnemyArmyIsFarBigger()
 	{
 		Match();
-		GameObject brainObject = new GameObject("AIBrain");
-		AIBrain brain = brainObject.AddComponent<AIBrain>();
-		brain.designBTTree = brainObject.AddComponent<DesignBTTree>();
-		DesignBTNode root = new GameObject("Root").AddComponent<DesignBTNode>();
-		root.transform.parent = brainObject.transform;
-		root.nodeType = BTDesignNodeType.Selector;
-		DesignBTNode boost = new GameObject("Boost").AddComponent<DesignBTNode>();
-		boost.transform.parent = root.transform;
-		boost.nodeType = BTDesignNodeType.Action;
-		boost.customActionClass = "RandomBoostAction";
-		boost.args = new BTNodeArg[0];
+		AIBrain brain = SelectorBrain("RandomBoostAction");
 		Spawn(right, new Vector3(2f, 0f, 0f), UnitType.Footman, UnitType.Footman, UnitType.Footman);
 		Spawn(left, new Vector3(-2f, 0f, 0f), UnitType.Footman);
 		left.AddRemovePlayerResources(-50f);
@@ -367,6 +357,16 @@ public abstract class AiFieldTest : GameTest
 	/// decision (actions start with a 1 s cooldown).</summary>
 	protected static AIBrain Brain(Player player, string action, AISetting ai, string zones)
 	{
+		AIBrain brain = SelectorBrain(action);
+		brain.Initialize(new LevelDifficultySetting { activeMapZones = zones }, ai, player);
+		brain.StartAIBrain();
+		EngineDriver.RunFrames(70);
+		return brain;
+	}
+
+	/// <summary>A brain whose design tree is a selector over the one action.</summary>
+	protected static AIBrain SelectorBrain(string action)
+	{
 		AIBrain brain = Add<AIBrain>("AIBrain");
 		brain.designBTTree = brain.gameObject.AddComponent<DesignBTTree>();
 		DesignBTNode root = Add<DesignBTNode>("Root", brain.transform);
@@ -375,9 +375,6 @@ public abstract class AiFieldTest : GameTest
 		node.nodeType = BTDesignNodeType.Action;
 		node.customActionClass = action;
 		node.args = new BTNodeArg[0];
-		brain.Initialize(new LevelDifficultySetting { activeMapZones = zones }, ai, player);
-		brain.StartAIBrain();
-		EngineDriver.RunFrames(70);
 		return brain;
 	}
 
@@ -625,8 +622,7 @@ public class UnitBehaviourTests : AiFieldTest
 		}
 		GameObject prefab = Prefab(UnitType.Demolition);
 		SuicideAttack blast = prefab.AddComponent<SuicideAttack>();
-		blast.explosionPrefab = EngineDriver.CreatePrefab("Explosion");
-		blast.explosionPrefab.AddComponent<Explosion>().sprite = Add<PackedSprite>("Sprite", blast.explosionPrefab.transform);
+		blast.explosionPrefab = ExplosionPrefab();
 		LivingUnit unit = prefab.GetComponent<LivingUnit>();
 		unit.customAttack = blast;
 		unit.customAttackMode = CustomAttackMode.CustomAttackOnly;

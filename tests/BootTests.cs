@@ -3,19 +3,11 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The start: the Init scene boots the game's managers as the host creates them.</summary>
-public class BootTests : EngineTest
+public class BootTests : GameServerTest
 {
-	readonly GameServer server = new GameServer(Path.Combine(InitScene.ContentFolder, "GameServer", "config-patch.json"));
-
 	public BootTests()
 	{
 		server.Start();
-	}
-
-	public override void Dispose()
-	{
-		server.Stop();
-		base.Dispose();
 	}
 
 	[Fact]

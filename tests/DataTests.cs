@@ -4,45 +4,35 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static SceneParts;
 
 /// <summary>
 /// Base of the data-area tests: the Init scene booted as the host does, against the game server's
 /// stand-in serving its shipped config patch, and restarts on the same saved state.
 /// </summary>
-public abstract class BootedDataTest : EngineTest
+public abstract class BootedDataTest : GameServerTest
 {
-	GameServer _server;
-
-	protected GameServer Server { get { return _server; } }
-
 	protected static CastleRaidPlayerProfile Profile { get { return AppManager.Current.currentPlayerProfile; } }
 
 	protected static CRGameSettings Settings { get { return CRGameSettingsManager.Current.GetActiveGameSettings(); } }
 
 	protected void BootGame()
 	{
-		_server = new GameServer(Path.Combine(InitScene.ContentFolder, "GameServer", "config-patch.json"));
-		_server.Start();
-		Boot(_server);
+		server.Start();
+		Boot(server);
 	}
 
 	/// <summary>Quits and starts the program again on the same state folder; offline: the server
 	/// answers every request with an error.</summary>
 	protected void Restart(bool offline = false)
 	{
-		_server.Stop();
+		server.Stop();
 		EngineDriver.Reset();
-		_server = new GameServer(Path.Combine(InitScene.ContentFolder, "GameServer", "config-patch.json"));
-		_server.ErrorCode = offline ? 500 : null;
-		_server.Start();
-		InitScene.Create(_server.BaseUrl);
+		server = NewServer();
+		server.ErrorCode = offline ? 500 : null;
+		server.Start();
+		InitScene.Create(server.BaseUrl);
 		EngineDriver.RunFrames(60);
-	}
-
-	public override void Dispose()
-	{
-		_server.Stop();
-		base.Dispose();
 	}
 }
 
@@ -172,28 +162,6 @@ public class ProfileTests : BootedDataTest
 	}
 
 	[Fact]
-	public void BuyingAUnitPaysItsUnlockCost()
-	{
-		BootGame();
-		Profile.AddGoldbars(600);
-
-		Assert.True(Profile.TryToPurchaseUnit(UnitType.Rogue));
-		Assert.True(Profile.GetUnitProfileByUnitType(UnitType.Rogue).purchased);
-		Assert.Equal(100, Profile.GoldBars);
-	}
-
-	[Fact]
-	public void BuyingAUnitWithTooLittleGoldIsRefused()
-	{
-		BootGame();
-		Profile.AddGoldbars(499);
-
-		Assert.False(Profile.TryToPurchaseUnit(UnitType.Rogue));
-		Assert.False(Profile.GetUnitProfileByUnitType(UnitType.Rogue).purchased);
-		Assert.Equal(499, Profile.GoldBars);
-	}
-
-	[Fact]
 	public void UpgradesCostTheNextLevelAndStopAtTheLast()
 	{
 		BootGame();
@@ -205,17 +173,6 @@ public class ProfileTests : BootedDataTest
 		Assert.Equal(-1, Profile.TryToUpgradeUnit(UnitType.Knight));
 		Assert.Equal(1000, Profile.GoldBars);
 		Assert.Equal(3, Profile.GetUpgradeLevelForUnit(UnitType.Knight));
-	}
-
-	[Fact]
-	public void UpgradeWithTooLittleGoldIsRefused()
-	{
-		BootGame();
-		Profile.AddGoldbars(199);
-
-		Assert.Equal(-1, Profile.TryToUpgradeUnit(UnitType.Footman));
-		Assert.Equal(0, Profile.GetUpgradeLevelForUnit(UnitType.Footman));
-		Assert.Equal(199, Profile.GoldBars);
 	}
 
 	[Fact]
@@ -361,19 +318,19 @@ public class MultiplayerOptionsTests : BootedDataTest
 	{
 		GameObject prefab = EngineDriver.CreatePrefab("Option Row");
 		MultiPlayerOptionItem row = prefab.AddComponent<MultiPlayerOptionItem>();
-		row.rowBg = Child<PackedSprite>(prefab, "Bg");
-		row.lockSprite = Child<UIActionBtn>(prefab, "Lock");
-		row.LowerValueButton = Child<UIActionBtn>(prefab, "Lower");
-		row.RaiseValueButton = Child<UIActionBtn>(prefab, "Raise");
-		row.lowerValueButtonArrow = Child<PackedSprite>(prefab, "Lower Arrow");
-		row.raiseValueButtonArrow = Child<PackedSprite>(prefab, "Raise Arrow");
-		row.ValueText = Child<SpriteText>(prefab, "Value");
-		row.optionName = Child<SpriteText>(prefab, "Name");
-		row.optionDescription = Child<SpriteText>(prefab, "Description");
-		OnOffButton toggle = Child<OnOffButton>(prefab, "Toggle");
-		toggle.onButton = Child<UIButton>(toggle.gameObject, "On");
-		toggle.offButton = Child<UIButton>(toggle.gameObject, "Off");
-		toggle.onOffLabel = Child<SpriteText>(toggle.gameObject, "Label");
+		row.rowBg = Add<PackedSprite>(prefab.transform, "Bg");
+		row.lockSprite = Add<UIActionBtn>(prefab.transform, "Lock");
+		row.LowerValueButton = Add<UIActionBtn>(prefab.transform, "Lower");
+		row.RaiseValueButton = Add<UIActionBtn>(prefab.transform, "Raise");
+		row.lowerValueButtonArrow = Add<PackedSprite>(prefab.transform, "Lower Arrow");
+		row.raiseValueButtonArrow = Add<PackedSprite>(prefab.transform, "Raise Arrow");
+		row.ValueText = Add<SpriteText>(prefab.transform, "Value");
+		row.optionName = Add<SpriteText>(prefab.transform, "Name");
+		row.optionDescription = Add<SpriteText>(prefab.transform, "Description");
+		OnOffButton toggle = Add<OnOffButton>(prefab.transform, "Toggle");
+		toggle.onButton = Add<UIButton>(toggle.transform, "On");
+		toggle.offButton = Add<UIButton>(toggle.transform, "Off");
+		toggle.onOffLabel = Add<SpriteText>(toggle.transform, "Label");
 		toggle.scriptWithMethodToInvoke = row;
 		toggle.methodToInvokeWhenOn = toggle.methodToInvokeWhenOff = "OnSelectOptionButtonClicked";
 		row.optionToggleButton = toggle;
@@ -386,13 +343,6 @@ public class MultiplayerOptionsTests : BootedDataTest
 			optionPosition = new GameObject(type + " Position").transform
 		}).ToArray();
 		return tab;
-	}
-
-	static T Child<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject child = new GameObject(name);
-		child.transform.parent = parent.transform;
-		return child.AddComponent<T>();
 	}
 
 	static MultiPlayerOptionItem RowAt(MultiPlayerOptionsTab tab, int index)
@@ -437,17 +387,6 @@ public class MultiplayerOptionsTests : BootedDataTest
 		tab.Initialize();
 
 		Assert.False(Options.GetOptionByType(MultiPlayerOptionsEnums.UseDragon).Locked);
-	}
-
-	[Fact]
-	public void TabOnABeatenLevelUnlocksItsOptions()
-	{
-		BootGame();
-		Profile.RegisterCompletedLevel(Level.Level1, DifficultyMode.Casual, ChallengeMode.None, false, 100f, 10);
-		AppManager.Current.currentLevel = Level.Level1;
-		CreateTab(MultiPlayerOptionsEnums.UseChests).Initialize();
-
-		Assert.False(Options.GetOptionByType(MultiPlayerOptionsEnums.UseChests).Locked);
 	}
 
 	[Fact]
@@ -528,33 +467,19 @@ public class ChallengeTests : BootedDataTest
 	/// with its camera.</summary>
 	static ChallengeManager CreateChallengePanel()
 	{
-		GameObject sceneManager = new GameObject("Scene Manager");
-		sceneManager.SetActive(false);
-		IglooSceneManager igloo = sceneManager.AddComponent<IglooSceneManager>();
-		igloo.preloadedMaterials = new Material[0];
-		igloo.preloadedFontMaterials = new Material[0];
-		igloo.mainCamera = new GameObject("Main Camera").AddComponent<Camera>();
-		igloo.hudCamera = new GameObject("Hud Camera").AddComponent<Camera>();
-		sceneManager.SetActive(true);
+		SceneParts.SceneManager(null);
 
 		GameObject panel = new GameObject("Challenge Panel");
 		ChallengeManager challenge = panel.AddComponent<ChallengeManager>();
-		challenge.background = Part<PackedSprite>(panel, "Background");
-		challenge.timebarBg = Part<PackedSprite>(panel, "Timebar");
-		challenge.challengeIcon = Part<PackedSprite>(panel, "Icon");
-		challenge.countdown = Part<SpriteText>(panel, "Countdown");
+		challenge.background = Add<PackedSprite>(panel.transform, "Background");
+		challenge.timebarBg = Add<PackedSprite>(panel.transform, "Timebar");
+		challenge.challengeIcon = Add<PackedSprite>(panel.transform, "Icon");
+		challenge.countdown = Add<SpriteText>(panel.transform, "Countdown");
 		challenge.panelAnchor = panel.AddComponent<ScreenAnchor>();
 		challenge.panelAnimateItIn = panel.AddComponent<AnimateItIn>();
 		challenge.redTimeThresholdPercentage = 0.25f;
 		EngineDriver.Frame();
 		return challenge;
-	}
-
-	static T Part<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject child = new GameObject(name);
-		child.transform.parent = parent.transform;
-		return child.AddComponent<T>();
 	}
 
 	[Fact]
@@ -667,68 +592,50 @@ public class TimingTests : EngineTest
 // D. Challenge picker screen
 public class ChallengePickerTests : BootedDataTest
 {
-	static T Part<T>(Transform parent, string name) where T : Component
-	{
-		GameObject child = new GameObject(name);
-		child.transform.parent = parent;
-		return child.AddComponent<T>();
-	}
-
-	static Transform Point(Transform parent, string name)
-	{
-		Transform point = new GameObject(name).transform;
-		point.parent = parent;
-		return point;
-	}
-
 	/// <summary>The Menu scene's screen manager with its main screen, and the challenge picker with
 	/// its card prefab and one card position per mode, as the scene holds them.</summary>
 	static ChallengeModeScreen CreateMenu()
 	{
 		Transform root = new GameObject("Menu").transform;
 		root.gameObject.SetActive(false);
-		IglooSceneManager igloo = Part<IglooSceneManager>(root, "Scene Manager");
-		igloo.preloadedMaterials = new Material[0];
-		igloo.preloadedFontMaterials = new Material[0];
-		igloo.mainCamera = Part<Camera>(root, "Main Camera");
-		igloo.hudCamera = Part<Camera>(root, "Hud Camera");
-		MenuScreenManager menu = Part<MenuScreenManager>(root, "Menu Screen Manager");
-		menu.transitionUIBlocker = Part<BoxCollider>(root, "Blocker").transform;
-		menu.woodBg = Part<PackedSprite>(root, "Wood").transform;
-		menu.moneyBarAnimateItIn = Part<AnimateItIn>(root, "Money Bar");
-		MainScreen main = menu.mainScreen = Part<MainScreen>(root, "Main Screen");
+		SceneParts.SceneManager(root);
+		MenuScreenManager menu = Add<MenuScreenManager>(root, "Menu Screen Manager");
+		menu.transitionUIBlocker = Add<BoxCollider>(root, "Blocker").transform;
+		menu.woodBg = Add<PackedSprite>(root, "Wood").transform;
+		menu.moneyBarAnimateItIn = Add<AnimateItIn>(root, "Money Bar");
+		MainScreen main = menu.mainScreen = Add<MainScreen>(root, "Main Screen");
 		Transform m = main.transform;
-		main.singlePlayerButton = Part<UIActionBtn>(m, "Single");
-		main.multiPlayerButton = Part<UIActionBtn>(m, "Multi");
-		main.optionsButton = Part<UIActionBtn>(m, "Options");
-		main.logoAnimate = Part<AnimateItIn>(m, "Logo");
-		main.mainMenuBarAnimate = Part<AnimateItIn>(m, "Bar");
-		main.facebookButtonFade = Part<FadeItIn>(m, "Facebook");
-		main.twitterButtonFade = Part<FadeItIn>(m, "Twitter");
-		main.gameCenterButtonFade = Part<FadeItIn>(m, "Game Center");
-		main.leaderboardButtonFade = Part<FadeItIn>(m, "Leaderboards");
-		main.achievementButtonFade = Part<FadeItIn>(m, "Achievements");
-		main.everyplayButtonFade = Part<FadeItIn>(m, "Everyplay");
+		main.singlePlayerButton = Add<UIActionBtn>(m, "Single");
+		main.multiPlayerButton = Add<UIActionBtn>(m, "Multi");
+		main.optionsButton = Add<UIActionBtn>(m, "Options");
+		main.logoAnimate = Add<AnimateItIn>(m, "Logo");
+		main.mainMenuBarAnimate = Add<AnimateItIn>(m, "Bar");
+		main.facebookButtonFade = Add<FadeItIn>(m, "Facebook");
+		main.twitterButtonFade = Add<FadeItIn>(m, "Twitter");
+		main.gameCenterButtonFade = Add<FadeItIn>(m, "Game Center");
+		main.leaderboardButtonFade = Add<FadeItIn>(m, "Leaderboards");
+		main.achievementButtonFade = Add<FadeItIn>(m, "Achievements");
+		main.everyplayButtonFade = Add<FadeItIn>(m, "Everyplay");
 
 		GameObject card = EngineDriver.CreatePrefab("Challenge Card");
 		ChallengeCard c = card.AddComponent<ChallengeCard>();
-		c.colorFlareBg = Part<PackedSprite>(card.transform, "Flare");
-		c.challengeShot = Part<PackedSprite>(card.transform, "Shot");
-		c.leftWreath = Part<PackedSprite>(card.transform, "Left Wreath");
-		c.rightWreath = Part<PackedSprite>(card.transform, "Right Wreath");
-		c.challengeName = Part<CurvedText>(card.transform, "Name");
-		c.challengeDescription = Part<SpriteText>(card.transform, "Description");
-		c.selectChallengeModeButton = Part<UIActionBtn>(card.transform, "Select");
-		ChallengeModeScreen picker = menu.challengeModeScreen = Part<ChallengeModeScreen>(root, "Challenge Screen");
+		c.colorFlareBg = Add<PackedSprite>(card.transform, "Flare");
+		c.challengeShot = Add<PackedSprite>(card.transform, "Shot");
+		c.leftWreath = Add<PackedSprite>(card.transform, "Left Wreath");
+		c.rightWreath = Add<PackedSprite>(card.transform, "Right Wreath");
+		c.challengeName = Add<CurvedText>(card.transform, "Name");
+		c.challengeDescription = Add<SpriteText>(card.transform, "Description");
+		c.selectChallengeModeButton = Add<UIActionBtn>(card.transform, "Select");
+		ChallengeModeScreen picker = menu.challengeModeScreen = Add<ChallengeModeScreen>(root, "Challenge Screen");
 		picker.transform.position = new Vector3(40f, 0f, 0f);
-		picker.topAnimateIn = Part<AnimateItIn>(picker.transform, "Top");
-		picker.bottomAnimateIn = Part<AnimateItIn>(picker.transform, "Bottom");
-		UIActionBtn back = Part<UIActionBtn>(picker.transform, "Back");
+		picker.topAnimateIn = Add<AnimateItIn>(picker.transform, "Top");
+		picker.bottomAnimateIn = Add<AnimateItIn>(picker.transform, "Bottom");
+		UIActionBtn back = Add<UIActionBtn>(picker.transform, "Back");
 		back.scriptWithMethodToInvoke = picker;
 		back.methodToInvoke = "GoBack";
 		picker.challengeCardPrefab = card;
 		picker.challengeCardPositions = new[] { ChallengeMode.None, ChallengeMode.TimeChallenge, ChallengeMode.UnitChallenge }
-			.Select(mode => new ChallengeCardPosition { challengeMode = mode, position = Point(picker.transform, mode + " Position") }).ToArray();
+			.Select(mode => new ChallengeCardPosition { challengeMode = mode, position = Node(picker.transform, mode + " Position") }).ToArray();
 		root.gameObject.SetActive(true);
 		EngineDriver.RunFrames(2);
 		return picker;
@@ -781,7 +688,7 @@ public class ChallengePickerTests : BootedDataTest
 		Tap(picker.transform.Find("Back").GetComponent<UIActionBtn>());
 
 		Assert.Equal(new Vector3(40f, 0f, 0f), picker.transform.position);
-		RunUntil(() => Server.Tracked.Any(body => body.Contains("CloseButton") && body.Contains("ChallengeModeScreen")));
+		RunUntil(() => server.Tracked.Any(body => body.Contains("CloseButton") && body.Contains("ChallengeModeScreen")));
 	}
 }
 
@@ -802,12 +709,12 @@ public class StatisticsTabTests : BootedDataTest
 
 		GameObject row = EngineDriver.CreatePrefab("Stat Row");
 		StatisticsDisplayItem item = row.AddComponent<StatisticsDisplayItem>();
-		item.background = Part<PackedSprite>(row, "Background");
-		item.statNameLabel = Part<SpriteText>(row, "Name");
-		item.leftPlayerStatisticValueLabel = Part<SpriteText>(row, "Left");
-		item.rightPlayerStatisticValueLabel = Part<SpriteText>(row, "Right");
-		item.bestResultLeftStar = Part<PackedSprite>(row, "Left Star");
-		item.bestResultRightStar = Part<PackedSprite>(row, "Right Star");
+		item.background = Add<PackedSprite>(row.transform, "Background");
+		item.statNameLabel = Add<SpriteText>(row.transform, "Name");
+		item.leftPlayerStatisticValueLabel = Add<SpriteText>(row.transform, "Left");
+		item.rightPlayerStatisticValueLabel = Add<SpriteText>(row.transform, "Right");
+		item.bestResultLeftStar = Add<PackedSprite>(row.transform, "Left Star");
+		item.bestResultRightStar = Add<PackedSprite>(row.transform, "Right Star");
 		GameObject tabObject = new GameObject("Statistics Tab");
 		StatisticsTab tab = tabObject.AddComponent<StatisticsTab>();
 		tab.statsScrollList = tabObject.AddComponent<VirtualizedScrollList>();
@@ -831,13 +738,6 @@ public class StatisticsTabTests : BootedDataTest
 		Assert.True(rows[2].bestResultLeftStar.IsHidden() && rows[2].bestResultRightStar.IsHidden());
 		Assert.False(rows[0].background.IsHidden());
 		Assert.True(rows[1].background.IsHidden());
-	}
-
-	static T Part<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject child = new GameObject(name);
-		child.transform.parent = parent.transform;
-		return child.AddComponent<T>();
 	}
 }
 

@@ -48,3 +48,26 @@ public abstract class EngineTest : IDisposable
 		Assert.True(condition(), "condition not reached");
 	}
 }
+
+/// <summary>
+/// Base of the tests that reach the game's backend: the game server's stand-in serving its shipped
+/// config patch, stopped afterwards if it was started.
+/// </summary>
+public abstract class GameServerTest : EngineTest
+{
+	protected GameServer server = NewServer();
+
+	protected static GameServer NewServer()
+	{
+		return new GameServer(Path.Combine(InitScene.ContentFolder, "GameServer", "config-patch.json"));
+	}
+
+	public override void Dispose()
+	{
+		if (server.BaseUrl != null)
+		{
+			server.Stop();
+		}
+		base.Dispose();
+	}
+}

@@ -123,7 +123,7 @@ public class FrameworkTests : EngineTest
 			if (scene == "Init")
 				CreateManager(true).SceneLoaded += announced.Add;
 			else
-				CreateSceneManager(new[] { atlas });
+				SceneParts.SceneManager(null, atlas);
 		};
 
 		Application.LoadLevel("Level2");
@@ -142,7 +142,7 @@ public class FrameworkTests : EngineTest
 		Screen.height = 768;
 		CreateManager(true);
 		EngineDriver.Frame();
-		IglooSceneManager scene = CreateSceneManager(new Material[0]);
+		IglooSceneManager scene = SceneParts.SceneManager(null);
 		EngineDriver.Frame();
 
 		Assert.Equal(6f, scene.mainCamera.orthographicSize, 4);
@@ -197,20 +197,6 @@ public class FrameworkTests : EngineTest
 		manager.defaultScene = "Intro";
 		root.SetActive(true);
 		return manager;
-	}
-
-	// A scene's IglooSceneManager with its main and HUD cameras.
-	static IglooSceneManager CreateSceneManager(Material[] preloaded)
-	{
-		var go = new GameObject("Scene Manager");
-		go.SetActive(false);
-		var scene = go.AddComponent<IglooSceneManager>();
-		scene.mainCamera = new GameObject("Main Camera").AddComponent<Camera>();
-		scene.hudCamera = new GameObject("HUD Camera").AddComponent<Camera>();
-		scene.preloadedMaterials = preloaded;
-		scene.preloadedFontMaterials = new Material[0];
-		go.SetActive(true);
-		return scene;
 	}
 
 	static Material Atlas(string name)

@@ -6,16 +6,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The game's backend calls, answered by the game server's stand-in.</summary>
-public class GameServerTests : EngineTest
+public class GameServerTests : GameServerTest
 {
-	readonly GameServer server = new GameServer(Path.Combine(InitScene.ContentFolder, "GameServer", "config-patch.json"));
-
-	public override void Dispose()
-	{
-		server.Stop();
-		base.Dispose();
-	}
-
 	static CRGameSettings ActiveSettings
 	{
 		get { return CRGameSettingsManager.Current.GetActiveGameSettings(); }

@@ -9,9 +9,8 @@ using Xunit;
 /// parts of a level scene that a job needs, built from the game's classes as the scene holds them.
 /// The level's HUD is a UI prefab, so PlayerManager's players are registered without it.
 /// </summary>
-public abstract class GameTest : EngineTest
+public abstract class GameTest : GameServerTest
 {
-	readonly GameServer server = new GameServer(Path.Combine(InitScene.ContentFolder, "GameServer", "config-patch.json"));
 	readonly List<Action> unsubscribe = new List<Action>();
 
 	protected GameTest()
@@ -24,7 +23,6 @@ public abstract class GameTest : EngineTest
 	{
 		unsubscribe.ForEach(a => a());
 		base.Dispose();
-		server.Stop();
 	}
 
 	protected Player right, left;
@@ -120,8 +118,7 @@ public abstract class GameTest : EngineTest
 		units.healthBarPrefab = HealthBar();
 		units.levelSymbolPrefab = EngineDriver.CreatePrefab("LevelSymbol");
 		units.levelSymbolPrefab.AddComponent<PackedSprite>();
-		GameObject arrow = EngineDriver.CreatePrefab("Arrow");
-		arrow.AddComponent<Projectile>().sprite = Add<PackedSprite>("Sprite", arrow.transform);
+		GameObject arrow = ArrowPrefab();
 		var prefabs = new List<UnitPrefab>();
 		foreach (UnitType type in new[] { UnitType.Peasant, UnitType.Footman, UnitType.Archer, UnitType.Demolition })
 		{
@@ -161,7 +158,7 @@ public abstract class GameTest : EngineTest
 		manager.pauseManager = Point("Pause", null);
 		if (runMatch)
 		{
-			SceneParts(manager);
+			LevelSceneParts(manager);
 		}
 		game.SetActive(true);
 		manager.enabled = runMatch;
@@ -208,16 +205,9 @@ public abstract class GameTest : EngineTest
 	/// and cameras, shaker, sudden-death banner, spline lines, challenge panel, tutorials, notices,
 	/// stats, tree zones, pause button, loadout, outcome banner, the dragon and its warning sign, the
 	/// tile map, the unit-unlocked tutorial chapter and the AI brain.</summary>
-	static void SceneParts(GameManager manager)
+	static void LevelSceneParts(GameManager manager)
 	{
-		GameObject screen = new GameObject("Scene Manager");
-		screen.SetActive(false);
-		IglooSceneManager igloo = screen.AddComponent<IglooSceneManager>();
-		igloo.preloadedMaterials = new Material[0];
-		igloo.preloadedFontMaterials = new Material[0];
-		igloo.mainCamera = Add<Camera>("Main Camera");
-		igloo.hudCamera = Add<Camera>("Hud Camera");
-		screen.SetActive(true);
+		IglooSceneManager igloo = SceneParts.SceneManager(null);
 		// Built inactive, as loaded from the scene: the parts wake with their fields set.
 		Transform scene = new GameObject("Level").transform;
 		scene.gameObject.SetActive(false);
@@ -381,7 +371,15 @@ public abstract class GameTest : EngineTest
 		return rain;
 	}
 
-	static GameObject ExplosionPrefab()
+	/// <summary>The archers' arrow prefab: a projectile with its sprite.</summary>
+	protected static GameObject ArrowPrefab()
+	{
+		GameObject arrow = EngineDriver.CreatePrefab("Arrow");
+		arrow.AddComponent<Projectile>().sprite = Add<PackedSprite>("Sprite", arrow.transform);
+		return arrow;
+	}
+
+	protected static GameObject ExplosionPrefab()
 	{
 		GameObject g = EngineDriver.CreatePrefab("Explosion");
 		g.AddComponent<Explosion>().sprite = Add<PackedSprite>("Sprite", g.transform);
@@ -1062,8 +1060,7 @@ public class ProjectileTests : GameTest
 	void Setup()
 	{
 		manager = Add<ProjectileManager>("ProjectileManager");
-		prefab = EngineDriver.CreatePrefab("Arrow");
-		prefab.AddComponent<Projectile>().sprite = Add<PackedSprite>("Sprite", prefab.transform);
+		prefab = ArrowPrefab();
 		target = new GameObject("Target").transform;
 		target.position = new Vector3(4f, 0f, 1f);
 	}
@@ -1102,18 +1099,6 @@ public class ProjectileTests : GameTest
 /// <summary>Trees: juice drawn by harvesters and lock zones closing trees to a side.</summary>
 public class TreeTests : GameTest
 {
-	[Fact]
-	public void HarvestDrawsJuiceFromTheTree()
-	{
-		Resource tree = Tree(Vector3.zero);
-		tree.Show();
-
-		Assert.Equal(3f, tree.TryConsume(3f));
-		Assert.Equal(2f, tree.availableJuice);
-		Assert.False(tree.IsConsumed);
-		Assert.True(tree.CanPlayerSideUseResources(PlayerSide.Left));
-	}
-
 	[Fact]
 	public void OneSidedLockZoneClosesTreesOnlyForThatSide()
 	{

@@ -9,20 +9,12 @@ using Xunit;
 /// Base of the services tests: the Init scene booted against the game server's stand-in, and a
 /// restart that boots it again over the same saved state.
 /// </summary>
-public abstract class ServicesTest : EngineTest
+public abstract class ServicesTest : GameServerTest
 {
-	protected readonly GameServer server = new GameServer(Path.Combine(InitScene.ContentFolder, "GameServer", "config-patch.json"));
-
 	protected ServicesTest()
 	{
 		server.Start();
 		Boot(server);
-	}
-
-	public override void Dispose()
-	{
-		server.Stop();
-		base.Dispose();
 	}
 
 	protected void Restart()

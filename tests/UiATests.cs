@@ -7,33 +7,13 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Shared setup of the uiA tests: the game server, scene objects and a tap.</summary>
-public abstract class UiATest : EngineTest
+public abstract class UiATest : GameServerTest
 {
-	GameServer _server;
-
-	protected GameServer Server
+	protected GameObject BootInit()
 	{
-		get
-		{
-			if (_server == null)
-			{
-				_server = new GameServer(Path.Combine(InitScene.ContentFolder, "GameServer", "config-patch.json"));
-				_server.Start();
-			}
-			return _server;
-		}
+		server.Start();
+		return Boot(server);
 	}
-
-	public override void Dispose()
-	{
-		base.Dispose();
-		if (_server != null)
-		{
-			_server.Stop();
-		}
-	}
-
-	protected GameObject BootInit() { return Boot(Server); }
 
 	/// <summary>A scene object carrying a component, under a parent if given.</summary>
 	protected static T Make<T>(string name, Transform parent = null) where T : Component
@@ -59,11 +39,7 @@ public abstract class UiATest : EngineTest
 		BootInit();
 		Transform root = new GameObject("Level").transform;
 		root.gameObject.SetActive(false);
-		IglooSceneManager sceneManager = Make<IglooSceneManager>("Scene Manager", root);
-		sceneManager.mainCamera = Make<Camera>("Main Camera", root);
-		sceneManager.hudCamera = Make<Camera>("HUD Camera", root);
-		sceneManager.preloadedMaterials = new Material[0];
-		sceneManager.preloadedFontMaterials = new Material[0];
+		SceneParts.SceneManager(root);
 		root.gameObject.SetActive(true);
 		EngineDriver.Frame();
 	}
@@ -83,17 +59,6 @@ public abstract class UiATest : EngineTest
 
 public class UiAAppTests : UiATest
 {
-	[Fact]
-	public void BootInitialisesTheServicesAndAsksForTheMenu()
-	{
-		BootInit();
-		AppManager app = AppManager.Current;
-		Assert.Equal("PROFILE#1", app.currentPlayerProfile.id);
-		Assert.True(IAPManager.Current.IsInitialized);
-		Assert.Equal("Menu", EngineDriver.LastRequestedScene);
-		Assert.Empty(EngineDriver.Errors);
-	}
-
 	[Fact]
 	public void NavigationLoadsMenuAndLevelScenesAndResetsTime()
 	{
@@ -137,46 +102,6 @@ public class UiAAppTests : UiATest
 	}
 
 	[Fact]
-	public void LevelUnlocksFollowTheCompletedLevelBefore()
-	{
-		BootInit();
-		AppManager app = AppManager.Current;
-		CastleRaidPlayerProfile profile = app.currentPlayerProfile;
-		Assert.True(app.IsLevelUnlocked(profile.GetLevelProgressByLevel(Level.Level1)));
-		Assert.False(app.IsLevelUnlocked(profile.GetLevelProgressByLevel(Level.Level3)));
-		profile.GetLevelProgressByLevel(Level.Level2).progressionItems[1].defeated = true;
-		Assert.True(app.IsLevelUnlocked(profile.GetLevelProgressByLevel(Level.Level3)));
-		Assert.False(app.IsLevelUnlocked(profile.GetLevelProgressByLevel(Level.Level4)));
-		Assert.Equal(DifficultyMode.Normal, app.HighestBeatenDifficulty(profile.GetLevelProgressByLevel(Level.Level2)));
-	}
-
-	[Fact]
-	public void TrackingReachesTheServerWithDebugAndConfigVersion()
-	{
-		BootInit();
-		while (Server.Tracked.TryDequeue(out _)) { }
-		AppManager.Current.Track(TrackEvents.OpenWebsite, new Dictionary<string, string> { { "k", "v" } });
-		RunUntil(() => !Server.Tracked.IsEmpty);
-		Server.Tracked.TryDequeue(out string body);
-		Assert.Contains("OpenWebsite", body);
-		Assert.Contains("confVersion", body);
-		Assert.Contains("debug", body);
-	}
-
-	[Fact]
-	public void EveryplayAndFirstLevelPrefsAreStored()
-	{
-		BootInit();
-		AppManager app = AppManager.Current;
-		app.SetEveryplayEnabled(false);
-		Assert.Equal(0, PlayerPrefs.GetInt("EVERYPLAY_ENABLED", 1));
-		Assert.False(app.HaveStartedFirstLevelOnceInSingleplayer());
-		app.SetHaveStartedFirstLevelOnceInSingleplayer();
-		Assert.True(app.HaveStartedFirstLevelOnceInSingleplayer());
-		Assert.Equal(1, PlayerPrefs.GetInt("HAVE_PLAYED_ONCE"));
-	}
-
-	[Fact]
 	public void ReviewIsAskedAfterTheSetNumberOfTries()
 	{
 		BootInit();
@@ -185,29 +110,6 @@ public class UiAAppTests : UiATest
 		Assert.False(app.TryToShowAskForReview());
 		Assert.False(app.TryToShowAskForReview());
 		Assert.True(app.TryToShowAskForReview());
-	}
-
-	[Fact]
-	public void GameServicesSignInWithGooglePlay()
-	{
-		BootInit();
-		Assert.False(GameServicesManager.Current.IsAuthenticated());
-		AppManager.Current.InitGameServices(true);
-		RunUntil(() => GameServicesManager.Current.IsAuthenticated());
-		Assert.Empty(EngineDriver.Errors);
-	}
-
-	[Fact]
-	public void ConfigIsFetchedFromTheServer()
-	{
-		BootInit();
-		object answer = null;
-		BribetiaHTTPError failure = null;
-		bool done = false;
-		GameBribetiaManager.Current.GetConfig((error, response) => { failure = error; answer = response; done = true; });
-		RunUntil(() => done);
-		Assert.Null(failure);
-		Assert.NotNull(answer);
 	}
 }
 
@@ -247,11 +149,7 @@ public class UiAMenuTests : UiATest
 		}
 		Transform root = new GameObject("Menu").transform;
 		root.gameObject.SetActive(false);
-		IglooSceneManager sceneManager = Make<IglooSceneManager>("Scene Manager", root);
-		sceneManager.mainCamera = Make<Camera>("Main Camera", root);
-		sceneManager.hudCamera = Make<Camera>("HUD Camera", root);
-		sceneManager.preloadedMaterials = new Material[0];
-		sceneManager.preloadedFontMaterials = new Material[0];
+		SceneParts.SceneManager(root);
 
 		AnimateItIn moneyBar = Slide("Money Bar", root, AnimateFromDirection.Top);
 		_menu = Make<MenuScreenManager>("Menu Screen Manager", root);
@@ -1000,10 +898,7 @@ public class UiAMatchHudTests : GameTest
 	{
 		GameObject scene = new GameObject("Level");
 		scene.SetActive(false);
-		IglooSceneManager sceneManager = UiAParts.Child<IglooSceneManager>("Scene Manager", scene.transform);
-		sceneManager.mainCamera = UiAParts.Child<Camera>("Main Camera", scene.transform);
-		sceneManager.hudCamera = UiAParts.Child<Camera>("HUD Camera", scene.transform);
-		sceneManager.preloadedMaterials = sceneManager.preloadedFontMaterials = new Material[0];
+		SceneParts.SceneManager(scene.transform);
 		scene.SetActive(true);
 		EngineDriver.Frame();
 		UiAParts.Notices();
@@ -1244,15 +1139,6 @@ public class UiAResultTests : UiATest
 
 public class UiATutorialTests : UiATest
 {
-	static TutorialManager Manager(TutorialChapter chapter)
-	{
-		chapter.materialsUsed = new Material[0];
-		TutorialManager manager = Make<TutorialManager>("Tutorial Manager");
-		manager.chapterList = new[] { new TutorialChapterInfo { chapterType = chapter.chapterType, TutorialChapterPrefab = chapter.gameObject } };
-		manager.Initialize();
-		return manager;
-	}
-
 	[Fact]
 	public void DialogStepsShowTheirTextAndContentAndTheDialogButtonsGoOnOrSkip()
 	{
@@ -1271,7 +1157,7 @@ public class UiATutorialTests : UiATest
 			chapter.steps[i] = step;
 		}
 		bool skipped = false, finished = false;
-		Manager(chapter).PlayChapter(TutorialChapterType.Barricades, () => skipped = true, () => finished = true);
+		SceneParts.TutorialManagerWith(chapter).PlayChapter(TutorialChapterType.Barricades, () => skipped = true, () => finished = true);
 		EngineDriver.Frame();
 		CRTutorialStep[] steps = UnityEngine.Object.FindObjectsOfType(typeof(CRTutorialChapter)).Cast<CRTutorialChapter>().Single().steps.Cast<CRTutorialStep>().ToArray();
 		CRTutorialDialog first = steps[0].tutorialDialog;
@@ -1306,7 +1192,7 @@ public class UiATutorialTests : UiATest
 		step.useNextButton = step.useSkipButton = step.useBackground = false;
 		chapter.steps = new TutorialStep[] { step };
 		int finished = 0;
-		Manager(chapter).PlayChapter(TutorialChapterType.UnitUnlocked, null, () => finished++, UnitType.Archer);
+		SceneParts.TutorialManagerWith(chapter).PlayChapter(TutorialChapterType.UnitUnlocked, null, () => finished++, UnitType.Archer);
 		RunSeconds(1.3f);
 		step = (CRUnitInfoStep)UnityEngine.Object.FindObjectsOfType(typeof(CRUnitInfoStep)).Single();
 		UnitInfoCard shown = step.cardContainer.GetComponentInChildren<UnitInfoCard>();

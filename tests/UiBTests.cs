@@ -4,43 +4,18 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static SceneParts;
 
 // Menus, screens, HUD parts, tutorials, slideshow and sound, through the game's classes on
 // GameObjects built as the scenes and prefabs hold them.
 
 /// <summary>Building blocks of the scenes, a simulated tap, and a booted Init scene on demand.</summary>
-public abstract class UiBTest : EngineTest
+public abstract class UiBTest : GameServerTest
 {
-	GameServer _server;
-
-	protected GameServer Server { get { return _server; } }
-
 	protected void BootGame()
 	{
-		_server = new GameServer(Path.Combine(InitScene.ContentFolder, "GameServer", "config-patch.json"));
-		_server.Start();
-		Boot(_server);
-	}
-
-	public override void Dispose()
-	{
-		if (_server != null)
-		{
-			_server.Stop();
-		}
-		base.Dispose();
-	}
-
-	protected static Transform Node(Transform parent, string name)
-	{
-		Transform t = new GameObject(name).transform;
-		t.parent = parent;
-		return t;
-	}
-
-	protected static T Add<T>(Transform parent, string name) where T : Component
-	{
-		return Node(parent, name).gameObject.AddComponent<T>();
+		server.Start();
+		Boot(server);
 	}
 
 	static readonly Type[] Parts = { typeof(SpriteRoot), typeof(SpriteText), typeof(AnimateItIn), typeof(UnitLevelStarBar), typeof(Transform) };
@@ -580,11 +555,8 @@ public class UiBTutorialTests : UiBTest
 		GameObject prefab = EngineDriver.CreatePrefab("Intro Chapter");
 		TutorialChapter chapter = prefab.AddComponent<TutorialChapter>();
 		chapter.chapterType = TutorialChapterType.TutorialIntro;
-		chapter.materialsUsed = new Material[0];
 		chapter.steps = new[] { Add<TutorialStep>(prefab.transform, "Step 1"), Add<TutorialStep>(prefab.transform, "Step 2") };
-		TutorialManager manager = new GameObject("Tutorial Manager").AddComponent<TutorialManager>();
-		manager.chapterList = new[] { new TutorialChapterInfo { chapterType = TutorialChapterType.TutorialIntro, TutorialChapterPrefab = prefab } };
-		manager.Initialize();
+		TutorialManager manager = TutorialManagerWith(chapter);
 		bool finished = false;
 
 		manager.PlayChapter(TutorialChapterType.TutorialIntro, null, () => finished = true);
@@ -1067,11 +1039,11 @@ public class UiBUnitPickerTests : UiBTest
 		Assert.False(picker.randomizeUnitsButton.IsHidden());
 		Tap(picker.randomizeUnitsButton);
 		Assert.Equal(5, picker.selectedUnitsBar.GetSelectedUnits().Length);
-		while (Server.Tracked.TryDequeue(out _)) { }
+		while (server.Tracked.TryDequeue(out _)) { }
 
 		Tap(picker.nextButton);
-		RunUntil(() => Server.Tracked.Any(b => b.Contains("\"UnitsSelected")));
-		Assert.Contains("\"UnitsSelectedRandomly\"", Server.Tracked.Single(b => b.Contains("\"UnitsSelected")));
+		RunUntil(() => server.Tracked.Any(b => b.Contains("\"UnitsSelected")));
+		Assert.Contains("\"UnitsSelectedRandomly\"", server.Tracked.Single(b => b.Contains("\"UnitsSelected")));
 	}
 }
 
