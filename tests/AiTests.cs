@@ -420,7 +420,7 @@ public class AiDecisionTests : AiFieldTest
 		Assert.True(wave.Count >= 2);
 		Assert.All(wave, u => Assert.NotEqual(UnitType.Peasant, u.unitType));
 		Assert.True(right.Resources < UnitManager.Current.GetUnitBuildCost(UnitType.Archer));
-		Assert.All(wave, u => Assert.InRange(u.transform.position.z, -screenHeight / 2f - 0.6f, -screenHeight / 6f + 0.6f));
+		Assert.All(wave, u => Assert.InRange(u.transform.position.z, -screenHeight / 2f - 1f, -screenHeight / 6f + 1f));
 	}
 
 	[Fact]

@@ -845,6 +845,50 @@ static class UiAParts
 		return manager;
 	}
 
+	/// <summary>The level's missile parts: the missile zone's border lines (x -5 and 5) on the
+	/// super-weapon manager, its missile prefab (cannon ball with its trail, explosion, water splash)
+	/// and the cannon turret on the player prefab's missile tower.</summary>
+	public static void MissileParts()
+	{
+		SuperWeaponManager weapons = SuperWeaponManager.Current;
+		weapons.leftBorderZoneMissile = Node("Left Missile Border", weapons.transform).transform;
+		weapons.rightBorderZoneMissile = Node("Right Missile Border", weapons.transform).transform;
+		weapons.leftBorderZoneMissile.position = new Vector3(-5f, 0f, 0f);
+		weapons.rightBorderZoneMissile.position = new Vector3(5f, 0f, 0f);
+		CannonSuperWeapon missile = EngineDriver.CreatePrefab("Missile").AddComponent<CannonSuperWeapon>();
+		missile.cannonBallPrefab = Fill(EngineDriver.CreatePrefab("Cannon Ball").AddComponent<Projectile>(), 0).gameObject;
+		missile.explosionPrefab = Fill(EngineDriver.CreatePrefab("Explosion").AddComponent<Explosion>(), 0).gameObject;
+		missile.waterSplashPrefab = Fill(EngineDriver.CreatePrefab("Water Splash").AddComponent<WaterExplosion>(), 0).gameObject;
+		weapons.missilePrefab = missile.gameObject;
+		Player player = PlayerManager.Current.playerPrefab.GetComponent<Player>();
+		player.cannonTurret = Child<CannonTurret>("Cannon Turret", player.missileTower.transform);
+		player.cannonTurret.player = player;
+		player.cannonTurret.turretCannonRotationTransform = Node("Cannon", player.cannonTurret.transform).transform;
+	}
+
+	/// <summary>A missile shot at the spot from the armed super-weapon bar, as the right player
+	/// aims it: a press on the bar's spawn zone at the spot, held until the charge (1.5 s from the
+	/// border line at x 5 to the one at x -5) reaches the spot's x, then let go.</summary>
+	public static void Shoot(SpawnZone zone, Vector3 at)
+	{
+		Camera camera = Camera.allCameras.Last(c => c.name.ToLower() == "main camera");
+		POINTER_INFO press = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.PRESS, origPos = camera.WorldToScreenPoint(at) };
+		zone.uiButton.OnInput(ref press);
+		EngineDriver.RunFrames(Mathf.RoundToInt((5f - at.x) / 10f * 90f));
+		POINTER_INFO release = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.RELEASE };
+		zone.uiButton.OnInput(ref release);
+	}
+
+	/// <summary>The super-weapon bar's tower buttons, wired by method name as the scene wires them.</summary>
+	public static SuperWeaponMenuBar WiredTowers(SuperWeaponMenuBar bar)
+	{
+		bar.missileTowerButton.actionButton.scriptWithMethodToInvoke = bar;
+		bar.missileTowerButton.actionButton.methodToInvoke = "SelectMissileTower";
+		bar.magicTowerButton.actionButton.scriptWithMethodToInvoke = bar;
+		bar.magicTowerButton.actionButton.methodToInvoke = "SelectMagicTower";
+		return bar;
+	}
+
 	/// <summary>A HUD action button with its pie-chart cooldown.</summary>
 	public static HudActionButton ActionButton(GameObject go)
 	{
@@ -1133,6 +1177,27 @@ public class UiAResultTests : UiATest
 		RunSeconds(1f);
 		Assert.Equal(new Vector3(1f, 0f, -2f), screen.diamondGroup.localPosition);
 	}
+
+	[Fact]
+	public void ShareScreenWithNeitherNetworkHidesBothAndItsCloseSlidesItOut()
+	{
+		BootToLevelScene();
+		GameObject go = new GameObject("Share Screen");
+		go.SetActive(false);
+		go.transform.position = new Vector3(40f, 0f, 0f);
+		ShareScreen share = UiAParts.Fill(go.AddComponent<ShareScreen>(), 1);
+		go.SetActive(true);
+		EngineDriver.Frame();
+		// As the result screen's brag button opens it.
+		share.Initialize(Result(GameSessionMode.SinglePlayer, PlayerSide.Right), shared => { });
+		share.OnBringIn();
+		Assert.Equal(Vector3.zero, go.transform.position);
+		Assert.True(share.facebookButton.IsHidden() && share.twitterButton.IsHidden());
+		Assert.True(share.facebookLabel.IsHidden() && share.twitterLabel.IsHidden());
+		Tap(share.closeButton);
+		RunSeconds(share.topAnimateIn.animateOutDuration + 0.1f);
+		Assert.Equal(new Vector3(40f, 0f, 0f), go.transform.position);
+	}
 }
 
 // ---------- Tutorials (CRTutorialChapter, CRTutorialStep, CRUnitUnlockedTutorialChapter, CRUnitInfoStep) ----------
@@ -1368,6 +1433,7 @@ public class UiAIntroTests : GameTest
 		app.RightPlayerSelectedUnits = app.GetSelectedUnitsListWithNoUpgradesBasedOnUnitTypes(Roster);
 		PlayerPrefs.SetInt("CHAPER_Chapter1Intro", 1);
 		Level(true);
+		UiAParts.MissileParts();
 		TutorialManager.Current.chapterList = _chapter == null ? new TutorialChapterInfo[0] :
 			new[] { new TutorialChapterInfo { chapterType = TutorialChapterType.TutorialIntro, TutorialChapterPrefab = _chapter.gameObject } };
 		_notice = UiAParts.Notices(GameNoticeManager.GameNoticePosition.Tutorial).gameNoticeSetups[0].gameNotice;
@@ -1514,10 +1580,7 @@ public class UiAIntroTests : GameTest
 		List<LivingUnit> enemies = UnitManager.Current.GetSpawnedUnitsForPlayer(left).ToList();
 		Assert.Equal(3, enemies.Count);
 		Assert.True(right.homeBase.Indestructible);
-		SuperWeaponMenuBar bar = right.PlayerHudManager.superWeaponMenuBar;
-		// The tower button calls the bar by method name, as the scene wires it.
-		bar.magicTowerButton.actionButton.scriptWithMethodToInvoke = bar;
-		bar.magicTowerButton.actionButton.methodToInvoke = "SelectMagicTower";
+		SuperWeaponMenuBar bar = UiAParts.WiredTowers(right.PlayerHudManager.superWeaponMenuBar);
 		Tap(right.PlayerHudManager.unitMenuBar.hudBottomButton.bottomButton);
 		RunSeconds(1.2f);
 		Tap(bar.magicTowerButton.actionButton);
@@ -1527,6 +1590,79 @@ public class UiAIntroTests : GameTest
 		RunUntil(() => TutorialManager.Current.HasPlayedChapter(TutorialChapterType.TutorialIntro));
 		Assert.All(enemies, e => Assert.True(e.IsKilled));
 		Assert.False(right.homeBase.Indestructible);
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void MissileWeaponStepIsDoneWhenFourAimedShotsKillTheFourHiddenFootmen()
+	{
+		Step<TutorialIntroChapterMissileWeapon>();
+		PlayIntro();
+		Assert.Equal("Look! Enemy troops are hiding. Take them out using your missile tower.", _notice.spriteText.Text);
+		List<LivingUnit> enemies = UnitManager.Current.GetSpawnedUnitsForPlayer(left).ToList();
+		float weak = CRGameSettingsManager.Current.GetActiveGameSettings().GetUnitSettingsForUnit(UnitType.Footman).maxHealth * 0.2f;
+		Assert.Equal(4, enemies.Count);
+		Assert.All(enemies, e => Assert.Equal(weak, e.CurrentHealth, 3));
+		SuperWeaponMenuBar bar = UiAParts.WiredTowers(right.PlayerHudManager.superWeaponMenuBar);
+		Tap(right.PlayerHudManager.unitMenuBar.hudBottomButton.bottomButton);
+		RunSeconds(1.2f);
+		foreach (LivingUnit enemy in enemies)
+		{
+			Assert.False(TutorialManager.Current.HasPlayedChapter(TutorialChapterType.TutorialIntro));
+			RunUntil(() => SuperWeaponManager.Current.IsSuperWeaponReady(SuperWeaponType.Missile, PlayerSide.Right));
+			Tap(bar.missileTowerButton.actionButton);
+			UiAParts.Shoot(bar.spawnZone, enemy.transform.position);
+			RunUntil(() => enemy.IsKilled);
+		}
+		RunUntil(() => TutorialManager.Current.HasPlayedChapter(TutorialChapterType.TutorialIntro));
+		Assert.False(right.homeBase.Indestructible);
+		Assert.Empty(EngineDriver.Errors);
+	}
+}
+
+// ---------- The missile super weapon (SuperWeaponMenuBar's aim, SuperWeaponManager, CannonTurret, CannonSuperWeapon) ----------
+
+public class UiAMissileTests : GameTest
+{
+	static void Tap(AutoSpriteControlBase button)
+	{
+		POINTER_INFO ptr = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
+		button.OnInput(ref ptr);
+		EngineDriver.Frame();
+	}
+
+	[Fact]
+	public void HoldSetsTheRangeAndTheShotHurtsOnlyTheEnemiesWhereItLandsAndLeavesACrater()
+	{
+		LevelScene(GameSessionMode.SinglePlayer, global::Level.Level3, UnitType.Peasant, UnitType.Footman);
+		UiAParts.MissileParts();
+		RunToStart();
+		SuperWeaponMenuBar bar = UiAParts.WiredTowers(right.PlayerHudManager.superWeaponMenuBar);
+		LivingUnit aside = Spawn(left, new Vector3(-3f, 0f, 1f), UnitType.Footman)[0];
+		aside.stateManager.GoToState<Idle>();
+		while (!SuperWeaponManager.Current.IsSuperWeaponReady(SuperWeaponType.Missile, PlayerSide.Right))
+		{
+			EngineDriver.Frame(0.5f);
+		}
+		LivingUnit target = Spawn(left, new Vector3(0f, 0f, 1f), UnitType.Footman)[0];
+		target.stateManager.GoToState<Idle>();
+		List<Player> fired = Listen<Player>("NotifyPlayerFiredMissile");
+		Tap(right.PlayerHudManager.unitMenuBar.hudBottomButton.bottomButton);
+		EngineDriver.RunFrames(70);
+		Tap(bar.missileTowerButton.actionButton);
+
+		// Held half the charge: half-way from the right border line (x 5) to the left one (x -5).
+		UiAParts.Shoot(bar.spawnZone, new Vector3(0f, 0f, 1f));
+		Assert.Equal(new[] { right }, fired);
+		Assert.False(SuperWeaponManager.Current.IsSuperWeaponReady(SuperWeaponType.Missile, PlayerSide.Right));
+		RunUntil(() => target.CurrentHealth < target.MaxHealth);
+
+		// 40-60 piercing (the settings), up to double on a crit.
+		Assert.InRange(target.MaxHealth - target.CurrentHealth, 40f, 80f);
+		Assert.Equal(aside.MaxHealth, aside.CurrentHealth);
+		Crater crater = (Crater)Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(Crater)));
+		Assert.InRange(crater.transform.position.x, -0.2f, 0.2f);
+		Assert.Equal(1f, crater.transform.position.z, 3);
 		Assert.Empty(EngineDriver.Errors);
 	}
 }

@@ -240,7 +240,7 @@ public abstract class UiBTest : GameServerTest
 
 			SinglePlayerDifficultyScreen d = difficulty = manager.singlePlayerDifficultyScreen = Screen<SinglePlayerDifficultyScreen>(root, "Difficulty");
 			d.levelPreviewer = Add<LevelPreviewer>(d.transform, "Previewer");
-			d.levelPreviewer.levelPreviews = new LevelPreview[0];
+			d.levelPreviewer.levelPreviews = Previews();
 			Invokes(d.reduceDifficultyButton, d, "ReduceDifficulty");
 			Invokes(d.increaseDifficultyButton, d, "IncreaseDifficulty");
 			Invokes(d.nextButton, d, "NextButtonClicked");
@@ -281,7 +281,7 @@ public abstract class UiBTest : GameServerTest
 
 			MultiPlayerSideSelectScreen m2 = sides = manager.sideSelectScreen = Screen<MultiPlayerSideSelectScreen>(root, "Side Select");
 			m2.levelPreviewer = Add<LevelPreviewer>(m2.transform, "Previewer");
-			m2.levelPreviewer.levelPreviews = new LevelPreview[0];
+			m2.levelPreviewer.levelPreviews = Previews();
 			m2.leftTextAndPortrait.localPosition = new Vector3(-2f, 0f, 0f);
 			m2.rightTextAndPortrait.localPosition = new Vector3(2f, 0f, 0f);
 			m2.orcIconFlippedPosition.localPosition = new Vector3(1f, 0f, 1f);
@@ -312,6 +312,24 @@ public abstract class UiBTest : GameServerTest
 			T screen = Add<T>(root, name);
 			screen.transform.position = Off;
 			return Fill(screen);
+		}
+
+		/// <summary>A previewer's list: a preview prefab per map level, a sprite with its material.</summary>
+		static LevelPreview[] Previews()
+		{
+			return new[] { Level.Level1, Level.Level2, Level.Level3, Level.Level4 }.Select(level =>
+			{
+				GameObject prefab = EngineDriver.CreatePrefab("Preview " + level);
+				prefab.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+				prefab.AddComponent<PackedSprite>();
+				return new LevelPreview { level = level, levelPreviewPrefab = prefab };
+			}).ToArray();
+		}
+
+		/// <summary>The preview shown under the screen's preview parent.</summary>
+		public static Transform Preview(Transform parent)
+		{
+			return Assert.Single(parent.Cast<Transform>());
 		}
 
 		static void Invokes(UIButton button, MonoBehaviour target, string method)
@@ -875,6 +893,25 @@ public class UiBDifficultyTests : UiBTest
 	}
 
 	[Fact]
+	public void PreviewShowsTheOpenedLevelAndReplacesTheOneBefore()
+	{
+		BootGame();
+		MenuScene menu = new MenuScene();
+		menu.manager.GoToSinglePlayerDifficultyScreen(Level.Level1);
+		RunFor(1f);
+		Assert.StartsWith("Preview Level1", MenuScene.Preview(menu.difficulty.levelPreviewParent).name);
+		Tap(menu.difficultyClose);
+		RunFor(1f);
+
+		menu.manager.GoToSinglePlayerDifficultyScreen(Level.Level2);
+		RunFor(1f);
+		Transform shown = MenuScene.Preview(menu.difficulty.levelPreviewParent);
+		Assert.StartsWith("Preview Level2", shown.name);
+		Assert.Equal(menu.difficulty.levelPreviewParent.position, shown.position);
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
 	public void ChallengeScreenSetsTheChallengeAndAUnitChallengeStartsWithoutPickingUnits()
 	{
 		BootGame();
@@ -1098,6 +1135,7 @@ public class UiBSideSelectTests : UiBTest
 		MenuScene menu = OpenSides();
 		MultiPlayerSideSelectScreen sides = menu.sides;
 		Assert.True(sides.panelTabs.IsTab1Selected);
+		Assert.StartsWith("Preview Level1", MenuScene.Preview(sides.levelPreviewParent).name);
 		Tap(sides.vsButton);
 		RunFor(0.5f);
 		Assert.Equal(new Vector3(2f, 0f, 0f), sides.leftTextAndPortrait.localPosition);
