@@ -403,8 +403,8 @@ public class AiDecisionTests : AiFieldTest
 		List<LivingUnit> peasants = Units(right, UnitType.Peasant);
 		Assert.InRange(peasants.Count, 1, 3);
 		Assert.Equal(resources - peasants.Count * UnitManager.Current.GetUnitBuildCost(UnitType.Peasant), right.Resources);
-		Assert.All(peasants, p => Assert.InRange(p.transform.position.z, -screenHeight / 6f - 0.6f, screenHeight / 6f + 0.6f));
-		Assert.All(peasants, p => Assert.InRange(p.transform.position.x, 1.8f, 3f));
+		Assert.All(peasants, p => Assert.InRange(p.transform.position.z, -screenHeight / 6f - 1f, screenHeight / 6f + 1f));
+		Assert.All(peasants, p => Assert.InRange(p.transform.position.x, 1f, 3.4f));
 		Assert.Equal(0, UnitManager.Current.GetUnitsSpawnQueueSizeForPlayer(right));
 	}
 

@@ -77,6 +77,15 @@ public abstract class GameTest : GameServerTest
 		return g;
 	}
 
+	/// <summary>A chest of the kind dropped from the sky onto the spot, as ResourceManager spawns it.</summary>
+	protected static ChestUnit DropChest(Vector3 at, ChestType type = ChestType.Gold)
+	{
+		SoundClip(GameSounds.ChestFalling);
+		ChestUnit chest = InstantiateUtility.Instantiate<ChestUnit>(ResourceManager.Current.chestUnitPrefab, true);
+		chest.InitializeChestUnit(type, at);
+		return chest;
+	}
+
 	protected List<T1> Listen<T1, T2>(string message)
 	{
 		var seen = new List<T1>();
@@ -120,7 +129,7 @@ public abstract class GameTest : GameServerTest
 		units.levelSymbolPrefab.AddComponent<PackedSprite>();
 		GameObject arrow = ArrowPrefab();
 		var prefabs = new List<UnitPrefab>();
-		foreach (UnitType type in new[] { UnitType.Peasant, UnitType.Footman, UnitType.Archer, UnitType.Demolition })
+		foreach (UnitType type in new[] { UnitType.Peasant, UnitType.Footman, UnitType.Archer, UnitType.Demolition, UnitType.Warlock })
 		{
 			prefabs.Add(new UnitPrefab { unitType = type, prefab = UnitPrefab(type, arrow) });
 		}
@@ -462,17 +471,45 @@ public abstract class GameTest : GameServerTest
 		unit.blueUnitSprite = Add<PackedSprite>("Blue", unit.unitSpritesPivot);
 		unit.redUnitSprite = Add<PackedSprite>("Red", unit.unitSpritesPivot);
 		unit.attackPriority = new UnitPriorityTable { unitPriorities = new UnitPriority[0] };
-		if (type == UnitType.Archer)
+		unit.unitChestEffect = Add<UnitChestEffect>("ChestEffect", g.transform);
+		unit.unitChestEffect.particleSystemPrefab = EngineDriver.CreatePrefab("UnitChestParticles");
+		unit.unitChestEffect.particleSystemPrefab.AddComponent<ParticleSystem>();
+		if (type == UnitType.Archer || type == UnitType.Warlock)
 		{
 			unit.isRanged = true;
 			unit.fireProjectile = arrow;
 			unit.fireProjectileFromPosition = Point("FireFrom", g.transform);
 		}
+		if (type == UnitType.Warlock)
+		{
+			RainOfFireAttack rain = g.AddComponent<RainOfFireAttack>();
+			rain.rainOfFirePrefab = RainOfFirePrefab();
+			unit.customAttack = rain;
+			unit.customAttackMode = CustomAttackMode.CustomAttackOnly;
+			unit.customAttackAnimation = g.AddComponent<WarlockCustomAttackAnimation>();
+		}
+		return g;
+	}
+
+	/// <summary>The Warlock's rain of fire: fireballs (ball and pulse ring) falling around the aim
+	/// point.</summary>
+	static GameObject RainOfFirePrefab()
+	{
+		GameObject ball = EngineDriver.CreatePrefab("RainOfFireFireBall");
+		RainOfFireFireBall b = ball.AddComponent<RainOfFireFireBall>();
+		b.fireBall = Point("FireBall", ball.transform);
+		b.pulseRing = Point("PulseRing", ball.transform);
+		b.fireBallSprite = Add<PackedSprite>("Sprite", b.fireBall);
+		b.pulseRingSprite = Add<PackedSprite>("Sprite", b.pulseRing);
+		GameObject g = EngineDriver.CreatePrefab("RainOfFire");
+		RainOfFire rain = g.AddComponent<RainOfFire>();
+		rain.rainOfFireFireBallPrefab = ball;
+		rain.timeBetweenFireBalls = 0.5f;
 		return g;
 	}
 
 	/// <summary>The level's chest prefab: sprites, particles, effect and fader, with its collider
-	/// on the Chests layer and one attack zone.</summary>
+	/// on the Chests layer, one attack zone and the boom chest's explosion.</summary>
 	static GameObject ChestPrefab()
 	{
 		GameObject g = EngineDriver.CreatePrefab("Chest");
@@ -495,6 +532,7 @@ public abstract class GameTest : GameServerTest
 		chest.chestTypeColors = chest.chestCombatTextTypeColors = new ChestTypeColor[0];
 		chest.centerPosition = chest.depthCalculationPoint = chest.healthBarPosition = g.transform;
 		chest.attackZones = new[] { Add<AttackZone>("AttackZone", g.transform) };
+		chest.chestExplodePrefab = ExplosionPrefab();
 		return g;
 	}
 
@@ -735,6 +773,62 @@ public class UnitTests : GameTest
 		Assert.InRange(footman.MaxHealth - footman.CurrentHealth, 3f, 6f);
 		Assert.Empty(EngineDriver.Errors);
 	}
+
+	[Fact]
+	public void WarlockRainsFireOnTheEnemiesAroundItsTargetEveryHalfSecond()
+	{
+		// The level scene: the fireballs check its tile map for water.
+		LevelMatch(global::Level.Level3, UnitType.Warlock, UnitType.Footman, UnitType.Archer);
+		LivingUnit warlock = Spawn(right, new Vector3(2f, 0f, 0f), UnitType.Warlock)[0];
+		List<LivingUnit> enemies = Spawn(left, Vector3.zero, UnitType.Footman, UnitType.Footman);
+		LivingUnit far = Spawn(left, new Vector3(0f, 0f, 2.5f), UnitType.Archer)[0];
+		LivingUnit own = Spawn(right, new Vector3(0.3f, 0f, -0.5f), UnitType.Footman)[0];
+		foreach (LivingUnit unit in new[] { enemies[0], enemies[1], far, own })
+		{
+			unit.stateManager.GoToState<Idle>();
+		}
+
+		RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(RainOfFire)) != null);
+		Assert.True(warlock.stateManager.IsInState<AttackingEnemy>());
+		Assert.Null(ProjectileManager.Current.GetComponentInChildren<Projectile>());
+		EngineDriver.RunFrames(40);
+
+		// Two ticks of the Warlock's 9-13 (no crit), less the footmen's armor of 2.
+		Assert.All(enemies, e => Assert.InRange(e.MaxHealth - e.CurrentHealth, 14f, 22f));
+		Assert.Equal(far.MaxHealth, far.CurrentHealth);
+		Assert.Equal(own.MaxHealth, own.CurrentHealth);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(RainOfFireFireBall)));
+		EngineDriver.RunFrames(60);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(Crater)));
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void EveryTwoKillsRaiseAUnitALevelWithMoreHealthAndDamage()
+	{
+		Match(UnitType.Peasant, UnitType.Footman);
+		UnitSettings settings = CRGameSettingsManager.Current.GetActiveGameSettings().GetUnitSettings();
+		settings.heroicDamageModifier = settings.heroicHealthModifier = 1.6f;
+		LivingUnit footman = Spawn(right, new Vector3(2f, 0f, 0f), UnitType.Footman)[0];
+		List<LivingUnit> peasants = Spawn(left, new Vector3(-2f, 0f, 0f), UnitType.Peasant, UnitType.Peasant);
+		footman.stateManager.GoToState<Idle>();
+		footman.Damage(0f, 40f, false, null, null);
+		float damage = footman.MaxDamage;
+
+		peasants[0].Damage(0f, 100f, false, footman, null);
+		EngineDriver.Frame();
+		Assert.Equal(0, footman.CurrentUnitKillsUpgradeLevel);
+		Assert.True(footman.levelSymbolSprite.IsHidden());
+		peasants[1].Damage(0f, 100f, false, footman, null);
+		EngineDriver.Frame();
+
+		// Level 1 of 3 gives a third of the 60% heroic bonus; the health keeps its share.
+		Assert.Equal(1, footman.CurrentUnitKillsUpgradeLevel);
+		Assert.Equal((96f, 48f), (footman.MaxHealth, footman.CurrentHealth));
+		Assert.Equal(damage * 1.2f, footman.MaxDamage, 3);
+		Assert.False(footman.levelSymbolSprite.IsHidden());
+		Assert.Empty(EngineDriver.Errors);
+	}
 }
 
 /// <summary>Buffs and debuffs on living units.</summary>
@@ -763,14 +857,6 @@ public class BuffTests : GameTest
 /// <summary>Chests: dropped from the sky as ResourceManager does, opened and put away.</summary>
 public class ChestTests : GameTest
 {
-	static ChestUnit DropChest(Vector3 at)
-	{
-		SoundClip(GameSounds.ChestFalling);
-		ChestUnit chest = InstantiateUtility.Instantiate<ChestUnit>(ResourceManager.Current.chestUnitPrefab, true);
-		chest.InitializeChestUnit(ChestType.Gold, at);
-		return chest;
-	}
-
 	[Fact]
 	public void FootmanPicksUpALandedChestWhichIsThenPutAway()
 	{
@@ -1293,6 +1379,50 @@ public class MatchTests : GameTest
 		RunUntil(() => !trap.SpikesUp);
 		Assert.Empty(EngineDriver.Errors);
 	}
+
+	[Fact]
+	public void RegenPaysBothSidesWithTheComputerScaledByItsDifficultysStepFactors()
+	{
+		CRGameSettings settings = CRGameSettingsManager.Current.GetActiveGameSettings();
+		LevelDifficultySetting difficulty = settings.GetLevelDifficultySettingForLevelAndDifficulty(global::Level.Level3, DifficultyMode.Casual);
+		difficulty.resourceRegenModifierStep1 = 2f;
+		difficulty.resourceRegenModifierStep2 = 3f;
+		LevelMatch(global::Level.Level3, Roster);
+		float amount = settings.GetResourceRegenAmount(global::Level.Level3);
+		Func<(float, float)> nextTick = () =>
+		{
+			right.AddRemovePlayerResources(-right.Resources);
+			left.AddRemovePlayerResources(-left.Resources);
+			RunUntil(() => right.Resources > 0f);
+			return (right.Resources, left.Resources);
+		};
+
+		Assert.Equal((amount, amount * 2f), nextTick());
+		EngineDriver.RunFrames((int)settings.GetTimeBeforeStep2ResourceGenModifierInSeconds(), 1f);
+
+		Assert.Equal((amount, amount * 3f), nextTick());
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void PrespawnerWarmsThePoolsWithTheRostersUnitsThenGoes()
+	{
+		LevelScene(GameSessionMode.SinglePlayer, global::Level.Level3, Roster);
+		CastleRaidObjectPoolPrespawner prespawner = Add<CastleRaidObjectPoolPrespawner>("ObjectPoolPrespawner");
+		GameObject arrow = UnitManager.Current.GetPrefabForUnitType(UnitType.Archer).GetComponent<LivingUnit>().fireProjectile;
+		prespawner.objectsToPrespawn = new[] { new ObjectPoolPrespawnItem { obj = arrow, numberOfItemsToSpawn = 3 } };
+		prespawner.prespawnSelectedUnits = true;
+		RunToStart();
+		Func<string, ObjectPool> pool = name => GameObject.Find("ObjectPool " + name).GetComponent<ObjectPool>();
+
+		// Each roster's units up to their caps (footman 10, peasant 8), on both sides.
+		Assert.True(prespawner == null);
+		Assert.Equal((20, 16, 3), (pool("Footman").Count, pool("Peasant").Count, pool("Arrow").Count));
+		// A footman trained now is one of the warmed copies.
+		Spawn(right, new Vector3(3f, 0f, 0f), UnitType.Footman);
+		Assert.Equal(19, pool("Footman").Count);
+		Assert.Empty(EngineDriver.Errors);
+	}
 }
 
 /// <summary>The dragon of the later levels: started by the level's GameManager where the level
@@ -1461,6 +1591,267 @@ public class MultiplayerMatchTests : GameTest
 			Assert.Equal(player.homeBase.MaxHealth * settings.GetSuddenDeathEndPercentage(), player.homeBase.CurrentHealth, 2);
 			Assert.Equal(player.missileTower.MaxHealth * settings.GetSuddenDeathEndPercentage(), player.missileTower.CurrentHealth, 2);
 		}
+		Assert.Empty(EngineDriver.Errors);
+	}
+}
+
+/// <summary>Chest effects, applied by the level's GameManager when a unit picks up a chest.</summary>
+public class ChestEffectTests : GameTest
+{
+	ChestUnit chest;
+	LivingUnit finder;
+
+	/// <summary>A Level3 match in which a chest of the kind lands beside a blue footman.</summary>
+	void Landed(ChestType type)
+	{
+		LevelMatch(global::Level.Level3, UnitType.Peasant, UnitType.Footman);
+		chest = DropChest(new Vector3(1f, 0f, 1f), type);
+		finder = Spawn(right, new Vector3(2.5f, 0f, 1f), UnitType.Footman)[0];
+		finder.stateManager.GoToState<Idle>();
+		EngineDriver.RunFrames(200);
+	}
+
+	void PickUp()
+	{
+		finder.stateManager.GoToState<LookingForPOI>();
+		RunUntil(() => chest.IsKilled);
+	}
+
+	[Fact]
+	public void GoldChestPaysTwentyIntoTheFindersWallet()
+	{
+		Landed(ChestType.Gold);
+		right.AddRemovePlayerResources(-right.Resources);
+		var steps = new List<float>();
+		float last = 0f;
+		Callback<Player> onUpdate = p => { if (p == right) { steps.Add(p.Resources - last); last = p.Resources; } };
+		Messenger<Player>.AddListener("NotifyPlayerResourcesUpdated", onUpdate);
+
+		PickUp();
+		Messenger<Player>.RemoveListener("NotifyPlayerResourcesUpdated", onUpdate);
+
+		// One step of 20 among the regen's steps of 1.
+		Assert.Single(steps, 20f);
+		Assert.NotNull(finder.unitChestEffect.GetComponentInChildren<ParticleSystem>());
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void EnrageChestHalvesTheFindersAttackCooldownAndTintsIt()
+	{
+		Landed(ChestType.Enraged);
+		float cooldown = finder.AttackCooldown;
+
+		PickUp();
+
+		Assert.Equal(cooldown / 2f, finder.AttackCooldown);
+		Assert.Equal(new Color(0.8f, 0.5f, 0.5f, finder.unitSprite.Color.a), finder.unitSprite.Color);
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void StealthChestHidesTheFinderUntilItStrikesWithACritThenHidesItAgainAfterTheCooldown()
+	{
+		Landed(ChestType.Stealth);
+		float speed = finder.GetComponent<NavMeshAgent>().speed;
+		PickUp();
+		// An enemy's search 1.5 away (past the stealth detect range of 1) misses it.
+		Func<LivingUnit> seen = () => FindPOIUtility.FindClosestOrHighestPriorityAliveEnemy(left, finder.GetCenterPosition() + new Vector3(-1.5f, 0f, 0f), 2f, null, null);
+		Assert.True(finder.StealthActive);
+		Assert.Equal(speed, finder.GetComponent<NavMeshAgent>().speed);
+		Assert.Null(seen());
+
+		LivingUnit peasant = Spawn(left, finder.transform.position + new Vector3(-1.5f, 0f, 0f), UnitType.Peasant)[0];
+		peasant.stateManager.GoToState<Idle>();
+		RunUntil(() => peasant.CurrentHealth < peasant.MaxHealth);
+		// The first blow from stealth is a crit: 6-10 doubled.
+		Assert.InRange(peasant.MaxHealth - peasant.CurrentHealth, 12f, 20f);
+		Assert.False(finder.StealthActive);
+		Assert.Same(finder, seen());
+		RunUntil(() => peasant.IsKilled);
+		float killed = Time.time;
+
+		RunUntil(() => finder.StealthActive);
+		Assert.InRange(Time.time - killed, 0.5f, 2.1f);
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void CloneChestSpawnsASecondUnitOfTheFindersKindBesideIt()
+	{
+		Landed(ChestType.Clone);
+
+		PickUp();
+
+		List<LivingUnit> units = UnitManager.Current.GetSpawnedUnitsForPlayer(right);
+		Assert.Equal(2, units.Count);
+		LivingUnit clone = units[1];
+		Assert.Equal((UnitType.Footman, finder.unitGroupId), (clone.unitType, clone.unitGroupId));
+		Assert.True(Vector3.Distance(clone.transform.position, finder.transform.position) < 0.5f);
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void BoomChestBlastsEveryUnitAroundItIncludingTheFinder()
+	{
+		Landed(ChestType.Boom);
+		LivingUnit near = Spawn(right, new Vector3(1f, 0f, 2f), UnitType.Footman)[0];
+		LivingUnit far = Spawn(right, new Vector3(1f, 0f, 4.5f), UnitType.Peasant)[0];
+		near.stateManager.GoToState<Idle>();
+		far.stateManager.GoToState<Idle>();
+
+		PickUp();
+
+		// The settings' chest boom: 30-50 piercing, no crit, within 1.5.
+		Assert.InRange(finder.MaxHealth - finder.CurrentHealth, 30f, 50f);
+		Assert.InRange(near.MaxHealth - near.CurrentHealth, 30f, 50f);
+		Assert.Equal(far.MaxHealth, far.CurrentHealth);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(Explosion)));
+		Assert.Empty(EngineDriver.Errors);
+	}
+}
+
+/// <summary>The level's own units, set up by the GameManager at the start of the match:
+/// barricades, turrets and the home-base gates.</summary>
+public class LevelUnitTests : GameTest
+{
+	static readonly UnitType[] Roster = { UnitType.Peasant, UnitType.Footman, UnitType.Archer };
+
+	/// <summary>A barricade as the level holds it: its settings and obstacle on the parent, the
+	/// unit on the Barricades layer with its sprites and one attack zone.</summary>
+	static BarricadeUnit Barricade(Vector3 at, PlayerSide owner)
+	{
+		GameObject root = new GameObject("Barricades");
+		root.SetActive(false);
+		root.transform.position = at;
+		BarricadeSettings settings = root.AddComponent<BarricadeSettings>();
+		settings.ownedByPlayerSide = owner;
+		settings.obstacleType = ObstacleTypes.Barricade1;
+		settings.shouldBeFoundInStraightDirection = true;
+		settings.barricadeObstacle = Add<Obstacle>("Obstacle", root.transform);
+		settings.barricadeObstacle.obstacleTypeCategory = ObstacleTypeCategory.Barricade;
+		BarricadeUnit barricade = Add<BarricadeUnit>("Barricade", root.transform);
+		barricade.gameObject.layer = LayerMask.NameToLayer("Barricades");
+		barricade.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 1f, 2f);
+		barricade.unitType = UnitType.SmallBarricade;
+		barricade.unitTypeCategory = UnitTypeCategory.BarricadeUnit;
+		barricade.barricadeHorizontalSprite = Add<PackedSprite>("Horizontal", barricade.transform);
+		barricade.barricadeVerticalSprite = Add<PackedSprite>("Vertical", barricade.transform);
+		barricade.barricadeHorizontalDestroyedSprite = Add<PackedSprite>("HorizontalDestroyed", barricade.transform);
+		barricade.barricadeVerticalDestroyedSprite = Add<PackedSprite>("VerticalDestroyed", barricade.transform);
+		barricade.depthCalculationPositionHorizontal = barricade.depthCalculationPositionVertical = barricade.transform;
+		barricade.attackZonesHolder = Point("AttackZones", barricade.transform);
+		barricade.attackZones = new[] { Add<AttackZone>("Zone", barricade.attackZonesHolder) };
+		barricade.centerPosition = barricade.healthBarPosition = barricade.transform;
+		root.SetActive(true);
+		return barricade;
+	}
+
+	/// <summary>An arrow turret as the level holds it: settings, sprites, arrow, explosion, one
+	/// attack zone and its body on the Turrets layer.</summary>
+	static TurretUnit Turret(Vector3 at, PlayerSide owner)
+	{
+		GameObject g = new GameObject("Turret");
+		g.SetActive(false);
+		g.transform.position = at;
+		TurretUnit turret = g.AddComponent<TurretUnit>();
+		turret.turretSettings = g.AddComponent<TurretSettings>();
+		turret.turretSettings.ownedByPlayerSide = owner;
+		turret.unitType = UnitType.ArrowTurret;
+		turret.unitTypeCategory = UnitTypeCategory.TurretUnit;
+		turret.turretSprite = Add<PackedSprite>("Sprite", g.transform);
+		turret.turretTopSprite = Add<PackedSprite>("Top", g.transform);
+		turret.fireProjectilePrefab = ArrowPrefab();
+		turret.depthCalculationPoint = turret.turretBody = turret.centerPosition = turret.healthBarPosition = g.transform;
+		turret.buildingExplosion = Add<BuildingExplosion>("Explosion", g.transform);
+		turret.buildingExplosion.explosionPositions = new Transform[0];
+		turret.attackZones = turret.rangedAttackZones = new[] { Add<AttackZone>("Zone", g.transform) };
+		GameObject body = Point("Body", g.transform).gameObject;
+		body.layer = LayerMask.NameToLayer("Turrets");
+		body.AddComponent<SphereCollider>().radius = 0.2f;
+		body.AddComponent<UnitReference>().unit = turret;
+		g.SetActive(true);
+		return turret;
+	}
+
+	static HomebaseGateUnit Gate(PlayerSide owner, ObstacleTypes type)
+	{
+		HomebaseGateUnit gate = Add<HomebaseGateUnit>("Gate " + owner);
+		gate.ownedByPlayerSide = owner;
+		gate.obstacleType = type;
+		gate.homebaseObstacle = gate.gameObject.AddComponent<Obstacle>();
+		return gate;
+	}
+
+	[Fact]
+	public void FootmanBreaksTheEnemyBarricadeInItsWayWhichThenStopsBlocking()
+	{
+		BarricadeUnit barricade = Barricade(Vector3.zero, PlayerSide.Left);
+		LevelMatch(global::Level.Level3, Roster);
+		Obstacle obstacle = barricade.barricadeObstacle;
+		Assert.Equal(CRGameSettingsManager.Current.GetActiveGameSettings().gamePlayerSettings.maxBarricadeHealth, barricade.CurrentHealth);
+		Assert.Same(left, barricade.ownedByPlayer);
+		Assert.Equal((ObstacleTypes.Barricade1, true), (obstacle.obstacleType, obstacle.TurnedOn));
+		Assert.Contains(obstacle, ObstacleManager.Current.obstacles);
+		LivingUnit footman = Spawn(right, new Vector3(2.5f, 0f, 0f), UnitType.Footman)[0];
+
+		RunUntil(() => footman.targetUnit == barricade);
+		Assert.True(footman.stateManager.IsInState<AttackingEnemy>());
+		for (int i = 0; i < 60 && !barricade.IsKilled; i++)
+		{
+			EngineDriver.RunFrames(60);
+		}
+
+		Assert.True(barricade.IsKilled);
+		Assert.False(obstacle.TurnedOn);
+		Assert.True(barricade.barricadeVerticalSprite.IsHidden());
+		Assert.False(barricade.barricadeVerticalDestroyedSprite.IsHidden());
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void TurretShootsTheEnemyUnitsInItsRangeOnly()
+	{
+		TurretUnit turret = Turret(new Vector3(-2f, 0f, 0f), PlayerSide.Left);
+		LevelMatch(global::Level.Level3, Roster);
+		Assert.Same(left, turret.ownedByPlayer);
+		LivingUnit inRange = Spawn(right, new Vector3(-0.5f, 0f, 0f), UnitType.Archer)[0];
+		LivingUnit outOfRange = Spawn(right, new Vector3(-2f, 0f, 3f), UnitType.Footman)[0];
+		LivingUnit own = Spawn(left, new Vector3(-2f, 0f, 1f), UnitType.Footman)[0];
+		foreach (LivingUnit unit in new[] { inRange, outOfRange, own })
+		{
+			unit.stateManager.GoToState<Idle>();
+		}
+
+		RunUntil(() => ProjectileManager.Current.GetComponentInChildren<Projectile>() != null);
+		Assert.Equal(inRange.MaxHealth, inRange.CurrentHealth);
+		EngineDriver.RunFrames(150);
+
+		// One arrow a second of 1-2 base and 1-2 piercing (the settings), doubled on a crit.
+		Assert.InRange(inRange.MaxHealth - inRange.CurrentHealth, 4f, 24f);
+		Assert.Equal(outOfRange.MaxHealth, outOfRange.CurrentHealth);
+		Assert.Equal(own.MaxHealth, own.CurrentHealth);
+		Assert.Equal(new List<UnitBase> { inRange }, turret._targetUnits);
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void GatesBlockBothSidesUntilTheLosersGateOpensAtGameOver()
+	{
+		HomebaseGateUnit leftGate = Gate(PlayerSide.Left, ObstacleTypes.HomebaseGateLeft);
+		HomebaseGateUnit rightGate = Gate(PlayerSide.Right, ObstacleTypes.HomebaseGateRight);
+		LevelMatch(global::Level.Level3, Roster);
+		Assert.Equal((left, right), (leftGate.ownedByPlayer, rightGate.ownedByPlayer));
+		foreach (HomebaseGateUnit gate in new[] { leftGate, rightGate })
+		{
+			Assert.Equal((PlayerSide.None, ObstacleTypeCategory.HomebaseGate, true), (gate.homebaseObstacle.ignoredBySide, gate.homebaseObstacle.obstacleTypeCategory, gate.homebaseObstacle.TurnedOn));
+		}
+		Assert.Equal(ObstacleTypes.HomebaseGateLeft, leftGate.homebaseObstacle.obstacleType);
+
+		left.homeBase.Damage(0f, 5000f, false, null, null);
+		RunUntil(() => !leftGate.homebaseObstacle.TurnedOn);
+
+		Assert.True(rightGate.homebaseObstacle.TurnedOn);
 		Assert.Empty(EngineDriver.Errors);
 	}
 }
