@@ -807,8 +807,6 @@ public class UnitTests : GameTest
 	public void EveryTwoKillsRaiseAUnitALevelWithMoreHealthAndDamage()
 	{
 		Match(UnitType.Peasant, UnitType.Footman);
-		UnitSettings settings = CRGameSettingsManager.Current.GetActiveGameSettings().GetUnitSettings();
-		settings.heroicDamageModifier = settings.heroicHealthModifier = 1.6f;
 		LivingUnit footman = Spawn(right, new Vector3(2f, 0f, 0f), UnitType.Footman)[0];
 		List<LivingUnit> peasants = Spawn(left, new Vector3(-2f, 0f, 0f), UnitType.Peasant, UnitType.Peasant);
 		footman.stateManager.GoToState<Idle>();
