@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static UiAParts;
 
 /// <summary>Shared setup of the uiA tests: the game server, scene objects and a tap.</summary>
 public abstract class UiATest : GameServerTest
@@ -760,6 +761,14 @@ public class UiAScreenPartTests : UiATest
 /// each game object and game part made so is drawn with its sprite.</summary>
 static class UiAParts
 {
+	/// <summary>A tap on the control, then one frame for what it starts.</summary>
+	public static void Tap(AutoSpriteControlBase button)
+	{
+		POINTER_INFO ptr = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
+		button.OnInput(ref ptr);
+		EngineDriver.Frame();
+	}
+
 	static readonly Assembly Game = typeof(AppManager).Assembly;
 	static readonly MethodInfo AddComponent = typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes);
 
@@ -954,13 +963,6 @@ public class UiAMatchHudTests : GameTest
 		right.PlayerHudManager.Initialize();
 		EngineDriver.Frame();
 		return right.PlayerHudManager;
-	}
-
-	static void Tap(AutoSpriteControlBase button)
-	{
-		POINTER_INFO ptr = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
-		button.OnInput(ref ptr);
-		EngineDriver.Frame();
 	}
 
 	[Fact]
@@ -1458,13 +1460,6 @@ public class UiAIntroTests : GameTest
 		return right.PlayerHudManager.unitMenuBar.unitButtons.Single(b => b.gameObject.activeSelf && b.buttonUnitType == type);
 	}
 
-	static void Tap(AutoSpriteControlBase button)
-	{
-		POINTER_INFO ptr = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
-		button.OnInput(ref ptr);
-		EngineDriver.Frame();
-	}
-
 	/// <summary>A tap on a spawn zone (the unit bar's by default) at that spot of the field.</summary>
 	void Deploy(Vector3 at, SpawnZone zone = null)
 	{
@@ -1624,13 +1619,6 @@ public class UiAIntroTests : GameTest
 
 public class UiAMissileTests : GameTest
 {
-	static void Tap(AutoSpriteControlBase button)
-	{
-		POINTER_INFO ptr = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
-		button.OnInput(ref ptr);
-		EngineDriver.Frame();
-	}
-
 	[Fact]
 	public void HoldSetsTheRangeAndTheShotHurtsOnlyTheEnemiesWhereItLandsAndLeavesACrater()
 	{
