@@ -80,7 +80,6 @@ public abstract class GameTest : GameServerTest
 	/// <summary>A chest of the kind dropped from the sky onto the spot, as ResourceManager spawns it.</summary>
 	protected static ChestUnit DropChest(Vector3 at, ChestType type = ChestType.Gold)
 	{
-		SoundClip(GameSounds.ChestFalling);
 		ChestUnit chest = InstantiateUtility.Instantiate<ChestUnit>(ResourceManager.Current.chestUnitPrefab, true);
 		chest.InitializeChestUnit(type, at);
 		return chest;
@@ -117,11 +116,15 @@ public abstract class GameTest : GameServerTest
 		return t;
 	}
 
-	/// <summary>The level's managers: UnitManager (health bar, level symbol and unit prefabs),
-	/// projectiles, blood, combat texts, obstacles, resources (chest and tree prefabs), PlayerManager
-	/// and SuperWeaponManager with its four tower cooldowns, frost rain and crater prefabs.</summary>
-	protected static void Level(bool runMatch = false)
+	/// <summary>The level scene, loaded as AppManager.GoToLevel loads it, with its scene manager
+	/// (which has the level's sounds loaded) and the level's managers: UnitManager (health bar, level
+	/// symbol and unit prefabs), projectiles, blood, combat texts, obstacles, resources (chest and
+	/// tree prefabs), PlayerManager and SuperWeaponManager with its four tower cooldowns, frost rain
+	/// and crater prefabs.</summary>
+	protected static void Level(bool runMatch = false, global::Level level = global::Level.Level1)
 	{
+		AppManager.Current.GoToLevel(level);
+		EngineDriver.Frame();
 		UnitManager units = Add<UnitManager>("UnitManager");
 		units.buildingHealthBarPrefab = HealthBar();
 		units.healthBarPrefab = HealthBar();
@@ -169,6 +172,10 @@ public abstract class GameTest : GameServerTest
 		{
 			LevelSceneParts(manager);
 		}
+		else
+		{
+			SceneParts.SceneManager(null);
+		}
 		game.SetActive(true);
 		manager.enabled = runMatch;
 	}
@@ -192,12 +199,11 @@ public abstract class GameTest : GameServerTest
 	{
 		AppManager app = AppManager.Current;
 		app.activeGameSessionMode = mode;
-		app.currentLevel = level;
 		app.currentLevelDifficulty = DifficultyMode.Casual;
 		app.LeftPlayerSelectedUnits = app.GetSelectedUnitsListWithNoUpgradesBasedOnUnitTypes(roster);
 		app.RightPlayerSelectedUnits = app.GetSelectedUnitsListWithNoUpgradesBasedOnUnitTypes(roster);
 		PlayerPrefs.SetInt("CHAPTER_KEY_" + CRGameSettingsManager.Current.offlineGameSettings.TutorialChapterToPlay(level), 1);
-		Level(true);
+		Level(true, level);
 	}
 
 	/// <summary>Runs the level scene until the loadout is over and the match has started.</summary>
@@ -254,9 +260,6 @@ public abstract class GameTest : GameServerTest
 		map.tileLayers[0].layerSize = new Vector2(1f, 1f);
 		map.tileMapAtlas = map.gameObject.AddComponent<TileMapAtlas>();
 		map.tileMapAtlas.tileGroups = new TileMapAtlasTileGroup[0];
-		// The level's sounds that the data gives no clip.
-		SoundClip(GameSounds.ChestFalling);
-		SoundClip(GameSounds.DragonWarning);
 		manager.aiBrainPrefab = EngineDriver.CreatePrefab("AIBrain");
 		manager.aiBrainPrefab.AddComponent<AIBrain>().designBTTree = manager.aiBrainPrefab.AddComponent<DesignBTTree>();
 		Add<DesignBTNode>("Root", manager.aiBrainPrefab.transform).nodeType = BTDesignNodeType.Sequence;
@@ -420,21 +423,6 @@ public abstract class GameTest : GameServerTest
 		dragon.endPoint.localPosition = new Vector3(9f, 5f, 0f);
 		dragon.explosionPrefab = ExplosionPrefab();
 		return g;
-	}
-
-	/// <summary>A sound's clip, given as loading the level scene loads it when the data has none.</summary>
-	protected static AudioClip SoundClip(GameSounds name)
-	{
-		foreach (SoundCategory category in SoundManager.Current.soundCategories)
-		{
-			SoundFile sound = Array.Find(category.sounds, f => f.soundName == name);
-			if (sound != null)
-			{
-				sound.audioClipLoaded = true;
-				return sound.soundFile = sound.soundFile ?? new AudioClip { length = 1f };
-			}
-		}
-		return null;
 	}
 
 	static GameObject HealthBar()
@@ -1350,6 +1338,7 @@ public class MatchTests : GameTest
 	[Fact]
 	public void SpikeTrapsRiseAfterTheirDelayAndHurtOnlyUnitsOnThem()
 	{
+		LevelScene(GameSessionMode.SinglePlayer, global::Level.Level3, Roster);
 		GameObject traps = new GameObject("SpikeTraps");
 		traps.SetActive(false);
 		SpiketrapGroup group = traps.AddComponent<SpiketrapGroup>();
@@ -1362,7 +1351,7 @@ public class MatchTests : GameTest
 		trap.spikesDownOffsetZ = -0.3f;
 		group.spiketrapsInGroup = new List<Spiketrap> { trap };
 		traps.SetActive(true);
-		LevelMatch(global::Level.Level3, Roster);
+		RunToStart();
 		LivingUnit onTrap = Spawn(left, new Vector3(0f, 0f, 2f), UnitType.Footman)[0];
 		LivingUnit beside = Spawn(right, new Vector3(0f, 0f, -2f), UnitType.Footman)[0];
 		onTrap.stateManager.GoToState<Idle>();
@@ -1432,8 +1421,7 @@ public class DragonTests : GameTest
 	{
 		LevelMatch(global::Level.Level5, UnitType.Peasant, UnitType.Footman);
 		Dragon dragon = (Dragon)UnityEngine.Object.FindObjectOfType(typeof(Dragon));
-		AudioClip warning = SoundClip(GameSounds.DragonWarning);
-		Func<bool> warned = () => Array.Exists((AudioSource[])UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)), s => s.isPlaying && s.clip == warning);
+		Func<bool> warned = () => Array.Exists((AudioSource[])UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)), s => s.isPlaying && s.clip.name == "DragonWarning");
 		Assert.False(((DragonWarningSign)UnityEngine.Object.FindObjectOfType(typeof(DragonWarningSign))).sprite.IsHidden());
 		float start = Time.time;
 		while (!warned() && Time.time < start + 401f)
@@ -1784,8 +1772,9 @@ public class LevelUnitTests : GameTest
 	[Fact]
 	public void FootmanBreaksTheEnemyBarricadeInItsWayWhichThenStopsBlocking()
 	{
+		LevelScene(GameSessionMode.SinglePlayer, global::Level.Level3, Roster);
 		BarricadeUnit barricade = Barricade(Vector3.zero, PlayerSide.Left);
-		LevelMatch(global::Level.Level3, Roster);
+		RunToStart();
 		Obstacle obstacle = barricade.barricadeObstacle;
 		Assert.Equal(CRGameSettingsManager.Current.GetActiveGameSettings().gamePlayerSettings.maxBarricadeHealth, barricade.CurrentHealth);
 		Assert.Same(left, barricade.ownedByPlayer);
@@ -1810,8 +1799,9 @@ public class LevelUnitTests : GameTest
 	[Fact]
 	public void TurretShootsTheEnemyUnitsInItsRangeOnly()
 	{
+		LevelScene(GameSessionMode.SinglePlayer, global::Level.Level3, Roster);
 		TurretUnit turret = Turret(new Vector3(-2f, 0f, 0f), PlayerSide.Left);
-		LevelMatch(global::Level.Level3, Roster);
+		RunToStart();
 		Assert.Same(left, turret.ownedByPlayer);
 		LivingUnit inRange = Spawn(right, new Vector3(-0.5f, 0f, 0f), UnitType.Archer)[0];
 		LivingUnit outOfRange = Spawn(right, new Vector3(-2f, 0f, 3f), UnitType.Footman)[0];
@@ -1836,9 +1826,10 @@ public class LevelUnitTests : GameTest
 	[Fact]
 	public void GatesBlockBothSidesUntilTheLosersGateOpensAtGameOver()
 	{
+		LevelScene(GameSessionMode.SinglePlayer, global::Level.Level3, Roster);
 		HomebaseGateUnit leftGate = Gate(PlayerSide.Left, ObstacleTypes.HomebaseGateLeft);
 		HomebaseGateUnit rightGate = Gate(PlayerSide.Right, ObstacleTypes.HomebaseGateRight);
-		LevelMatch(global::Level.Level3, Roster);
+		RunToStart();
 		Assert.Equal((left, right), (leftGate.ownedByPlayer, rightGate.ownedByPlayer));
 		foreach (HomebaseGateUnit gate in new[] { leftGate, rightGate })
 		{

@@ -609,11 +609,6 @@ public class UiAHudTests : UiATest
 		};
 		BootInit();
 		UnitSpawnCategory peasant = CastleRaidSoundManager.Current.unitSpawnCategories.First(c => c.unitType == UnitType.Peasant);
-		// The shipped resources hold no spawn clips; the orc peasant's sounds point at one that exists.
-		foreach (SoundFile sound in peasant.orcSpawnSounds)
-		{
-			sound.soundDynamicLoadPath = "Sounds/Cash";
-		}
 		Assert.Null(peasant.orcSpawnSounds[0].soundFile);
 		AppManager.Current.GoToLevel(Level.Level2);
 		EngineDriver.Frame();
@@ -949,13 +944,8 @@ public class UiAMatchHudTests : GameTest
 	/// initialised as PlayerManager does.</summary>
 	PlayerHUDManager MatchWithHud(params UnitType[] roster)
 	{
-		GameObject scene = new GameObject("Level");
-		scene.SetActive(false);
-		SceneParts.SceneManager(scene.transform);
-		scene.SetActive(true);
-		EngineDriver.Frame();
-		UiAParts.Notices();
 		Match(roster);
+		UiAParts.Notices();
 		UnityEngine.Object.Destroy(right.PlayerHudManager.gameObject);
 		typeof(Player).GetField("_playerHudManager", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(right, null);
 		right.playerHudManagerPrefab = UiAParts.HudPrefab();
@@ -1429,12 +1419,11 @@ public class UiAIntroTests : GameTest
 	{
 		AppManager app = AppManager.Current;
 		app.activeGameSessionMode = GameSessionMode.SinglePlayer;
-		app.currentLevel = level;
 		app.currentLevelDifficulty = DifficultyMode.Casual;
 		app.LeftPlayerSelectedUnits = app.GetSelectedUnitsListWithNoUpgradesBasedOnUnitTypes(Roster);
 		app.RightPlayerSelectedUnits = app.GetSelectedUnitsListWithNoUpgradesBasedOnUnitTypes(Roster);
 		PlayerPrefs.SetInt("CHAPER_Chapter1Intro", 1);
-		Level(true);
+		Level(true, level);
 		UiAParts.MissileParts();
 		TutorialManager.Current.chapterList = _chapter == null ? new TutorialChapterInfo[0] :
 			new[] { new TutorialChapterInfo { chapterType = TutorialChapterType.TutorialIntro, TutorialChapterPrefab = _chapter.gameObject } };
