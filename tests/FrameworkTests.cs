@@ -186,6 +186,23 @@ public class FrameworkTests : EngineTest
 		Assert.Equal("TestAtlasA", textures[ia].textureName);
 	}
 
+	[Fact]
+	public void MemoryProfilerButtonListsTheLoadedTextures()
+	{
+		Load(Atlas("TestAtlasA"), CreateManager(true));
+		new GameObject("Memory Profiler").AddComponent<IglooMemoryProfiler>();
+		EngineDriver.Frame();
+		TextWriter console = Console.Out;
+		var log = new StringWriter();
+		Console.SetOut(log);
+
+		EngineDriver.ClickGui("List Loaded Textures");
+		EngineDriver.Frame();
+		Console.SetOut(console);
+
+		Assert.Contains(". TestAtlasA (0.33Mb) - ARGB32 mip map: 9", log.ToString());
+	}
+
 	// The Init scene's manager with its inspector settings, set before Awake as the scene holds them.
 	static MelneVelManager CreateManager(bool simulated, DeviceType device = DeviceType.iPadMediumRes)
 	{

@@ -1448,7 +1448,7 @@ public class DragonTests : GameTest
 }
 
 /// <summary>The other ends of a single-player match: a failed challenge, a restart from the pause
-/// menu and the first clear of a level that unlocks a unit.</summary>
+/// menu, the first clear of a level that unlocks a unit and the debug menu's win.</summary>
 public class MatchEndTests : GameTest
 {
 	static readonly UnitType[] Roster = { UnitType.Peasant, UnitType.Footman, UnitType.Archer };
@@ -1519,6 +1519,19 @@ public class MatchEndTests : GameTest
 		RunUntil(() => EngineDriver.LastRequestedScene == "GameOver");
 		Assert.True(TutorialManager.Current.HasPlayedChapter(TutorialChapterType.UnitUnlocked));
 		Assert.True(AppManager.Current.currentPlayerProfile.GetIfLevelHasBeenBeaten(global::Level.Level2));
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
+	public void DebugMenusWinLeftEndsTheMatchWithTheLeftSideWinning()
+	{
+		LevelMatch(global::Level.Level3, Roster);
+		SceneParts.OpenDebugMenu();
+
+		EngineDriver.ClickGui("Win left");
+		RunUntil(() => EngineDriver.LastRequestedScene == "GameOver");
+
+		Assert.Equal(PlayerSide.Left, AppManager.Current.lastGameSessionResult.winningPlayerSide);
 		Assert.Empty(EngineDriver.Errors);
 	}
 }

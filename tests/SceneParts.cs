@@ -33,6 +33,24 @@ public static class SceneParts
 		return igloo;
 	}
 
+	/// <summary>The debug menu, opened with its own swipe on the scene's main camera (looking down):
+	/// a press, then a release a screen height further up.</summary>
+	public static void OpenDebugMenu()
+	{
+		Camera camera = IglooSceneManager.Current.mainCamera;
+		camera.gameObject.tag = "MainCamera";
+		camera.transform.eulerAngles = new Vector3(90f, 0f, 0f);
+		new GameObject("Debug Menu").AddComponent<DebugMenu>();
+		EngineDriver.Frame();
+		Input.mouseButtonsDown.Add(0);
+		EngineDriver.Frame();
+		Input.mouseButtonsDown.Clear();
+		Input.mousePosition = new Vector3(0f, Screen.height, 0f);
+		Input.mouseButtonsUp.Add(0);
+		EngineDriver.Frame();
+		Input.mouseButtonsUp.Clear();
+	}
+
 	/// <summary>A tutorial manager holding the one chapter prefab, initialised.</summary>
 	public static TutorialManager TutorialManagerWith(TutorialChapter chapter)
 	{

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -475,6 +476,36 @@ public class ExpansionFileTests : EngineTest
 		Assert.False(downloader.obbScreen.activeSelf);
 		Assert.Same(downloader.mediumTexture, downloader.material.mainTexture);
 		Assert.Equal("Init", Application.loadedLevelName);
+	}
+}
+
+/// <summary>The services' debug screens, each in a scene of its own, pressed through their OnGUI.</summary>
+public class ServicesDebugScreenTests : EngineTest
+{
+	[Fact]
+	public void IAP_testing_test_buy_ends_unpaid()
+	{
+		IAPTesting screen = new GameObject("IAP Testing").AddComponent<IAPTesting>();
+		screen.iapManager = new GameObject("IAP Manager").AddComponent<IAPManager>();
+		RunUntil(() => screen.iapManager.IsInitialized);
+
+		EngineDriver.ClickGui("\nTEST BUY\n");
+		FieldInfo log = typeof(IAPTesting).GetField("_logText", BindingFlags.Instance | BindingFlags.NonPublic);
+		RunUntil(() => ((string)log.GetValue(screen)).Contains("Success: False"));
+
+		Assert.False(screen.iapManager.GetIAPFromProductIdentifier(GameIAPs.UnlockAllLevels).isPurchased);
+	}
+
+	[Fact]
+	public void Game_services_testing_shows_the_achievements()
+	{
+		new GameObject("Game Services Testing").AddComponent<GameServicesTesting>();
+		EngineDriver.Frame();
+
+		EngineDriver.ClickGui("\n\n\nShow Achievements\n\n\n");
+		EngineDriver.Frame();
+
+		Assert.Equal(new[] { "achievements" }, PlayGameServices.TestShownViews);
 	}
 }
 

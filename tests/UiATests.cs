@@ -1347,22 +1347,14 @@ public class UiAEffectTests : UiATest
 	}
 
 	[Fact]
-	public void DebugMenuOpensOnADownwardSwipeAndIsGoneInReleaseBuilds()
+	public void DebugMenuOpenedWithItsSwipeAddsDiamondsAndIsGoneInReleaseBuilds()
 	{
 		BootToLevelScene();
-		Camera camera = IglooSceneManager.Current.mainCamera;
-		camera.gameObject.tag = "MainCamera";
-		camera.transform.eulerAngles = new Vector3(90f, 0f, 0f);
-		DebugMenu menu = Make<DebugMenu>("Debug Menu");
+		SceneParts.OpenDebugMenu();
+		int gold = AppManager.Current.currentPlayerProfile.GoldBars;
+		EngineDriver.ClickGui("+1000 diamonds");
 		EngineDriver.Frame();
-		Input.mouseButtonsDown.Add(0);
-		EngineDriver.Frame();
-		Input.mouseButtonsDown.Clear();
-		Input.mousePosition = new Vector3(0f, Screen.height, 0f);
-		Input.mouseButtonsUp.Add(0);
-		EngineDriver.Frame();
-		Input.mouseButtonsUp.Clear();
-		Assert.True((bool)typeof(DebugMenu).GetField("_visible", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu));
+		Assert.Equal(gold + 1000, AppManager.Current.currentPlayerProfile.GoldBars);
 		MelneVelManager.Current.releaseBuild = true;
 		DebugMenu released = Make<DebugMenu>("Release Debug Menu");
 		EngineDriver.Frame();

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine Debug (to the console), Gizmos/GUI/GUILayout (no-ops) and editor attributes.
+// Stand-in for Unity's UnityEngine Debug (to the console), Gizmos (no-ops), GUI/GUILayout (buttons pressed through EngineDriver.ClickGui) and editor attributes.
 using System;
 
 namespace UnityEngine
@@ -26,12 +26,14 @@ namespace UnityEngine
 	public static class GUI
 	{
 		public static Matrix4x4 matrix = Matrix4x4.identity;
-		public static bool Button(Rect position, string text) { return false; }
+		/// <summary>The text of the button clicked, during the OnGUI pass of the frame.</summary>
+		internal static string clicked;
+		public static bool Button(Rect position, string text) { return text == clicked; }
 	}
 
 	public static class GUILayout
 	{
-		public static bool Button(string text) { return false; }
+		public static bool Button(string text) { return text == GUI.clicked; }
 		public static string TextArea(string text) { return text; }
 	}
 

@@ -35,6 +35,7 @@ namespace UnityEngine
 		static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 		static float fixedTime;
 		static int stamp;
+		static string guiClick;
 
 		internal sealed class Invocation
 		{
@@ -72,12 +73,17 @@ namespace UnityEngine
 			Application.loadedLevelName = "";
 			LastRequestedScene = null;
 			QuitRequested = false;
+			guiClick = null;
 			InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			OpenedUrls.Clear();
 			Errors.Clear();
 			PlayerPrefs.ResetCache();
 			Input.ResetState();
 		}
+
+		/// <summary>Test-only: clicks the GUI button of that text; GUI.Button and GUILayout.Button
+		/// return true for it in the next frame's OnGUI pass.</summary>
+		public static void ClickGui(string text) { guiClick = text; }
 
 		public static void RunFrames(int n, float dt = 1f / 60f)
 		{
@@ -86,8 +92,8 @@ namespace UnityEngine
 		}
 
 		/// <summary>One frame of <paramref name="dt"/> unscaled seconds: Start, FixedUpdate steps,
-		/// Update, coroutines, invokes, LateUpdate, triggers, end-of-frame coroutines, destroys and
-		/// scene loads.</summary>
+		/// Update, coroutines, invokes, LateUpdate, triggers, OnGUI, end-of-frame coroutines, destroys
+		/// and scene loads.</summary>
 		public static void Frame(float dt = 1f / 60f)
 		{
 			Time.frameCount++;
@@ -113,6 +119,10 @@ namespace UnityEngine
 			RunInvokes();
 			Broadcast("LateUpdate");
 			Physics.UpdateTriggers();
+			GUI.clicked = guiClick;
+			guiClick = null;
+			Broadcast("OnGUI");
+			GUI.clicked = null;
 			Resume(true);
 			for (var due = Due(); due.Count > 0; due = Due())
 				foreach (var d in due)
