@@ -48,6 +48,8 @@ public static class Program
 			Console.WriteLine("  " + tracked);
 		}
 		Console.WriteLine("Scene asked for:   " + EngineDriver.LastRequestedScene);
+		// The run ends as a closing app does: Unity writes PlayerPrefs to disk at quit.
+		Application.Quit();
 		return 0;
 	}
 

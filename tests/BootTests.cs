@@ -39,4 +39,17 @@ public class BootTests : GameServerTest
 		Assert.Equal(installId, IdManager.Current.Id);
 		Assert.Equal(25, AppManager.Current.currentPlayerProfile.GoldBars);
 	}
+
+	[Fact]
+	public void MusicTurnedOffBeforeQuittingStaysOffAtTheNextStart()
+	{
+		Boot(server);
+		MusicManager.Current.DisableMusic();
+		Application.Quit();
+
+		EngineDriver.Reset();
+		Boot(server);
+
+		Assert.False(MusicManager.Current.IsMusicEnabled);
+	}
 }

@@ -1837,6 +1837,31 @@ public class LevelUnitTests : GameTest
 	}
 
 	[Fact]
+	public void PrespawnPointsPlaceTheirUnitsForTheirSidesWhenTheLevelIsSetUp()
+	{
+		var points = new List<PrespawnUnitPoint>();
+		foreach ((int index, UnitType type, float x) in new[] { (0, UnitType.Footman, 3f), (1, UnitType.Archer, -3f) })
+		{
+			PrespawnUnitPoint point = Add<PrespawnUnitPoint>("PrespawnUnitPoint");
+			point.transform.position = new Vector3(x, 0f, 2f);
+			(point.playerIndex, point.unitType, point.amountOfUnits) = (index, type, 2);
+			points.Add(point);
+		}
+
+		// The set-up runs in the first frame, before the loadout lets the units walk.
+		LevelScene(GameSessionMode.SinglePlayer, global::Level.Level3, Roster);
+		EngineDriver.Frame();
+
+		foreach (PrespawnUnitPoint point in points)
+		{
+			List<LivingUnit> units = UnitManager.Current.GetSpawnedUnitsForPlayer(PlayerManager.Current.GetAllPlayers()[point.playerIndex]);
+			Assert.Equal(new[] { point.unitType, point.unitType }, units.ConvertAll(u => u.unitType));
+			Assert.All(units, u => Assert.InRange(Vector3.Distance(u.transform.position, point.transform.position), 0f, 0.5f));
+		}
+		Assert.Empty(EngineDriver.Errors);
+	}
+
+	[Fact]
 	public void GatesBlockBothSidesUntilTheLosersGateOpensAtGameOver()
 	{
 		LevelScene(GameSessionMode.SinglePlayer, global::Level.Level3, Roster);

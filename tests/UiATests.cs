@@ -310,6 +310,19 @@ public class UiAMenuTests : UiATest
 	}
 
 	[Fact]
+	public void BackFromTheMapReturnsToTheMainScreenWhichBackThenKeeps()
+	{
+		BootToMenu();
+		Tap(_main.singlePlayerButton);
+		PressBack();
+		RunSeconds(0.5f);
+		Assert.Equal(Vector3.zero, _main.transform.position);
+		PressBack();
+		RunSeconds(0.5f);
+		Assert.Equal(Vector3.zero, _main.transform.position);
+	}
+
+	[Fact]
 	public void MsgBoxCallbackDismissedWithBackDoesNotFireOnTheNextBox()
 	{
 		BootToMenu();

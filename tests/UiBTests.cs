@@ -433,6 +433,7 @@ public class UiBSwitchSidesTests : UiBTest
 	public void EachChoiceClosesThePromptThenRunsItsCallbackAndCloseRunsNone()
 	{
 		BootGame();
+		SceneManager(null);
 		Transform root = Root("Switch Sides Screen");
 		root.position = new Vector3(20f, 0f, 0f);
 		SwitchSidesScreen screen = root.gameObject.AddComponent<SwitchSidesScreen>();
@@ -456,6 +457,7 @@ public class UiBSwitchSidesTests : UiBTest
 		RunFor(0.3f);
 		Assert.Equal(new Vector3(20f, 0f, 0f), root.position);
 		Assert.Equal((1, 0), (switched, kept));
+		Assert.Empty(EngineDriver.Errors);
 	}
 }
 
@@ -752,6 +754,26 @@ public class UiBVisualPartsTests : UiBTest
 		RunFor(0.3f);
 		Assert.False(sprite.IsHidden());
 		Assert.Equal(1f, sprite.color.a);
+	}
+
+	[Fact]
+	public void FadeInDuringAFadeOutOfChildSpritesLeavesThemShown()
+	{
+		Transform root = Root("Box");
+		SpriteFader fader = root.gameObject.AddComponent<SpriteFader>();
+		fader.fadeObject = root.gameObject;
+		fader.includeChildSprites = true;
+		PackedSprite[] sprites = { Add<PackedSprite>(root, "Frame"), Add<PackedSprite>(root, "Icon") };
+		root.gameObject.SetActive(true);
+		fader.Initialize();
+
+		fader.FadeOut(0.4f);
+		RunFor(0.1f);
+		fader.FadeIn(0.4f);
+		RunFor(0.6f);
+
+		Assert.All(sprites, s => Assert.False(s.IsHidden()));
+		Assert.All(sprites, s => Assert.Equal(1f, s.color.a));
 	}
 }
 

@@ -154,6 +154,12 @@ public class GameManager : MonoBehaviour
 		{
 			homebaseGateUnit.InitializeHomebaseGateUnit();
 		}	
+
+		var prespawnUnitPoints = FindObjectsOfType(typeof(PrespawnUnitPoint));
+		foreach (PrespawnUnitPoint prespawnUnitPoint in prespawnUnitPoints)
+		{
+			prespawnUnitPoint.SpawnUnits();
+		}
 	}
 
 	private void StartSpikeTraps ()

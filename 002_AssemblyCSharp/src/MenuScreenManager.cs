@@ -284,7 +284,7 @@ public class MenuScreenManager : MonoBehaviour
 				for (int i = 3; i >= 0; i--) {
 					if (i < _activeMenuScreens.Length) {
 						Stack<MenuScreen> msS = _activeMenuScreens [i];
-						if (msS != null && msS.Count > 0) {
+						if (msS != null && msS.Count > 0 && msS.Peek () != mainScreen) {
 							GoBackToPreviousMenuScreen (i);
 							return;
 						}

@@ -147,7 +147,7 @@ public class SpriteFader : MonoBehaviour
         // if we are currently fading off/fading in, use this information for the force but kill the fade
         if (fadeType == FadeType.FadeIn && _fadingOut) // currently fading out
         {
-            EZAnimator.StopAnimations(fadeObject);
+            FadeSpriteUtility.StopFadeInOutIncludeChildren(fadeObject);
 
             if (_lastFadeOutCallback != null)
             {
@@ -160,7 +160,7 @@ public class SpriteFader : MonoBehaviour
         }
         else if (fadeType == FadeType.FadeOut && _fadingIn) // currently fading in
         {
-            EZAnimator.StopAnimations(fadeObject);
+            FadeSpriteUtility.StopFadeInOutIncludeChildren(fadeObject);
 
             if (_lastFadeInCallback != null)
             {

@@ -20,7 +20,7 @@ namespace UnityEngine
 		// Nothing is rendered, so there is no picture to write.
 		public static void CaptureScreenshot(string filename, int superSize) { }
 
-		/// <summary>Sends OnApplicationQuit and sets EngineDriver.QuitRequested.</summary>
+		/// <summary>Sends OnApplicationQuit, writes PlayerPrefs to disk as Unity does at quit, and sets EngineDriver.QuitRequested.</summary>
 		public static void Quit() { EngineDriver.Quit(); }
 	}
 }

@@ -474,6 +474,7 @@ namespace UnityEngine
 		{
 			foreach (Component c in Live())
 				Message(c, "OnApplicationQuit");
+			PlayerPrefs.Save();
 			QuitRequested = true;
 		}
 	}
