@@ -1839,6 +1839,7 @@ public class LevelUnitTests : GameTest
 	[Fact]
 	public void PrespawnPointsPlaceTheirUnitsForTheirSidesWhenTheLevelIsSetUp()
 	{
+		LevelScene(GameSessionMode.SinglePlayer, global::Level.Level3, Roster);
 		var points = new List<PrespawnUnitPoint>();
 		foreach ((int index, UnitType type, float x) in new[] { (0, UnitType.Footman, 3f), (1, UnitType.Archer, -3f) })
 		{
@@ -1849,7 +1850,6 @@ public class LevelUnitTests : GameTest
 		}
 
 		// The set-up runs in the first frame, before the loadout lets the units walk.
-		LevelScene(GameSessionMode.SinglePlayer, global::Level.Level3, Roster);
 		EngineDriver.Frame();
 
 		foreach (PrespawnUnitPoint point in points)
