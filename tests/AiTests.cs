@@ -317,14 +317,8 @@ public abstract class AiFieldTest : GameTest
 	protected void Field(params UnitType[] roster)
 	{
 		Match(roster);
-		GameObject scene = new GameObject("Scene Manager");
-		scene.SetActive(false);
-		IglooSceneManager igloo = scene.AddComponent<IglooSceneManager>();
-		igloo.mainCamera = Add<Camera>("Main Camera");
-		igloo.preloadedMaterials = igloo.preloadedFontMaterials = new Material[0];
-		scene.SetActive(true);
 		EngineDriver.Frame();
-		screenHeight = igloo.GetScreenWorldHeight();
+		screenHeight = IglooSceneManager.Current.GetScreenWorldHeight();
 		SuperWeaponManager weapons = SuperWeaponManager.Current;
 		weapons.leftBorderZoneMissile = Point("LeftBorder", null);
 		weapons.leftBorderZoneMissile.position = new Vector3(-5f, 0f, 0f);

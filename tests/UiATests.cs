@@ -609,17 +609,7 @@ public class UiAHudTests : UiATest
 	[Fact]
 	public void SpawnSoundsLoadInLevelScenesAndPlayForTheUnitsSide()
 	{
-		EngineDriver.SceneLoader = scene =>
-		{
-			GameObject go = new GameObject("Scene Manager");
-			go.SetActive(false);
-			IglooSceneManager sceneManager = go.AddComponent<IglooSceneManager>();
-			sceneManager.mainCamera = go.AddComponent<Camera>();
-			sceneManager.hudCamera = go.AddComponent<Camera>();
-			sceneManager.preloadedMaterials = new Material[0];
-			sceneManager.preloadedFontMaterials = new Material[0];
-			go.SetActive(true);
-		};
+		EngineDriver.SceneLoader = scene => SceneParts.SceneManager(null);
 		BootInit();
 		UnitSpawnCategory peasant = CastleRaidSoundManager.Current.unitSpawnCategories.First(c => c.unitType == UnitType.Peasant);
 		Assert.Null(peasant.orcSpawnSounds[0].soundFile);
