@@ -65,7 +65,7 @@ public class IglooSceneManager : MonoBehaviour
 		
     public bool ScreenDataUpdated
     {
-        get { return _screenDataUpdated = false; }
+        get { return _screenDataUpdated; }
     }
 
     //-----
