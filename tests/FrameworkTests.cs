@@ -74,6 +74,28 @@ public class FrameworkTests : EngineTest
 	}
 
 	[Fact]
+	public void ACopyOfTheManagerInTheReloadedSceneNeitherReloadsItNorDropsTheLiveManager()
+	{
+		var loaded = new List<string>();
+		EngineDriver.SceneLoader = scene =>
+		{
+			loaded.Add(scene);
+			if (scene == "Init")
+				CreateManager(true);
+			else if (scene == "Level3")
+				CreateManager(true).changeToDefaultSceneOnStart = false;
+		};
+
+		MelneVelManager.ReloadSceneTogetherWithInitScene("Level3");
+		EngineDriver.RunFrames(6);
+		Assert.Equal(new[] { "Init", "Level3" }, loaded);
+
+		Application.LoadLevel("Menu");
+		EngineDriver.RunFrames(2);
+		Assert.True(MelneVelManager.IsLoaded);
+	}
+
+	[Fact]
 	public void AlwaysUnloadFreesEveryTrackedTextureButTheKeptOnes()
 	{
 		MelneVelManager manager = CreateManager(true);

@@ -111,14 +111,16 @@ public class MelneVelManager : MonoBehaviour
 
     private void ChangeScene()
     {
-        // A pending reload target takes priority over defaultScene. Nothing here clears
-        // loadedFromScene, so later Start calls load it again.
+        // A pending reload target takes priority over defaultScene. The target is cleared once
+        // used, so later Start calls do not load it again.
         if (loadedFromScene != string.Empty)
         {
             _isChangingScene = false;
             // Marked initialized before LoadLevel so the next scene sees the flag.
             MelneVelManager.initialized = true;
-            Application.LoadLevel(loadedFromScene);
+            string sceneToLoad = loadedFromScene;
+            loadedFromScene = string.Empty;
+            Application.LoadLevel(sceneToLoad);
         }
         else if (defaultScene != string.Empty &&
             changeToDefaultSceneOnStart)
@@ -139,7 +141,10 @@ public class MelneVelManager : MonoBehaviour
 
     void OnDestroy()
     {
-        _current = null;
+        if (_current == this)
+        {
+            _current = null;
+        }
     }
 
     private string GetFormattedFolderName(string folderName)
