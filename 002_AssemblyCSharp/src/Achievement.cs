@@ -67,11 +67,11 @@ public class Achievement : GameServiceEntity
 
 	/// <summary>
 	/// Returns -1 when the service is not listed, which tells "not tracked" apart from zero steps.
-	/// The array must be set; Deserialize leaves it null when its entry is missing.
+	/// Deserialize leaves the array null when its entry is missing; then no service is listed.
 	/// </summary>
 	public int GetUnreportedAccumulatedIncrementSteps(GameServiceType gameServiceType)
 	{
-		foreach(var itemContainer in unreportedIncrementSteps)
+		foreach(var itemContainer in unreportedIncrementSteps ?? new UnreportedIncrementSteps[0])
 		{
 			if (itemContainer.gameServiceType == gameServiceType)
 			{
@@ -114,7 +114,7 @@ public class Achievement : GameServiceEntity
 	private SerializeItem SerializeUnreportedIncrementedSteps()
 	{
 		SerializeItem news = new SerializeItem("unreportedIncrementSteps");
-		foreach(var itemContainer in unreportedIncrementSteps)
+		foreach(var itemContainer in unreportedIncrementSteps ?? new UnreportedIncrementSteps[0])
 		{
 			SerializeItem containerItem = new SerializeItem("unreportedIncrementSteps");
 			containerItem.AddItem("accumulatedIncrementSteps", itemContainer.accumulatedIncrementSteps);
