@@ -41,7 +41,6 @@ public class AppManager : AppManagerBase
 		// The assigned list is stored as is and sorted in place, so the caller's list object is
 		// reordered.
 		set {
-			this._leftPlayerSelectedUnits.Clear();
 			this._leftPlayerSelectedUnits = value;
 			SortUnitSelection(this._leftPlayerSelectedUnits);
 		}
@@ -53,7 +52,6 @@ public class AppManager : AppManagerBase
 			return _rightPlayerSelectedUnits; 
 		}
 		set {
-			this._rightPlayerSelectedUnits.Clear();
 			this._rightPlayerSelectedUnits= value;
 			SortUnitSelection(this._rightPlayerSelectedUnits);
 		}
