@@ -186,7 +186,7 @@ public class AskForReview : MonoBehaviour
 		{
 			int result = -1;
 			string osString = SystemInfo.operatingSystem.Replace("iPhone OS ",string.Empty);
-			int.TryParse(osString.Substring(0,1),out result);
+			int.TryParse(osString.Split('.')[0],out result);
 			return result;
 		}
 	}
