@@ -410,7 +410,7 @@ public class BribetiaManager : MonoBehaviour
 			
 			Messenger.Invoke("NotifyVersionOutdated");
 		}
-		else if(VersionOutdated)
+		else if(VersionOutdated && _isConnected)
 		{
 			VersionOutdated = false;
 		}
