@@ -244,14 +244,14 @@ public class BuildingUnit : UnitBase
     }
 
     /// <summary>
-    /// Ranged living units get the ranged zones; every other unit, including non-living ones, gets
-    /// the melee zones.
+    /// Ranged living units get the ranged zones when they are enabled and not empty; every other
+    /// unit, including non-living ones, gets the melee zones.
     /// </summary>
     public override AttackZone GetAttackZone(UnitBase forUnit)
     {
         AttackZone[] zones = null;
 
-        if (forUnit is LivingUnit && (forUnit as LivingUnit).isRanged)
+        if (useRangedAttackZones && rangedAttackZones.Length > 0 && forUnit is LivingUnit && (forUnit as LivingUnit).isRanged)
         {
             zones = rangedAttackZones;
         }
