@@ -104,7 +104,7 @@ public class CRIntroChapterTutorialStep : TutorialStep {
 		// Get a list with all alive units.
         List<LivingUnit> allAliveUnits = UnitManager.Current.GetAllAliveUnits();
         // Check if we have units at all.
-        if (allAliveUnits.Count == 0) {
+        if (allAliveUnits.Count > 0) {
             // Currently this method only checks the units, not the buildings
             return true;
         }
