@@ -73,6 +73,7 @@ public static class CRSpline {
 		} while( currPt < (numSections+1) );
 
 		// Clamping keeps u within its section even if the search ends without finding t.
+		currPt = Mathf.Min( currPt, numSections );
 		u = Mathf.Clamp01( (float)u );
 		
 		//------We now have the spline segment and the t------------
