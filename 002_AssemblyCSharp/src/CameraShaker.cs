@@ -66,7 +66,7 @@ public class CameraShaker : MonoBehaviour {
     // The position is taken again here so a camera that moved since Awake shakes around where it
     // is now.
     _startPosition = cam.transform.position;
-    float factor = 1f * halfShakeTime;
+    float factor = 1f / halfShakeTime;
     float startingShakeDistance = shakeDistance;
     while (currentShakeCount < shakeCount) {
       float startTime = Time.time;
@@ -77,9 +77,8 @@ public class CameraShaker : MonoBehaviour {
       Vector3 randomPosition = new Vector3(UnityEngine.Random.Range(-1f, 1f), 0f, UnityEngine.Random.Range(-1f, 1f));
       randomPosition.Normalize();
       randomPosition *= startingShakeDistance;
-      // The offset is measured from the world origin, not from _startPosition. Only y is taken
-      // from the start position.
-      randomPosition.y = _startPosition.y;
+      // The offset is measured from _startPosition.
+      randomPosition += _startPosition;
       
       // Move the camera towards the random position a little bit.
       while (passedTime < halfShakeTime) {
