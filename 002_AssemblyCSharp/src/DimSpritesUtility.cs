@@ -6,8 +6,8 @@ using System.Collections.Generic;
 public static class DimSpritesUtility
 {
 	/// <summary>
-	/// Root components come first, so they are dimmed first, but GetComponentsInChildren also
-	/// includes the root, so it appears twice in the list.
+	/// Root components come first, so they are dimmed first; GetComponentsInChildren also
+	/// includes the root, so duplicates are removed before returning.
 	/// </summary>
 	private static List<UnityEngine.Object> GetAllSpritesAndSpriteTexts(GameObject rootObject)
 	{
@@ -38,7 +38,7 @@ public static class DimSpritesUtility
 		foreach (SpriteText spriteText in spriteTexts)
 			objects.Add(spriteText);
 		
-		return objects;
+		return objects.Distinct().ToList();
 	}
 	
 	public static void DimSprites(GameObject rootObject)
@@ -53,8 +53,7 @@ public static class DimSpritesUtility
 		
 		foreach (UnityEngine.Object obj in objects)
 		{
-			// Because the root's components are listed twice, they are scaled twice: 0.25 for the
-			// default factor.
+			// Each component is listed once, so it is scaled once by the factor.
 			if (obj is SpriteRoot) 
 			{
 				SpriteRoot sprite = obj as SpriteRoot;
@@ -95,7 +94,7 @@ public static class DimSpritesUtility
 				SpriteRoot sprite = obj as SpriteRoot;
 				if(sprite.renderer.sharedMaterial.shader.name.ToLower().Contains("sprite simple"))
 				{
-					sprite.renderer.sharedMaterial.color = GetUndimmedColor(sprite.color, dimMultiplier);
+					sprite.renderer.sharedMaterial.color = sprite.color;
 				}
 				else
 				{
