@@ -189,6 +189,7 @@ public class ExtNavMeshAgent : MonoBehaviour
 		if (_moveState == MoveState.Stopped)
 		{
 			EnableVisibility(true);
+			_navMeshAgent.Resume();
 		}
 
 		if (_moveState != MoveState.MovingToPosition || position != _targetPosition || forceMove) {
