@@ -27,6 +27,7 @@ public class FadeItIn : MonoBehaviour {
 	}
 
 	public void BringIn(float duration) {
+		this.gameObject.StopFadeInOutIncludeChildren();
 		gameObject.FadeInIncludeChildren(duration);
 	}
 	
