@@ -317,7 +317,7 @@ public class GameAchievementsManager : MonoBehaviour
 				// Any unit that dies loses its running kill count here, so a unit's streak ends
 				// with it. This runs before the killer is counted, so a unit killed by itself is
 				// removed and then counted again.
-				if (_killCountForLivingUnits.ContainsKey(unitKilled))
+				if ((unitKilled != null) && _killCountForLivingUnits.ContainsKey(unitKilled))
 				{
 					_killCountForLivingUnits.Remove(unitKilled);
 				}
