@@ -8,14 +8,19 @@ public class GameButton : MonoBehaviour {
 
   public MonoBehaviour scriptWithMethodToInvoke;
   public string methodToInvoke;
+
+  private bool initialized;
   
   void Start() {
-    // Start binds the inspector text and no action, so a later Initialize call overrides it.
-    Initialize(text, null);
+    // Start binds the inspector text and no action, unless Initialize has already run.
+    if (!initialized) {
+      Initialize(text, null);
+    }
   }
 
   // Optionally, pass in a delegate/action to invoke when this button is clicked.
   public void Initialize(string text, Action actionToInvoke) {
+    initialized = true;
     SetText(text);
     
     // A null script keeps whatever target the UIButton already had. methodToInvoke is always
