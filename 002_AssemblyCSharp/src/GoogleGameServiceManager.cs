@@ -80,6 +80,10 @@ public class GoogleGameServiceManager : IGameServiceManager
 			{
 				InitializeOrAuthenticate(initializeCallback);
 			}
+			else
+			{
+				initializeCallback(new GenericGameServiceStatus("Initialize",GenericGameServiceStatusType.Success,string.Empty, string.Empty));
+			}
 		}
 		else
 		{
@@ -124,6 +128,7 @@ public class GoogleGameServiceManager : IGameServiceManager
 			GPGManager.authenticationFailedEvent -= authenticationFailedEvent;
 
 			_DebugLog("======== AUTHENTICATION FAILED ======== ");
+			authenticateCallback(new GenericGameServiceStatus(genericGameServiceStatusOperationName,GenericGameServiceStatusType.Failed,arg, string.Empty));
 			// A failure before any successful sign-in triggers another authenticate call. Its
 			// handlers are already removed, so that retry's result reaches only the Authenticated
 			// event.
