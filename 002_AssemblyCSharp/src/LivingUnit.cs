@@ -656,8 +656,6 @@ public class LivingUnit: UnitBase
 		
 		_extNavMeshAgent.NavMeshAgent.enabled = false;
 		
-		UpdateNavMeshAgentMoveSpeed();
-		
 		// Unit upgrades apply only outside multiplayer. Otherwise they are cleared, so the stat
 		// getters ignore them.
 		if(AppManager.Current.activeGameSessionMode != GameSessionMode.MultiPlayer && unitUpgradeSettings != null)
@@ -672,6 +670,8 @@ public class LivingUnit: UnitBase
 		}
 		else
 			_activeUnitUpgradeSettings = null;
+		
+		UpdateNavMeshAgentMoveSpeed();
 		
 		InitializeUnitBase(ownedByPlayer);
 		
