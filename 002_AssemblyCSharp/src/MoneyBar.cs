@@ -72,9 +72,9 @@ public class MoneyBar : MonoBehaviour
 			float animTime = 0.2f;
 			// Scales the label up to 1.5x over 0.2s, then back to 1x over another 0.2s, for a 0.4s
 			// pulse.
-			AnimateScale.Do (gemLabel.gameObject, EZAnimation.ANIM_MODE.By, Vector3.one, Vector3.one * 1.5f, EZAnimation.GetInterpolator (EZAnimation.EASING_TYPE.QuadraticEaseInOut), animTime, 0f, null, null);
+			AnimateScale.Do (gemLabel.gameObject, EZAnimation.ANIM_MODE.FromTo, Vector3.one, Vector3.one * 1.5f, EZAnimation.GetInterpolator (EZAnimation.EASING_TYPE.QuadraticEaseInOut), animTime, 0f, null, null);
 			yield return new WaitForSeconds (animTime);
-			AnimateScale.Do (gemLabel.gameObject, EZAnimation.ANIM_MODE.By, Vector3.one * 1.5f, Vector3.one, EZAnimation.GetInterpolator (EZAnimation.EASING_TYPE.QuadraticEaseInOut), animTime, 0f, null, null);
+			AnimateScale.Do (gemLabel.gameObject, EZAnimation.ANIM_MODE.FromTo, Vector3.one * 1.5f, Vector3.one, EZAnimation.GetInterpolator (EZAnimation.EASING_TYPE.QuadraticEaseInOut), animTime, 0f, null, null);
 			yield return new WaitForSeconds (animTime);
 			_runningScaleUpEffect = false;
 		}
