@@ -574,6 +574,22 @@ public class UiAHudTests : UiATest
 	}
 
 	[Fact]
+	public void MusicDisabledForAWhileGoesOnWithTheSameTrackWhenEnabledAgain()
+	{
+		BootToLevelScene();
+		MusicManager music = MusicManager.Current;
+		LongTracks(music);
+		music.StartGameMusic();
+		RunSeconds(0.6f);
+		AudioSource playing = music.gameAudioSources.Single(s => s.isPlaying);
+		music.DisableMusic();
+		RunSeconds(5f);
+		music.EnableMusic(true);
+		Assert.True(playing.isPlaying);
+		Assert.True(playing.time > 0f);
+	}
+
+	[Fact]
 	public void FadeStillWorksAfterATrackSwitchCutAFadeShort()
 	{
 		BootToLevelScene();

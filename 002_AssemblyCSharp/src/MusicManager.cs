@@ -223,7 +223,7 @@ public class MusicManager : MonoBehaviour
     /// </summary>
     private IEnumerator CheckIfSongHasEndedCR()
     {
-        while (_audioSource.isPlaying)
+        while (_audioSource.isPlaying || _isPaused || !_isMusicEnabled)
         {
             yield return new WaitForSeconds(3.0f);
         }
