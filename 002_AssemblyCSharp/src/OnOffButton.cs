@@ -51,7 +51,7 @@ public class OnOffButton : MonoBehaviour {
 
   void InputDelegate(ref POINTER_INFO ptr) {
     // Check for input release, on or off the button.
-    if (ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE_OFF || ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE) {
+    if ((ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE_OFF || ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE) && !(oneWay && turnedOn)) {
       SetButtonState(!turnedOn);
     }
   }
@@ -70,8 +70,8 @@ public class OnOffButton : MonoBehaviour {
   }
 
   public void TurnOff() {
-    // Once a one-way button is on, TurnOff does nothing. The input delegate can still flip the
-    // state.
+    // Once a one-way button is on, TurnOff does nothing. The input delegate leaves it on as
+    // well.
     if (!oneWay) {
       SetButtonState(false);
       if (scriptWithMethodToInvoke != null) {
