@@ -34,7 +34,7 @@ public class PlayerProfileManager : MonoBehaviour
         if (!_initialized)
         {
             LoadPlayerProfiles();
-            _initialized = true;
+            _initialized = EncryptedPlayerPrefs.Initialized;
         }
     }
 
