@@ -20,9 +20,7 @@ public class PopupBase : MonoBehaviour {
 
 	public virtual void Initialize(){
 		if(startClosed){
-			// Close(false) deactivates the object while CloseCR is still running, so
-			// animatingClose can stay set and the next Show skips BeforeShow; it runs here
-			// instead.
+			// BeforeShow runs here as well as at the next Show.
 			_shown = true; //trick so animation ans shit can play out corectly
 			Close(false);
 			BeforeShow();
@@ -69,6 +67,7 @@ public class PopupBase : MonoBehaviour {
             if (!animated)
             {
                 gameObject.SetActive(false);
+                animatingClose = false;
             }
         }
 	}
