@@ -142,7 +142,7 @@ public class Projectile : MonoBehaviour
 				spriteHidden = false;
 			}
 
-			if (_shootsAtMovingTarget)
+			if (_shootsAtMovingTarget && _targetTransform != null)
 			{
 				_targetPosition = _targetTransform.position;
 			}
