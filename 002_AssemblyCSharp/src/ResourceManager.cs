@@ -40,6 +40,8 @@ public class ResourceManager : MonoBehaviour
     bool _isSpawning;
     bool _isSpawningChests;
 
+    List<Coroutine> _spawnCoroutines = new List<Coroutine>();
+
     bool _initialized;
 
     /// <summary>
@@ -142,7 +144,11 @@ public class ResourceManager : MonoBehaviour
         _isSpawning = false;
         _isSpawningChests = false;
 
-        StopAllCoroutines();
+        foreach (Coroutine spawnCoroutine in _spawnCoroutines)
+        {
+            StopCoroutine(spawnCoroutine);
+        }
+        _spawnCoroutines.Clear();
     }
 
     void StartSpawning()
@@ -156,7 +162,7 @@ public class ResourceManager : MonoBehaviour
                 // Groups inactive at this moment get no spawn loop until spawning is restarted.
                 if (spawnZoneGroup.gameObject.activeInHierarchy)
                 {
-                    StartCoroutine(TryToSpawnResourceCR(spawnZoneGroup));
+                    _spawnCoroutines.Add(StartCoroutine(TryToSpawnResourceCR(spawnZoneGroup)));
                 }
             }
         }
@@ -168,7 +174,7 @@ public class ResourceManager : MonoBehaviour
         {
             _isSpawningChests = true;
 
-            StartCoroutine(SpawnChestsCR());
+            _spawnCoroutines.Add(StartCoroutine(SpawnChestsCR()));
         }
     }
 

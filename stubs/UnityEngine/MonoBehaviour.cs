@@ -25,6 +25,7 @@ namespace UnityEngine
 		}
 
 		public void StopCoroutine(string methodName) { EngineDriver.StopCoroutines(this, methodName); }
+		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.stopped = true; }
 		public void StopAllCoroutines() { EngineDriver.StopCoroutines(this, null); }
 
 		/// <summary>Calls the method of that name (private too) after <paramref name="time"/> seconds of scaled time.</summary>
