@@ -14,6 +14,7 @@ public class ScrollListDotter : MonoBehaviour
 	public int numberOfDots;
 
 	Vector3 _dotsStartLocalPosition;
+	bool _dotsStartLocalPositionRecorded;
 
 	bool _loaded;
 	
@@ -21,7 +22,11 @@ public class ScrollListDotter : MonoBehaviour
 		
 	public void Setup()
 	{
-		_dotsStartLocalPosition = scrollDotsPosition.localPosition;
+		if (!_dotsStartLocalPositionRecorded)
+		{
+			_dotsStartLocalPosition = scrollDotsPosition.localPosition;
+			_dotsStartLocalPositionRecorded = true;
+		}
 		// The item count is recorded before and after the dots are rebuilt, so it holds the list
 		// size after setup.
 		_lastNumberOfItemsInList = uiScrollList.Count;
