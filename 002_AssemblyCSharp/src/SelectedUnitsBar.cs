@@ -145,7 +145,7 @@ public class SelectedUnitsBar : MonoBehaviour
     {
         foreach (SelectedUnitsButton button in _unitButtons)
         {
-            if (button.UnitType == unitType && button.IsLocked)
+            if (!button.IsUnavailable && button.UnitType == unitType && button.IsLocked)
             {
                 return true;
             }
