@@ -103,13 +103,14 @@ public class SelectedUnitsButton : MonoBehaviour
 			buttonIcon.PlayAnim(_unitType.ToString() + _playerColor.ToString());
 		}
 		buttonIcon.Hide(false);
-		// Scales by the start scale from zero; this assumes the icon sits at zero scale here, as
-		// SetFree leaves it only after a reset.
+		// Scales by the start scale from zero; the icon is put at zero scale first.
+		buttonIcon.transform.localScale = Vector3.zero;
 		AnimateScale.Do(buttonIcon.gameObject, EZAnimation.ANIM_MODE.By, Vector3.zero, _buttonIconStartScale, EZAnimation.spring, 0.15f, 0f, null, null);
 		// Locked units get no remove icon, so they can't be taken out of the bar.
 		if (!locked)
 		{
 			removeSelectedUnitIcon.Hide(false);
+			removeSelectedUnitIcon.transform.localScale = Vector3.zero;
 			AnimateScale.Do(removeSelectedUnitIcon.gameObject, EZAnimation.ANIM_MODE.By, Vector3.zero, _removeButtonStartScale, EZAnimation.spring, 0.15f, 0f, null, null);
 		}
 		
