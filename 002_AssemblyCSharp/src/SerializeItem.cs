@@ -234,9 +234,8 @@ public class SerializeItem
     public DateTime GetDateTimeValue(DateTime fallbackValue)
     {
         DateTime dateTimeValue;
-        // Parsed with the current culture, although AddItem(DateTime) writes the date with the
-        // invariant culture.
-        if (DateTime.TryParse(this.Value, out dateTimeValue))
+        // Parsed with the invariant culture, matching how AddItem(DateTime) writes the date.
+        if (DateTime.TryParse(this.Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out dateTimeValue))
         {
             return dateTimeValue;
         }
