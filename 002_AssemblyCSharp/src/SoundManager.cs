@@ -428,6 +428,7 @@ public class SoundManager : MonoBehaviour
 				float elapsedTime = Time.time - fadeDownStartTime;
 				float t = elapsedTime / fadeOutTime;
 				float newVol = Mathf.Lerp (startVolume, endVolume, t);
+				AudioClip fadeClip = audioSource.clip;
 
 				// With a fadeOutTime of 0, t is infinite or NaN and the loop is skipped, so the
 				// source stops at once.
@@ -437,6 +438,9 @@ public class SoundManager : MonoBehaviour
 						newVol = Mathf.Lerp (startVolume, endVolume, t);
 						audioSource.volume = newVol;
 						yield return new WaitForEndOfFrame ();
+						if (!audioSource.isPlaying || audioSource.clip != fadeClip) {
+								yield break;
+						}
 				}
 
 				audioSource.Stop ();
