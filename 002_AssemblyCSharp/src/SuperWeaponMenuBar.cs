@@ -76,8 +76,10 @@ public class SuperWeaponMenuBar : MenuBar {
 	}
 	
 	public void DisableBar() {
-		// Stopping coroutines ends any missile charge, so it cannot fire after the game has ended.
+		// Stopping coroutines and clearing the aiming flag ends any missile charge, so it cannot fire after the game has ended.
 		StopAllCoroutines();
+		_aimingMissile = false;
+		castBar.Hide();
 		missileTowerButton.SetLocked(HudActionButtonState.Disabled);
 		magicTowerButton.SetLocked(HudActionButtonState.Disabled);
 		hudBottomButton.SetButtonState(HudBottomButtonStates.Disabled);
