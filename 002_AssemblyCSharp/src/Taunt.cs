@@ -142,7 +142,7 @@ public class Taunt : MonoBehaviour
                 }
 
                 // Hide fader
-                HideTauntSymbol();
+                HideTauntSymbol( 0.5f );
             }
 
             yield return new WaitForSeconds( _tauntCooldownTracker.GetTimeRemaining() + 0.01f );
