@@ -55,10 +55,9 @@ public class TransactionObject
     {
         TransactionObject instanceOut = new TransactionObject();
 
-        bool successfulParse = true;
+        bool successfulParse = ht != null;
 
-        // A null hashtable skips every check and leaves successfulParse true, so the result then
-        // depends only on the default version and userId.
+        // A null hashtable skips every check and leaves successfulParse false, so the result is null.
         if (ht != null)
         {
             if (ht.ContainsKey("synced"))
