@@ -192,6 +192,7 @@ public class TurretUnit : UnitBase
 		{
 			// The attack zone is chosen once and kept for the whole engagement.
 			AttackZone unitAttackZone = unitToAttack.GetAttackZone(this);
+			Collider unitCollider = unitToAttack.GetCollider();
 			bool inAttackRange = unitAttackZone.IsInRange(GetCenterPosition(), AttackRange);
 			
 			// Fires every attackCooldown seconds until the target dies or leaves range.
@@ -206,10 +207,10 @@ public class TurretUnit : UnitBase
 			}
 			
 			// Frees the slot so the search loop can pick a new target.
-			if(unitToAttack != null)
+			if((object)unitToAttack != null)
 			{
 				_targetUnits.Remove(unitToAttack);
-				_ignoredUnitColliders.Remove(unitToAttack.GetCollider());							
+				_ignoredUnitColliders.Remove(unitCollider);							
 			}
 		}		
 	}
