@@ -52,8 +52,14 @@ public class UnitSelectOverrider : MonoBehaviour
 			}
 			
 			// Override the settings if we're using CRGameSettings Asset overrides.
-			leftUnits = new List<SelectedUnit>(AppManager.Current.LeftPlayerSelectedUnits);
-			rightUnits = new List<SelectedUnit>(AppManager.Current.RightPlayerSelectedUnits);
+			if(!overrideLeftUnits)
+			{
+				leftUnits = new List<SelectedUnit>(AppManager.Current.LeftPlayerSelectedUnits);
+			}
+			if(!overrideRightUnits && !rightSideUsesLeftUnits)
+			{
+				rightUnits = new List<SelectedUnit>(AppManager.Current.RightPlayerSelectedUnits);
+			}
 		}
 	}
 
