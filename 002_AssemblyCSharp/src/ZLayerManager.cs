@@ -48,6 +48,8 @@ public class ZLayerManager : MonoBehaviour
     {
         if (!_initialized)
         {
+            if (_zLayerSettingsDictionary == null)
+                _zLayerSettingsDictionary = new Dictionary<ZLayer, ZLayerSetting>();
              foreach (var zLayerSetting in zLayerSettings)
             {
                 _zLayerSettingsDictionary.Add(zLayerSetting.zLayer, zLayerSetting);
