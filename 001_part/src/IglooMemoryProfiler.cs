@@ -31,7 +31,10 @@ public class IglooMemoryProfiler : MonoBehaviour
 
     private void OnDestroy()
     {
-        _current = null;
+        if (_current == this)
+        {
+            _current = null;
+        }
     }
 
     private void Start()
