@@ -1,474 +1,751 @@
 using System;
+using UnityEngine;
 using System.Collections.Generic;
-using System.Text;
 
-public class HasPurchasedStatus {
-	public HasPurchasedStatusType statusType;
-	public string errorMessage;
+public class IAPManager : MonoBehaviour
+{
+	private bool _restoring;
+	private bool _purchasing;
+	private bool _updatingIAPsWithServerData;
 
-	public HasPurchasedStatus(HasPurchasedStatusType statusType, string errorMessage) {
-		this.statusType = statusType;
-		this.errorMessage = errorMessage;
-	}
-}
+	private static IAPManager _current = null;
 
-public class QueryInventoryStatus {
-	public QueryInventoryStatusType statusType;
-	public string serverResponseMessage = string.Empty;
-	public List<GooglePurchase> purchases;
-	public List<GoogleSkuInfo> skuInfos;
+	public bool debugDoNotSyncWithLocalData = false;
 
-	/// <summary>
-	/// Short form used for failures; it gives empty lists so callers can iterate without null
-	/// checks.
-	/// </summary>
-	public QueryInventoryStatus(QueryInventoryStatusType statusType, string serverResponseMessage = "") : this(statusType, new List<GooglePurchase>(), new List<GoogleSkuInfo>(), serverResponseMessage) { }
-	public QueryInventoryStatus(QueryInventoryStatusType statusType, List<GooglePurchase> purchases, List<GoogleSkuInfo> skuInfos, string serverResponseMessage = "") {
-		this.serverResponseMessage = serverResponseMessage;
-		this.statusType = statusType;
-		this.purchases = purchases;
-		this.skuInfos = skuInfos;
-	}
-}
-
-public class AndroidIAPPlatformManager : IIAPPlatformManager {
-	private const bool USE_RECEIPT_VERIFICATION = true;
-
-	/// <summary>
-	/// Guards against overlapping inventory queries; see QueryInventory for what a second caller
-	/// receives meanwhile.
-	/// </summary>
-	private bool _queryingInventory = false;
-
-	public static bool _DEBUG_SIMULATE_INTERRUPT = false;
-
-	IIAPVerficationChecker _iapVerificationChecker;
-
-	public AndroidIAPPlatformManager() { }
-
-	public void VerifyPurchase(string signedData, string signature, Action<VerificationStatus> verifyCallback) {
-		_iapVerificationChecker.VerifyGooglePlay(signedData, signature, verifyCallback);
-	}
-
-	public void Initialize(IAP[] iaps, IIAPVerficationChecker iapVerificationChecker, Action<InitializeStatus> initializeCallback) {
-		_iapVerificationChecker = iapVerificationChecker;
-
-		// Register initialization event handlers
-		Action billingSupportedEvent = null;
-		Action<string> billingNotSupportedEvent = null;
-
-		// Both handlers remove both events, so whichever fires first ends initialization and
-		// initializeCallback runs only once.
-		Action unregisterAllInitListeners = () => {
-			GoogleIABManager.billingSupportedEvent -= billingSupportedEvent;
-			GoogleIABManager.billingNotSupportedEvent -= billingNotSupportedEvent;
-		};
-
-		billingSupportedEvent = () => {
-			Dbg.Log("billingSupportedEvent");
-			unregisterAllInitListeners();
-			initializeCallback(new InitializeStatus(InitializeStatusType.Success));
-		};
-
-		billingNotSupportedEvent = (result) => {
-			Dbg.Log("billingNotSupportedEvent - " + result);
-			unregisterAllInitListeners();
-			initializeCallback(new InitializeStatus(InitializeStatusType.Failed) { serverResponseMessage = result });
-		};
-
-		GoogleIABManager.billingSupportedEvent += billingSupportedEvent;
-		GoogleIABManager.billingNotSupportedEvent += billingNotSupportedEvent;
-
-		// The billing init key is built by joining YetiMother.childNames in array order, so
-		// reordering or renaming those entries changes the key.
-		YetiMother yetiMother = UnityEngine.Object.FindObjectOfType(typeof(YetiMother)) as YetiMother;
-		string theLaw = string.Empty;
-		if (yetiMother != null) {
-			foreach (string lawArticle in yetiMother.childNames) {
-				theLaw += lawArticle;
-			}
-		}
-
-		GoogleIAB.init(StringEncryptorDecryptor.EncryptDecrypt(theLaw));
-	}
-
-	string GetRandomString(int size)
-	{
-	    StringBuilder builder = new StringBuilder();
-	    char ch;
-	    for (int i = 0; i < size; i++)
-	    {
-	        // Range(0, 27) excludes 27, so codes run 65..91: 'A' to 'Z' plus '['.
-	        // GetRandomString(15) gives 15 such characters.
-	        ch = Convert.ToChar(UnityEngine.Random.Range(0, 27) + 65);
-	        builder.Append(ch);
-	    }
-	    return builder.ToString();
-	}
-
-	public void PurchaseIAP(IAP iap, Action<PurchaseStatus> iapPurchasedCallback) {
-		PurchaseIAP(iap, iapPurchasedCallback, null);
-	}
-
-	/// <summary>
-	/// When purchases is given, ownership is checked against that list instead of a fresh inventory
-	/// query.
-	/// </summary>
-	void PurchaseIAP(IAP iap, Action<PurchaseStatus> iapPurchasedCallback, List<GooglePurchase> purchases) {
-		UnityEngine.Debug.Log("Purchasing: " + iap.ProductIdentifier);
-
-		string productId = iap.ProductIdentifier;
-		bool isConsumable = iap.isConsumable;
-		// The random payload ties purchaseSucceededEvent back to this request; a different payload
-		// sets purchasePassed to false.
-		string developerPayload = GetRandomString(15);
-
-		// Store completed purchase related callbacks so we can unregister them later
-		Action<GooglePurchase> purchaseSucceededEvent = null;
-		Action<string> purchaseFailedEvent = null;
-		Action<string, string> purchaseCompleteAwaitingVerificationEvent = null;
-		Action<string> consumePurchaseFailedEvent = null;
-		Action<GooglePurchase> consumePurchaseSucceededEvent = null;
-
-		// Verification tracker vars
-		var verificationPassed = false;
-		var purchasePassed = false;
-
-		bool purchaseSucceededEventFinished = false;
-		bool purchaseCompleteAwaitingVerificationEventFinished = false;
-
-		// Generic unregister purchase events method call
-		Action unregisterAllPurchaseListeners = () => {
-			// Unregister purchase event handlers
-			GoogleIABManager.purchaseSucceededEvent -= purchaseSucceededEvent;
-			GoogleIABManager.purchaseFailedEvent -= purchaseFailedEvent;
-			GoogleIABManager.purchaseCompleteAwaitingVerificationEvent -= purchaseCompleteAwaitingVerificationEvent;
-			GoogleIABManager.consumePurchaseFailedEvent -= consumePurchaseFailedEvent;
-			GoogleIABManager.consumePurchaseSucceededEvent -= consumePurchaseSucceededEvent;
-		};
-
-		// returnSuccess and returnFailed are the only exits. Each removes all five store handlers
-		// before calling back, so later store events cannot reach this closure.
-		Action returnSuccess = () => {
-			PurchaseStatus purchaseStatus = new PurchaseStatus(PurchaseStatusType.Success);
-			unregisterAllPurchaseListeners();
-			iapPurchasedCallback(purchaseStatus);
-		};
-
-		Action<string, PurchaseStatusType> returnFailed = null;
-		returnFailed = (result, statusType) => {
-			PurchaseStatus purchaseStatus = null;
-			string errorMessage = result;
-			var shouldEarlyReturn = true;
-			Dbg.Log("***** PURCHASE FAILED ---- " + result + " ---- " + statusType);
-			// Store text containing 1005 is reported as Cancelled rather than Failed.
-			if (result != null && result.ToLower().Contains("1005")) {
-				purchaseStatus = new PurchaseStatus(PurchaseStatusType.Cancelled);
-			}
-
-			// On 1002 the ownership is checked again: an owned consumable is consumed, and the
-			// result then comes from the consume events. An owned non-consumable succeeds.
-			// Otherwise returnFailed is called again with a message that has no 1002, so it
-			// recurses only once.
-			if (result != null && result.ToLower().Contains("1002")) {
-				shouldEarlyReturn = false;
-
-				HasPurchasedIAP(productId, (hasPurchasedStatus) => {
-					if (hasPurchasedStatus.statusType == HasPurchasedStatusType.Purchased) {
-						if (isConsumable) {
-							GoogleIAB.consumeProduct(productId);
-						} else {
-							returnSuccess();
-						}
-					} else {
-						returnFailed("Failed when trying to buy again because of code 1-0-0-2", PurchaseStatusType.Failed);
-					}
-				});
-			} else if (purchaseStatus == null) {
-				purchaseStatus = new PurchaseStatus(statusType);
-			}
-
-			if (shouldEarlyReturn) {
-				purchaseStatus.serverResponseMessage = errorMessage;
-				unregisterAllPurchaseListeners();
-				iapPurchasedCallback(purchaseStatus);
-			}
-		};
-
-		// Finalizes only after both the payload check and server verification have reported;
-		// whichever arrives second does the work, and the first returns without effect.
-		Action tryFinalizePurchase = () => {
-			if (purchaseSucceededEventFinished && purchaseCompleteAwaitingVerificationEventFinished) {
-				Dbg.Log("TRY FINALIZE PURCHASE!");
-				if (verificationPassed && purchasePassed) {
-					if (isConsumable) {
-						Dbg.Log("Consumable product " + productId + " consuming it now!");
-						GoogleIAB.consumeProduct(productId);
-					} else {
-						returnSuccess();
-					}
-				} else {
-					// Reason 1 means server verification failed; reason 2 means verification
-					// passed but the developer payload did not match.
-					if (!verificationPassed) {
-						returnFailed("Verification failed (reason 1)", PurchaseStatusType.VerificationFailed);
-					} else {
-						returnFailed("Verification failed (reason 2)", PurchaseStatusType.VerificationFailed);
-					}
-				}
-			}
-		};
-
-		// Setup purchase method specific event handlers
-		consumePurchaseFailedEvent = (result) => {
-			Dbg.Log("consumePurchaseFailedEvent - " + result);
-			returnFailed(result, PurchaseStatusType.Failed);
-		};
-
-		consumePurchaseSucceededEvent = (purchase) => {
-			Dbg.Log("consumePurchaseSucceededEvent");
-			returnSuccess();
-		};
-
-		purchaseCompleteAwaitingVerificationEvent = (purchaseData, dataSignature) => {
-			Dbg.Log("purchaseCompleteAwaitingVerificationEvent - " + purchaseData + " - " + dataSignature);
-			// With _DEBUG_SIMULATE_INTERRUPT set, the app quits before verifying, leaving the
-			// purchase unfinalized.
-			if (!_DEBUG_SIMULATE_INTERRUPT) {
-				VerifyPurchase(purchaseData, dataSignature, (verification_status) => {
-					Dbg.Log("VerifyPurchase returned: " + verification_status.valid );
-					if ( verification_status.valid ) {
-						verificationPassed = true;
-					} else {
-						verificationPassed = false;
-					}
-					purchaseCompleteAwaitingVerificationEventFinished = true;
-					tryFinalizePurchase();
-				});
-			} else {
-				//NOTE: THIS IS USED FOR TESTING, IT SIMULATES THE USER CLOSING THE APP RIGHT AFTER PURCHASE BUT *BEFORE* VERIFICATION HAPPENS TO SEE IF WE PUNISH THEM CORRECTLY ON CONSUMABLES / UNCONSUMABLE
-				UnityEngine.Application.Quit();
-			}
-		};
-
-		purchaseSucceededEvent = (purchase) => {
-			Dbg.Log("purchaseSucceededEvent - " + purchase.productId + " " + purchase.developerPayload + " " + purchase.purchaseTime);
-			if (developerPayload == purchase.developerPayload) {
-				purchasePassed = true;
-			} else {
-				purchasePassed = false;
-			}
-
-			purchaseSucceededEventFinished = true;
-			tryFinalizePurchase();
-		};
-
-		purchaseFailedEvent = (result) => {
-			Dbg.Log("purchaseFailedEvent - " + result);
-			returnFailed(result, PurchaseStatusType.Failed);
-		};
-
-		// Register purchase event handlers
-		GoogleIABManager.purchaseSucceededEvent += purchaseSucceededEvent;
-		GoogleIABManager.purchaseFailedEvent += purchaseFailedEvent;
-		GoogleIABManager.purchaseCompleteAwaitingVerificationEvent += purchaseCompleteAwaitingVerificationEvent;
-		GoogleIABManager.consumePurchaseFailedEvent += consumePurchaseFailedEvent;
-		GoogleIABManager.consumePurchaseSucceededEvent += consumePurchaseSucceededEvent;
-
-		Dbg.Log("About to purchase: " + productId);
-
-		// An item that is already owned is not bought again. A consumable is consumed and reports
-		// success through consumePurchaseSucceededEvent. Any other status, such as
-		// QueryInventoryFailed or VerificationFailed, fails.
-		Action<HasPurchasedStatus> hasPurchasedCallback = (hasPurchasedStatus) => {
-			if (hasPurchasedStatus.statusType == HasPurchasedStatusType.NotPurchased) {
-				Dbg.Log("GoogleIAB.purchaseProduct (productId, developerPayload);");
-				GoogleIAB.purchaseProduct (productId, developerPayload);
-			} else if (hasPurchasedStatus.statusType == HasPurchasedStatusType.Purchased) {
-				if (isConsumable) {
-					Dbg.Log("Consumable product " + productId + " consuming it now! (2)");
-					GoogleIAB.consumeProduct(productId);
-				} else {
-					returnSuccess();
-				}
-			}
-			else {
-				var errorMessage = string.Empty;
-				if (hasPurchasedStatus.errorMessage != null) {
-					errorMessage = hasPurchasedStatus.errorMessage.ToLower();
-				}
-				returnFailed("Couldn't check if we had purchased this product (reason " + errorMessage + ")", PurchaseStatusType.Failed);
-			}
-		};
-
-		if (purchases == null) {
-			HasPurchasedIAP(productId, hasPurchasedCallback);
-		} else {
-			HasPurchasedIAP(productId, purchases, hasPurchasedCallback);
-		}
-	}
+	private bool  _initialized = false;
+	private bool _initializing = false;
 	
-	void QueryInventory (string[] productIdentifiers, Action<QueryInventoryStatus> callback) {
-		// Get all purchases
-		if (!_queryingInventory) {
-			_queryingInventory = true;
-			var productIds = productIdentifiers;
+	private IAP[] _iaps;
+	private IIAPPlatformManager _iapPlatformManager;
 
-			Action<string> queryInventoryFailedEvent = null;
-			Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent = null;
-			
-			queryInventoryFailedEvent = (result) => {
-				// Both handlers are removed before the callback runs, so each query's callback
-				// fires once.
-				GoogleIABManager.queryInventorySucceededEvent -= queryInventorySucceededEvent;
-				GoogleIABManager.queryInventoryFailedEvent -= queryInventoryFailedEvent;
-				
-				_queryingInventory = false;
-
-				callback(new QueryInventoryStatus(QueryInventoryStatusType.Failed, result));
-			};
-			
-			queryInventorySucceededEvent = delegate(List<GooglePurchase> purchases, List<GoogleSkuInfo> infos) {
-				GoogleIABManager.queryInventorySucceededEvent -= queryInventorySucceededEvent;
-				GoogleIABManager.queryInventoryFailedEvent -= queryInventoryFailedEvent;
-				
-				_queryingInventory = false;
-
-				callback(new QueryInventoryStatus(QueryInventoryStatusType.Success, purchases, infos));
-			};
-			
-			GoogleIABManager.queryInventorySucceededEvent += queryInventorySucceededEvent;
-			GoogleIABManager.queryInventoryFailedEvent += queryInventoryFailedEvent;
-			
-			GoogleIAB.queryInventory(productIds);
-		} else {
-			callback(new QueryInventoryStatus(QueryInventoryStatusType.Success, new List<GooglePurchase>(), new List<GoogleSkuInfo>()));
-		}
+	public bool IsInitialized
+	{
+		get { return _initialized; }
 	}
 
-	/// <summary>
-	/// Only the first matching Purchased entry is verified. The callback fires once: asynchronously
-	/// after verification, or synchronously when nothing matches.
-	/// </summary>
-	private void HasPurchasedIAP(string productId, List<GooglePurchase> purchases, Action<HasPurchasedStatus> hasPurchasedCallback) {
-		bool foundPurchase = false;
-		foreach(GooglePurchase p in purchases) {
-			Dbg.Log("PURCHASED STUFF: " + p.productId);
-			if (p.productId == productId && p.purchaseState == GooglePurchase.GooglePurchaseState.Purchased) {
-				foundPurchase = true;
-				Action<VerificationStatus> verifyCallback = (verifyResult) => {
-					if ( verifyResult.valid ) {
-						hasPurchasedCallback(new HasPurchasedStatus(HasPurchasedStatusType.Purchased, string.Empty));
-					} else {
-						hasPurchasedCallback(new HasPurchasedStatus(HasPurchasedStatusType.VerificationFailed, verifyResult.errorMessage));
+	public static IAPManager Current
+	{
+		get { return _current; }
+	}
+
+	private void Awake()
+	{
+		_current = this;
+	}
+
+	private void OnDestroy()
+	{
+		_current = null;
+	}
+
+	public void Initialize(IGameIAPs gameIAPs, bool updateIAPsWithServerData, IIAPVerficationChecker iapVerificationChecker, Action<InitializeStatus> initializeCallback, Action<UpdateIAPsWithServerDataStatus> updatedIAPsWithServerDataCallback)
+	{
+		if (!_initialized)
+		{
+			if (!_initializing)
+			{
+				// get list of IAPs
+				_iaps = gameIAPs.GetAvailableIAPs();
+
+				_initializing = true;
+
+                SyncWithLocalIAPs();
+
+                // Get IAP platform manager for the current platform and initialize
+#if UNITY_EDITOR
+                _iapPlatformManager = new UnityEditorIAPPlatformManager();
+#elif UNITY_IPHONE
+                #if USING_COCOATOUCH
+			    if (!EncryptedPlayerPrefs.Initialized)
+			    {
+			        CppBridge.GKStartLoginProcess();
+			    }
+                _iapPlatformManager = new iOSIAPPlatformManager();
+                #endif
+#elif UNITY_ANDROID
+                _iapPlatformManager = new AndroidIAPPlatformManager();
+#endif
+
+				if (_iapPlatformManager != null)
+				{
+                    _iapPlatformManager.Initialize(_iaps, iapVerificationChecker, (InitializeStatus initStatus) =>
+                    {
+                        _initializing = false;
+
+                        if (initStatus.success)
+                        {
+                            _initialized = true;
+                        }
+                        else
+                        {
+                            _initialized = false;
+                        }
+
+                        // Fire the initialize callback
+                        if (initializeCallback != null)
+                        {
+                            initializeCallback(initStatus);
+                        }
+
+                        // If initialization successful and we want to also update server-side data, do it now
+                        if (_initialized && updateIAPsWithServerData)
+                        {
+                            UpdateIAPsWithServerData(updatedIAPsWithServerDataCallback);
+                        }
+                    });
+				}
+				else
+				{
+					_initializing = false;
+					_initialized = false;
+					
+					var initStatus = new InitializeStatus(InitializeStatusType.Failed);
+					initStatus.statusDescription = "No iap manager for the current platform";
+					
+					// Fire the initialize callback
+					if (initializeCallback != null)
+					{
+						initializeCallback(initStatus);
 					}
-				};
-				VerifyPurchase(p.originalJson, p.signature, verifyCallback);
-				break;
+					
+				}
+			}
+			else
+			{
+				// Fire the initialize callback with a state already in progress
+				if (initializeCallback != null) { initializeCallback(new InitializeStatus(InitializeStatusType.AlreadyInProgress) ); }			
 			}
 		}
-		
-		if (!foundPurchase) {
-			hasPurchasedCallback(new HasPurchasedStatus(HasPurchasedStatusType.NotPurchased, string.Empty));
+		else
+		{
+			// Fire the initialize callback with a state already initialized
+			if (initializeCallback != null) { initializeCallback(new InitializeStatus(InitializeStatusType.AlreadyInitialized) ); }
 		}
 	}
 
-	private void HasPurchasedIAP(string productId, Action<HasPurchasedStatus> hasPurchasedCallback) {
-		QueryInventory(new string[] { productId },
-		               (queryInventoryStatus) => {
-			if (queryInventoryStatus.statusType == QueryInventoryStatusType.Success) {
-				HasPurchasedIAP(productId, queryInventoryStatus.purchases, hasPurchasedCallback);
-			} else {
-				hasPurchasedCallback(new HasPurchasedStatus(HasPurchasedStatusType.QueryInventoryFailed, "Query inventory failed")); 
-			}
-		});
+	public IAP[] IAPs
+	{
+		get
+		{ return _iaps; }
 	}
 
-	public void RestoreAllPurchasedIAPs(Action<RestoreStatus> allIAPsRestoredCallback) {
-		string[] productIds = new string[IAPManager.Current.IAPs.Length];
-		for (int i = 0; i < IAPManager.Current.IAPs.Length; i++) {
-			productIds[i] = IAPManager.Current.IAPs[i].ProductIdentifier;
-		}
-
-		// Purchases are handled one at a time, and ProcessNext runs only after the previous
-		// PurchaseIAP reports. The purchase handlers are shared global events, so overlapping
-		// flows would receive each other's results.
-		QueryInventory(productIds, (queryInventoryStatus) => {
-			if (queryInventoryStatus.statusType == QueryInventoryStatusType.Success) {
-				var successfullyRestoredIAPIds = new List<string>();
-				// Really, really, really... stupid... but we need to chain these... because Android...
-				AsyncListOperation<GooglePurchase> asyncListOp = new AsyncListOperation<GooglePurchase>(
-					queryInventoryStatus.purchases,
-					(purchase, asyncListOperation) => {
-						if (purchase.purchaseState == GooglePurchase.GooglePurchaseState.Purchased) {
-							var iap = GetIAPFromProductIdentifier(purchase.productId, IAPManager.Current.IAPs);
-							if (iap != null && !iap.isConsumable) {
-								// Restore goes through PurchaseIAP, which finds the item already
-								// owned and returns success without starting a new purchase.
-								PurchaseIAP(GetIAPFromProductIdentifier(purchase.productId, IAPManager.Current.IAPs),
-								            (purchaseStatus) => {
-									if (purchaseStatus.statusType == PurchaseStatusType.Success) {
-										successfullyRestoredIAPIds.Add(purchase.productId);
-									}
-									asyncListOperation.ProcessNext();
-								});
-							} else {
-								asyncListOperation.ProcessNext();
-							}
-						} else {
-							asyncListOperation.ProcessNext();
-						}
-					},
-					() => {
-						allIAPsRestoredCallback(new RestoreStatus(RestoreStatusType.Success, successfullyRestoredIAPIds));
+	public void PurchaseIAP(IAP iap, Action<PurchaseStatus> iapPurchasedCallback)
+	{
+		if (_initialized)
+		{
+			if (!_purchasing)
+			{
+				if (Application.internetReachability == NetworkReachability.NotReachable)
+				{
+					// If we couldn't reach internet return immediately
+					{
+						_purchasing = false;
+						iapPurchasedCallback(new PurchaseStatus(PurchaseStatusType.InternetUnreachable));
+						return;
 					}
-					);
-				asyncListOp.ProcessNext();
-			} else {
-				allIAPsRestoredCallback(new RestoreStatus(RestoreStatusType.Failed, new List<string>()));
+				}
+
+				_purchasing = true;
+					
+				_iapPlatformManager.PurchaseIAP(iap, (PurchaseStatus purchaseStatus) =>
+				{
+					if (purchaseStatus.statusType == PurchaseStatusType.Success)
+					{
+						SetIAPAsPurchasedOrRestored(iap, false);
+					}
+
+					_purchasing = false;
+
+					// Fire the iap purchased callback
+					iapPurchasedCallback(purchaseStatus);
+				});
 			}
-		});
+			else
+			{
+				iapPurchasedCallback(new PurchaseStatus(PurchaseStatusType.AlreadyInProgress));
+			}
+		}
+		else
+		{
+			iapPurchasedCallback(new PurchaseStatus(PurchaseStatusType.NotInitialized));
+		}
 	}
 
-	private IAP GetIAPFromProductIdentifier(string productIdentifier, IAP[] iaps) {
-		foreach(IAP iap in iaps) {
-			if (iap.ProductIdentifier == productIdentifier) return iap;
+	// Purchases an IAP with a given product id
+    public void PurchaseIAP(string productIdentifier, Action<PurchaseStatus> iapPurchasedCallback)
+    {
+        IAP iap = null;
+
+        foreach (var IAP in _iaps)
+        {
+            if (IAP.ProductIdentifier == productIdentifier)
+            {
+                iap = IAP;
+                break;
+            }
+        }
+
+        if (iap == null)
+        {
+            iapPurchasedCallback(new PurchaseStatus(PurchaseStatusType.Failed));
+        }
+        else
+        {
+			PurchaseIAP(iap, iapPurchasedCallback);
+        }
+    }
+
+	// Gets and array of all IAPs in a given category
+	public IAP[] GetIAPsFromCategory(string categoryName)
+	{
+		if (!_initialized)
+		{
+			Debug.LogError("IAPManager not initialized, you should initialize it before using GetIAPsFromCategory!");
 		}
+
+		if (_iaps != null)
+		{
+			categoryName = categoryName.ToLower();
+
+			var array = new List<IAP>();
+
+			foreach (var IAP in _iaps)
+			{
+				if (IAP.category == categoryName)
+				{
+					array.Add(IAP);
+				}
+			}
+
+			return array.ToArray();
+		}
+
 		return null;
 	}
 
-	public void UpdateIAPsWithServerData(IAP[] iaps, Action<UpdateIAPsWithServerDataStatus> updatedIAPsWithServerDataCallback) {
-		string[] productIds = new string[iaps.Length];
-		for (int i = 0; i < iaps.Length; i++) {
-			productIds[i] = iaps[i].ProductIdentifier;
+	// Saves all IAPs
+	private void SaveIAPsLocally()
+	{
+		if (_iaps != null)
+		{
+            SerializeItem iapsItem = new SerializeItem("iaps", null, "1.0");
+
+		    foreach (var iap in _iaps)
+		    {
+                iapsItem.AddItem(SerializeIAP(iap));
+		    }
+
+            EncryptedPlayerPrefs.SetString("IAPs", iapsItem.Serialize());
 		}
+	}
 
-		QueryInventory(productIds, (queryInventoryStatus) => {
-			if (queryInventoryStatus.statusType == QueryInventoryStatusType.Success) {
-				foreach(GooglePurchase p in queryInventoryStatus.purchases) {
-					Dbg.Log("------ PURCHASE ----- " + p.productId + " " + p.purchaseState);
-				}
 
-				var updatedIaps = new List<UpdatedIAPsServerData>();
-				// Only SKUs that also appear in iaps are returned; store entries with unknown ids
-				// are dropped.
-				foreach(GoogleSkuInfo info in queryInventoryStatus.skuInfos) {
-					IAP iap = GetIAPFromProductIdentifier(info.productId, iaps);
-					if (iap != null) {
-						UpdatedIAPsServerData updatedIAP = new UpdatedIAPsServerData(iap);
-						// formattedPrice and price both take the store's price string unchanged.
-						updatedIAP.formattedPrice = info.price;
-						updatedIAP.description = info.description;
-						updatedIAP.price = info.price;
-						updatedIAP.title = info.title;
-						updatedIaps.Add(updatedIAP);
+	public void _DEBUG_LogStoreKitEventHandlerHooks()
+	{
+	}
+
+	private void _DEBUG_TestCorruptingIAPData()
+	{
+		EncryptedPlayerPrefs.SetString("IAPs", "dfadfsgjdfsuyqwwehjdsbadscbmczmcxzzcbmbxzmcxzadjksuyeqwi");
+	}
+
+	// Sync with local storage purchased IAPs
+	private void SyncWithLocalIAPs()
+	{
+		var jsonString = EncryptedPlayerPrefs.GetString("IAPs", null);
+
+		// deserialize merge IAPs
+		if (jsonString != null && jsonString != string.Empty)
+		{
+		    SerializeItem itemRoot = SerializeItem.Deserialize(jsonString);
+
+		    foreach (var item in itemRoot.Items)
+		    {
+		        DeserializeAndMergeWithLocalIAPs(item);
+            }		    
+		}
+		else
+		{
+			Debug.LogError("Warning! Could not find any encrypted IAP data.");
+		}
+	}
+
+	// Deserialized a list of IAPs from file and merges them with the current values in memory
+    private bool DeserializeAndMergeWithLocalIAPs(SerializeItem serializedItem)
+    {
+        // Loop through all items and deserialize them
+        if (serializedItem != null)
+        {
+            // If we find the matching product identifier then save the deserialized value and merge it locally
+            string productIdentifier = serializedItem.GetItemStringValue("productIdentifier", "error");
+            var localIap = GetIAPFromProductIdentifier(productIdentifier);
+
+            if (localIap != null)
+            {
+                // Load local values
+                localIap.isPurchased = serializedItem.GetItemBoolValue("isPurchased", false);
+
+                localIap.ServerData.currencyCode = serializedItem.GetItemStringValue("serverData.currencyCode", localIap.ServerData.currencyCode);
+                localIap.ServerData.currencySymbol = serializedItem.GetItemStringValue("serverData.currencySymbol", localIap.ServerData.currencySymbol);
+                localIap.ServerData.description = serializedItem.GetItemStringValue("serverData.description", localIap.ServerData.description);
+                localIap.ServerData.formattedPrice = serializedItem.GetItemStringValue("serverData.formattedPrice", localIap.ServerData.formattedPrice);
+                localIap.ServerData.price = serializedItem.GetItemStringValue("serverData.price", localIap.ServerData.price);
+                localIap.ServerData.title = serializedItem.GetItemStringValue("serverData.title", localIap.ServerData.title);
+                localIap.ServerData.lastUpdate = serializedItem.GetItemLongValue("serverData.lastUpdate", localIap.ServerData.lastUpdate);
+
+                return true;
+            }
+
+            return false;
+        }
+
+        return false;
+    }
+
+	// Restores all purchased IAPs
+    public void RestoreAllPurchasedIAPs(Action<RestoreStatus> allIAPsRestoredCallback)
+    {
+        if (_initialized)
+        {
+			if (!_restoring)
+			{
+				if (Application.internetReachability == NetworkReachability.NotReachable)
+				{
+					// If we couldn't reach internet return immediately
+					{
+						_restoring = false;
+						allIAPsRestoredCallback(new RestoreStatus(RestoreStatusType.InternetUnreachable, null));
+						return;
 					}
 				}
 
-				updatedIAPsWithServerDataCallback(new UpdateIAPsWithServerDataStatus(UpdateIAPsWithServerDataStatusType.Success, updatedIaps));
-			} else {
-				updatedIAPsWithServerDataCallback(new UpdateIAPsWithServerDataStatus(UpdateIAPsWithServerDataStatusType.Failed, new List<UpdatedIAPsServerData>()) {serverResponseMessage=queryInventoryStatus.serverResponseMessage});
+				_restoring = true;
+
+            	_iapPlatformManager.RestoreAllPurchasedIAPs((RestoreStatus restoreStatus) =>
+                {
+					if (restoreStatus.successfullyRestoredIAPIds != null)
+					{
+	                    foreach (var id in restoreStatus.successfullyRestoredIAPIds)
+	                    {
+	                        var iap = GetIAPFromProductIdentifier(id);
+
+	                        if (iap != null)
+	                        {
+								SetIAPAsPurchasedOrRestored(iap, true);
+	                        }
+	                    }
+					}
+
+					_restoring = false;
+
+					// Fire the all iaps restored callback
+					allIAPsRestoredCallback(restoreStatus);
+	            });
+	        }
+	        else
+	        {
+				allIAPsRestoredCallback(new RestoreStatus(RestoreStatusType.AlreadyInProgress, null));
+	        }
+	    }
+	    else
+	    {
+			allIAPsRestoredCallback(new RestoreStatus(RestoreStatusType.NotInitialized, null));
+	    }
+	}
+
+    private SerializeItem SerializeIAP(IAP iap)
+    {
+        SerializeItem itemIap = new SerializeItem("iap");
+
+        itemIap.AddItem("productIdentifier", iap.ProductIdentifier);
+        itemIap.AddItem("isPurchased", iap.isPurchased);
+        itemIap.AddItem("isConsumable", iap.isConsumable);
+        itemIap.AddItem("displayName", iap.displayName);
+        itemIap.AddItem("description", iap.description);
+        itemIap.AddItem("category", iap.category);
+        itemIap.AddItem("jsonPayload", iap.payload.toJson());
+
+        itemIap.AddItem("serverData.currencyCode", iap.ServerData.currencyCode);
+        itemIap.AddItem("serverData.currencySymbol", iap.ServerData.currencySymbol);
+        itemIap.AddItem("serverData.description", iap.ServerData.description);
+        itemIap.AddItem("serverData.formattedPrice", iap.ServerData.formattedPrice);
+        itemIap.AddItem("serverData.price", iap.ServerData.price);
+        itemIap.AddItem("serverData.title", iap.ServerData.title);
+        itemIap.AddItem("serverData.lastUpdate", iap.ServerData.lastUpdate);
+
+        return itemIap;
+    }
+
+	private void SetIAPAsPurchasedOrRestored(IAP iap, bool restored)
+	{
+		if (iap != null)
+		{
+			// Change state of the product if consumable is not true, if so just save it
+			if (!iap.isConsumable)
+			{
+				iap.isPurchased = true;
 			}
-		});	
+
+			// Fire events
+			if (!restored)
+			{
+				Messenger<IAP>.Invoke("NotifyIAPPurchased", iap); // Event: Purchase
+			}
+			else
+			{
+				Messenger<IAP>.Invoke("NotifyIAPRestored", iap); // Event: Restore
+			}
+
+			// Save all IAPs
+			SaveIAPsLocally();
+		}
+	}
+
+	public string OnSetupForRelease()
+	{
+		debugDoNotSyncWithLocalData = false;
+
+		return "IAPManager prepared for release!";
+	}
+
+	public void UpdateIAPsWithServerData(Action<UpdateIAPsWithServerDataStatus> updatedIAPsWithServerDataCallback)
+	{
+		if (_initialized)
+		{
+			if (!_updatingIAPsWithServerData)
+			{
+				if (Application.internetReachability == NetworkReachability.NotReachable) 
+				{
+					// If we couldn't reach internet return immediately
+					{
+						_updatingIAPsWithServerData = false;
+
+						// Fire the callback
+						if (updatedIAPsWithServerDataCallback != null)
+						{
+							updatedIAPsWithServerDataCallback(new UpdateIAPsWithServerDataStatus(UpdateIAPsWithServerDataStatusType.InternetUnreachable, new List<UpdatedIAPsServerData>() ) );
+						}
+
+						return;
+					}
+				}
+
+				_updatingIAPsWithServerData = true;
+
+				_iapPlatformManager.UpdateIAPsWithServerData(_iaps, (UpdateIAPsWithServerDataStatus status) =>
+				{
+					if (status.statusType == UpdateIAPsWithServerDataStatusType.Success)
+					{
+						// Update IAPs
+						if (status.updatedIAPsServerData != null)
+						{
+							foreach(var updatedData in status.updatedIAPsServerData)
+							{
+								UpdateIAPWithServerData(updatedData);
+							}
+						}
+
+						// Save locally
+						SaveIAPsLocally();
+					}
+
+					_updatingIAPsWithServerData = false;
+
+					// Fire the game callback
+					Messenger.Invoke("NotifyIAPsUpdatedWithServerData");
+
+					// Fire the callback
+					if (updatedIAPsWithServerDataCallback != null)
+					{
+						updatedIAPsWithServerDataCallback(status);
+					}
+				});
+			}
+			else
+			{
+				// Fire the callback
+				if (updatedIAPsWithServerDataCallback != null)
+				{
+					updatedIAPsWithServerDataCallback(new UpdateIAPsWithServerDataStatus(UpdateIAPsWithServerDataStatusType.AlreadyInProgress, null) );
+				}
+			}	
+		}
+		else
+		{
+			// Fire the callback
+			if (updatedIAPsWithServerDataCallback != null)
+			{
+				updatedIAPsWithServerDataCallback(new UpdateIAPsWithServerDataStatus(UpdateIAPsWithServerDataStatusType.NotInitialized, null) );
+			}
+		}	
+	}
+
+	private void UpdateIAPWithServerData(UpdatedIAPsServerData updatedData)
+	{
+		updatedData.Iap.ServerData.currencyCode = updatedData.currencyCode;
+		updatedData.Iap.ServerData.currencySymbol = updatedData.currencySymbol;
+		updatedData.Iap.ServerData.description = updatedData.description;
+		updatedData.Iap.ServerData.formattedPrice = updatedData.formattedPrice;
+		updatedData.Iap.ServerData.price = updatedData.price;
+		updatedData.Iap.ServerData.title = updatedData.title;
+		updatedData.Iap.ServerData.lastUpdate = DateTime.UtcNow.Ticks;
+	}
+
+	// Resets IAP data
+	public void ResetIAPsLocally()
+	{
+		EncryptedPlayerPrefs.DeleteKey("IAPs");
+	}
+	
+	// Gets an IAP object from product identifier
+	public IAP GetIAPFromProductIdentifier(string productIdentifier)
+	{
+		if(!_initialized && !_initializing )
+		{
+			Debug.LogError("IAPManager not initialized, you should initialize it before using GetIAPFromProductIdentifier!");
+		}
+
+		if (_iaps != null)
+		{
+			foreach (var IAP in _iaps)
+			{
+				if (IAP.ProductIdentifier == productIdentifier)
+				{
+					return IAP;
+				}
+			}
+		}
+
+		return null;
 	}
 }
+
+public class RestoreStatus
+{
+	public bool success;
+	public List<string> successfullyRestoredIAPIds = new List<string>();
+	public RestoreStatusType statusType;
+	public string statusDescription;
+	public string serverResponseMessage;
+	public string serverResponseCode;
+
+	public RestoreStatus(RestoreStatusType statusType, List<string> successfullyRestoredIAPIds)
+	{
+		this.statusType = statusType;
+		success = false;
+		this.successfullyRestoredIAPIds = successfullyRestoredIAPIds;
+
+		switch (statusType)
+		{
+			case RestoreStatusType.Success:
+				success = true;
+				statusDescription = "Products successfully restored!";
+				break;
+			case RestoreStatusType.Failed:
+				success = false;
+				statusDescription = "Restoring products failed";
+				break;
+			case RestoreStatusType.InternetUnreachable:
+				success = false;
+				statusDescription = "Restoring products failed, could not reach internet";
+				break;
+			case RestoreStatusType.AlreadyInProgress:
+				success = false;
+				statusDescription = "Restoring already in progress";
+				break;
+			case RestoreStatusType.NotInitialized:
+				success = false;
+				statusDescription = "Unable to communicate with store";
+				break;
+			case RestoreStatusType.Unknown:
+				success = false;
+				statusDescription = "Restoring products failed, an unknown error occured";
+				break;
+		}
+	}
+
+	public override string ToString ()
+	{
+		return statusType + " [Msg: "+serverResponseMessage+", Code: "+serverResponseCode+"]";
+	}
+}
+
+
+#region UpdateIAPsWithServerData-Stuff
+
+public class UpdatedIAPsServerData
+{
+	private IAP _iap;
+	public string title = "...";
+	public string description = "...";
+	public string price = "...";
+	public string currencySymbol = "...";
+	public string currencyCode = "...";
+	public string formattedPrice = "...";
+
+
+	public UpdatedIAPsServerData(IAP iap)
+	{
+		_iap = iap;
+	}
+
+	public IAP Iap
+	{
+		get {return _iap;}
+	}
+}
+
+
+public class UpdateIAPsWithServerDataStatus
+{
+	public bool success;
+	public UpdateIAPsWithServerDataStatusType statusType;
+
+	public string statusDescription;
+	public List<UpdatedIAPsServerData> updatedIAPsServerData = new List<UpdatedIAPsServerData>();
+	
+	public string serverResponseMessage;
+	public string serverResponseCode;
+	
+	public UpdateIAPsWithServerDataStatus(UpdateIAPsWithServerDataStatusType statusType,  List<UpdatedIAPsServerData> updatedIAPsServerData)
+	{
+		this.statusType = statusType;
+		success = false;
+		this.updatedIAPsServerData = updatedIAPsServerData;
+
+		switch (statusType)
+		{
+			case UpdateIAPsWithServerDataStatusType.Success:
+				success = true;
+				statusDescription = "Products successfully updated!";
+				break;
+			case UpdateIAPsWithServerDataStatusType.Failed:
+				success = false;
+				statusDescription = "Couldn't update products data";
+				break;
+			case UpdateIAPsWithServerDataStatusType.InternetUnreachable:
+				success = false;
+				statusDescription = "Couldn't update products data, could not reach internet";
+				break;
+			case UpdateIAPsWithServerDataStatusType.AlreadyInProgress:
+				success = false;
+				statusDescription = "Couldn't update products data, another update is already in progress";
+				break;
+			case UpdateIAPsWithServerDataStatusType.NotInitialized:
+				success = false;
+				statusDescription = "Unable to communicate with store";
+				break;
+			case UpdateIAPsWithServerDataStatusType.Unknown:
+				success = false;
+				statusDescription = "Couldn't update products data, an unknown error occured";
+				break;
+		}
+	}
+
+	public override string ToString ()
+	{
+		return statusType+" ["+serverResponseMessage+" (Code:"+serverResponseCode+") ]";
+	}
+}
+#endregion
+
+
+#region InitializeStatus and PurchaseStatus
+
+public class InitializeStatus
+{
+	public bool success;
+	public InitializeStatusType statusType;
+	
+	public string statusDescription;
+	public string serverResponseMessage;
+	public string serverResponseCode;
+	
+	public InitializeStatus(InitializeStatusType statusType)
+	{
+		this.statusType = statusType;
+		success = false;
+		
+		switch (statusType)
+		{
+			case InitializeStatusType.Success:
+				success = true;
+				statusDescription = "Initialization successful";
+				break;
+			case InitializeStatusType.Failed:
+				success = false;
+				statusDescription = "Initialization failed";
+				break;
+			case InitializeStatusType.Unknown:
+				success = false;
+				statusDescription = "Initialization failed, an unknown error occured";
+				break;
+		}
+	}
+	
+	public override string ToString ()
+	{
+		return statusType+" ["+serverResponseMessage+" (Code:"+serverResponseCode+") ]";
+	}
+}
+
+
+public class PurchaseStatus
+{
+	public bool success;
+	public PurchaseStatusType statusType;
+	
+	public string statusDescription = string.Empty;
+	public string serverResponseMessage = string.Empty;
+	public string serverResponseCode = string.Empty;
+	
+	public PurchaseStatus(PurchaseStatusType statusType)
+	{
+		this.statusType = statusType;
+		this.success = success;
+		
+		switch (statusType)
+		{
+			case PurchaseStatusType.Success:
+				success = true;
+				statusDescription = "Product successfully purchased!";
+				break;
+			case PurchaseStatusType.Failed:
+				success = false;
+				statusDescription = "Purchase failed";
+				break;
+			case PurchaseStatusType.Cancelled:
+				success = false;
+				statusDescription = "Purchase was cancelled";
+				break;
+			case PurchaseStatusType.InternetUnreachable:
+				success = false;
+				statusDescription = "Purchase failed, could not reach internet";
+				break;
+			case PurchaseStatusType.VerificationFailed:
+				success = false;
+				statusDescription = "Purchase failed, purchase verification failed";
+				break;
+			case PurchaseStatusType.AlreadyInProgress:
+				success = false;
+				statusDescription = "Purchase failed, another purchase is already in progress";
+				break;
+			case PurchaseStatusType.NotInitialized:
+				success = false;
+				statusDescription = "Unable to communicate with store";
+				break;
+			case PurchaseStatusType.Unknown:
+				success = false;
+				statusDescription = "Purchase failed, an unknown error occured";
+				break;
+		}
+	}
+	
+	public override string ToString ()
+	{
+		return statusType+" ["+serverResponseMessage+" (Code:"+serverResponseCode+") ]";
+	}
+}
+
+
+#endregion
