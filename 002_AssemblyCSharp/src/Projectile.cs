@@ -162,7 +162,7 @@ public class Projectile : MonoBehaviour
 			lastPositionUpdated = false;
 			
 			// Heading comes from the step between the previous and current positions.
-			float angle = Mathf.Atan2(relativeVector.x, relativeVector.z) * (180 / Mathf.PI);
+			float angle = Mathf.Atan2(relativeVector.x, relativeVector.z) * Mathf.Rad2Deg;
 			if (projectileRotationTransform != null)
 			{
 				projectileRotationTransform.rotation = Quaternion.Euler(0, angle, 0);

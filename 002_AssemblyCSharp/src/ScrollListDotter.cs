@@ -103,7 +103,7 @@ public class ScrollListDotter : MonoBehaviour
 	{
 		// Rounds the 0..1 scroll position to the nearest dot: with 5 dots, position 0.6 gives
 		// floor(2.4 + 0.5) = 2.
-		int index = Mathf.FloorToInt(((float)((float)numberOfDots - 1) * uiScrollList.ScrollPosition) + 0.5f);
+		int index = Mathf.FloorToInt(((numberOfDots - 1) * uiScrollList.ScrollPosition) + 0.5f);
 		return index;
 	}
 	
