@@ -22,8 +22,7 @@ public class HarvestUnit : LivingUnit
     {
         get
         {
-            float returnValue = _resourceConsumeAmount;
-            return returnValue;
+            return _resourceConsumeAmount;
         }
     }
 
@@ -31,8 +30,7 @@ public class HarvestUnit : LivingUnit
     {
         get
         {
-            float returnValue = _resourceCurrentCarryAmount;
-            return returnValue;
+            return _resourceCurrentCarryAmount;
         }
         set
         {
@@ -64,8 +62,7 @@ public class HarvestUnit : LivingUnit
     {
         get
         {
-            float returnValue = _harvestRange;
-            return returnValue;
+            return _harvestRange;
         }
     }
 
@@ -73,8 +70,7 @@ public class HarvestUnit : LivingUnit
     {
         get
         {
-            float returnValue = _harvestCooldown;
-            return returnValue;
+            return _harvestCooldown;
         }
     }
 
@@ -82,8 +78,7 @@ public class HarvestUnit : LivingUnit
     {
         get
         {
-            float returnValue = _resourceDetectRange;
-            return returnValue;
+            return _resourceDetectRange;
         }
     }
 

@@ -230,8 +230,7 @@ public class LivingUnit: UnitBase
 	private float _projectileVelocity;
 	public float ProjectileVelocity { 
 		get { 
-			float ret = _projectileVelocity; 
-			return ret; 
+			return _projectileVelocity; 
 		} 
 	}
 	#endregion
