@@ -838,7 +838,7 @@ public class GameManager : MonoBehaviour
 	
 	/// <summary>
 	/// Any old brains are destroyed first so a second call does not leave extra AIs running. Index
-	/// 0 is the left player and index 1 the right one. In single player the human is on the left.
+	/// 0 is the right player and index 1 the left one. In single player the human is on the right.
 	/// </summary>
 	private void CreateAIBrains()
 	{
