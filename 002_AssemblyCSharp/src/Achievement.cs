@@ -67,11 +67,10 @@ public class Achievement : GameServiceEntity
 
 	/// <summary>
 	/// Returns -1 when the service is not listed, which tells "not tracked" apart from zero steps.
-	/// Deserialize leaves the array null when its entry is missing; then no service is listed.
 	/// </summary>
 	public int GetUnreportedAccumulatedIncrementSteps(GameServiceType gameServiceType)
 	{
-		foreach(var itemContainer in unreportedIncrementSteps ?? new UnreportedIncrementSteps[0])
+		foreach(var itemContainer in unreportedIncrementSteps)
 		{
 			if (itemContainer.gameServiceType == gameServiceType)
 			{
@@ -114,7 +113,7 @@ public class Achievement : GameServiceEntity
 	private SerializeItem SerializeUnreportedIncrementedSteps()
 	{
 		SerializeItem news = new SerializeItem("unreportedIncrementSteps");
-		foreach(var itemContainer in unreportedIncrementSteps ?? new UnreportedIncrementSteps[0])
+		foreach(var itemContainer in unreportedIncrementSteps)
 		{
 			SerializeItem containerItem = new SerializeItem("unreportedIncrementSteps");
 			containerItem.AddItem("accumulatedIncrementSteps", itemContainer.accumulatedIncrementSteps);
@@ -193,6 +192,7 @@ public class Achievement : GameServiceEntity
 			return unreportedIncrementSteps.ToArray();
 		}
 		
-		return null;
+		// A missing entry lists no service, so saving and merging need no null check.
+		return new UnreportedIncrementSteps[0];
 	}
 }
