@@ -207,11 +207,8 @@ public class TurretUnit : UnitBase
 			}
 			
 			// Frees the slot so the search loop can pick a new target.
-			if((object)unitToAttack != null)
-			{
-				_targetUnits.Remove(unitToAttack);
-				_ignoredUnitColliders.Remove(unitCollider);							
-			}
+			_targetUnits.Remove(unitToAttack);
+			_ignoredUnitColliders.Remove(unitCollider);							
 		}		
 	}
 	
