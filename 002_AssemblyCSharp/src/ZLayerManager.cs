@@ -63,8 +63,6 @@ public class ZLayerManager : MonoBehaviour
     private void Awake()
     {
         _current = this;
-        // The dictionary must exist before Initialize, which fills it only once.
-        _zLayerSettingsDictionary = new Dictionary<ZLayer, ZLayerSetting>();
         Initialize();
     }
 
