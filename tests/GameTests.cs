@@ -1111,8 +1111,8 @@ public class SuperWeaponTests : GameTest
 		Assert.Equal(enemy.MaxHealth, enemy.CurrentHealth);
 		EngineDriver.RunFrames(120);
 
-		// Two comets of 15-25 piercing each (the settings), up to double on a crit.
-		Assert.InRange(enemy.MaxHealth - enemy.CurrentHealth, 30f, 80f);
+		// Two comets of 15-25 piercing each (the settings), each doubled on a crit: 30 to 100.
+		Assert.InRange(enemy.MaxHealth - enemy.CurrentHealth, 30f, 100f);
 		Assert.Equal(far.MaxHealth, far.CurrentHealth);
 		Assert.Equal(own.MaxHealth, own.CurrentHealth);
 		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType(typeof(Crater)).Length);
