@@ -1837,6 +1837,19 @@ public class LevelUnitTests : GameTest
 	}
 
 	[Fact]
+	public void FootmanGoesForTheNearestOfTwoEnemyTurretsInItsRange()
+	{
+		LevelScene(GameSessionMode.SinglePlayer, global::Level.Level3, Roster);
+		TurretUnit far = Turret(new Vector3(-2f, 0f, 0f), PlayerSide.Left);
+		TurretUnit near = Turret(new Vector3(-1f, 0f, 0f), PlayerSide.Left);
+		RunToStart();
+		LivingUnit footman = Spawn(right, new Vector3(0f, 0f, 0f), UnitType.Footman)[0];
+
+		RunUntil(() => footman.targetUnit is TurretUnit);
+		Assert.Same(near, footman.targetUnit);
+	}
+
+	[Fact]
 	public void PrespawnPointsPlaceTheirUnitsForTheirSidesWhenTheLevelIsSetUp()
 	{
 		LevelScene(GameSessionMode.SinglePlayer, global::Level.Level3, Roster);

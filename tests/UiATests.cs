@@ -338,6 +338,14 @@ public class UiAMenuTests : UiATest
 	}
 
 	[Fact]
+	public void BackOnADepthWithNoScreenOpenLeavesTheMenuUnblocked()
+	{
+		BootToMenu();
+		_menu.GoBackToPreviousMenuScreen(2);
+		Assert.Equal(new Vector3(30f, 0f, 0f), _menu.transitionUIBlocker.position);
+	}
+
+	[Fact]
 	public void TutorialStartSetsTheMatchShowsATipAndLoadsLevel1()
 	{
 		BootToMenu();

@@ -675,6 +675,61 @@ public class UiBSlideshowTests : UiBTest
 	}
 
 	[Fact]
+	public void UnloadingAnotherChapterLeavesThePlayingOneToFinish()
+	{
+		BootGame();
+		AddChapter("Intro");
+		SlideshowChapterManager slideshows = SlideshowChapterManager.Current;
+		slideshows.chapters = new[] { slideshows.chapters[0], new SlideshowChapter { key = "Outro" } };
+		bool shown = false;
+
+		slideshows.PlayChapter("Intro", false, false, false, () => shown = true);
+		slideshows.UnloadChapter("Outro");
+		RunUntilOrFor(() => shown, 5f);
+		Assert.True(shown);
+		Assert.False(slideshows.uiBlocker.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TheNewerManagerStaysCurrentWhenAnOlderCopyIsDestroyed()
+	{
+		BootGame();
+		SlideshowChapterManager older = SlideshowChapterManager.Current;
+		Transform root = Root("Slideshows");
+		SlideshowChapterManager newer = root.gameObject.AddComponent<SlideshowChapterManager>();
+		newer.chapters = new SlideshowChapter[0];
+		newer.uiBlocker = Add<BoxCollider>(root, "UI Blocker");
+		root.gameObject.SetActive(true);
+
+		UnityEngine.Object.Destroy(older);
+		EngineDriver.Frame();
+		Assert.Same(newer, SlideshowChapterManager.Current);
+	}
+
+	[Fact]
+	public void ASlideLoadsAndUnloadsItsTexturesByTheFlagOfItsOwnRun()
+	{
+		BootGame();
+		EngineDriver.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "TestData", "Resources");
+		Transform root = Root("Slide");
+		SlideshowSlide slide = root.gameObject.AddComponent<SlideshowSlide>();
+		slide.storySounds = new StorySound[0];
+		slide.useKenBurns = false;
+		slide.autoFadeParent = root;
+		Material atlas = new Material((Shader)null) { name = "TestAtlasA" };
+		Add<MeshRenderer>(root, "Picture").sharedMaterial = atlas;
+		root.gameObject.SetActive(true);
+
+		slide.StartSlide(false, false, 0f);
+		Assert.False(MelneVelManager.IsTextureDynamicallyLoadedForMaterial(atlas));
+		slide.StopSlide(null);
+		slide.StartSlide(true, false, 0f);
+		Assert.True(MelneVelManager.IsTextureDynamicallyLoadedForMaterial(atlas));
+		slide.StopSlide(null);
+		Assert.False(MelneVelManager.IsTextureDynamicallyLoadedForMaterial(atlas));
+	}
+
+	[Fact]
 	public void AnUnanimatedSlideShowsItsThreePartBackgroundAtOnce()
 	{
 		BootGame();

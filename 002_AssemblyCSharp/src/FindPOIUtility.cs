@@ -103,17 +103,23 @@ public static class FindPOIUtility
 	
 	public static TurretUnit FindClosestTurretUnit(Player playerSearching, Vector3 searchFrom, float searchRange) {	
 		Collider[] hits = Physics.OverlapSphere(searchFrom, searchRange, PhysicLayerMask.Turrets);
+		TurretUnit result = null;
+		float closestTurretSqrMagnitude = float.MaxValue;
 		foreach(Collider hit in hits) {	
 			TurretUnit turret = hit.GetComponent<UnitReference>().TurretUnit;
 			// Turrets owned by the searcher or already killed are skipped.
 			if (turret != null && turret.ownedByPlayer != playerSearching && !turret.IsKilled) {
-				return turret;
+				float turretSqrMagnitude = VectorUtility.SqrMagnitude(searchFrom, turret.GetCenterPosition());
+				if (turretSqrMagnitude < closestTurretSqrMagnitude) {
+					result = turret;
+					closestTurretSqrMagnitude = turretSqrMagnitude;
+				}
 			}
 			if (turret == null) {
 				MsgBox.DebugShow("Warning! Detected turret with missing script!");
 			}
 		}
-		return null;
+		return result;
 	}
 
 	public static ChestUnit FindClosestChestUnit(Player playerSearching, Vector3 searchFrom, float searchRange) {	

@@ -323,6 +323,7 @@ public class MenuScreenManager : MonoBehaviour
 			}		
 
 			if (oldMenuScreen == newMenuScreen) {
+				BlockTurnOnBlocker (false);
 				_transitionInProgress = false;
 				return;
 			}

@@ -50,8 +50,8 @@ public class SlideshowChapterManager : MonoBehaviour
 
     void Awake()
     {
-        // The most recent instance wins. OnDestroy clears the reference even when another instance
-        // has replaced it.
+        // The most recent instance wins. OnDestroy clears the reference only when it is still this
+        // instance.
         _current = this;
         if (dontDestroyOnSceneChange && MelneVelManager.IsLoaded == true)
         {
@@ -205,7 +205,8 @@ public class SlideshowChapterManager : MonoBehaviour
 
     private void UnloadChapterSlideshow(SlideshowChapter slideshowChapter)
     {
-        _activeSlideshowChapter = null;
+        if (_activeSlideshowChapter == slideshowChapter)
+            _activeSlideshowChapter = null;
         if(slideshowChapter.slideshowPlayer != null)
         {
             slideshowChapter.slideshowPlayer.SlideshowFinished -= OnActiveSlideshowFinished;
@@ -304,6 +305,7 @@ public class SlideshowChapterManager : MonoBehaviour
     void OnDestroy()
     {
         StopActiveSlideshow();
-        _current = null;
+        if (_current == this)
+            _current = null;
     }
 }

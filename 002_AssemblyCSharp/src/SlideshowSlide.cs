@@ -94,11 +94,9 @@ public class SlideshowSlide : MonoBehaviour {
         
         HideAllMeshRenderers(false);
         
-        // Loads with the flag from the previous run, since _unloadNonVisibleSlideTextures is only
-        // updated on the next line.
-        LoadSlideTexture();
-        
         _unloadNonVisibleSlideTextures = unloadNonVisibleSlideTextures;
+        
+        LoadSlideTexture();
         
         _slideStarted = true;
         _slideStartTime = Time.time;
